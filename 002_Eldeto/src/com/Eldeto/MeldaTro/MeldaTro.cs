@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Windows.Forms;
+using System.Diagnostics;
+using com.Eldeto.Log;
+using com.Eldeto.Utilities;
+
+namespace com.Eldeto.MeldaTro
+{
+    /// <summary>
+    /// Wraps the bundled Java tool. Each call starts a new java.exe process under the install path.
+    /// </summary>
+    public class MeldaTro
+    {
+        private string _JavaPath = "";
+        private string _JarPath = "";
+
+        public string JavaPath
+        {
+            get
+            {
+                try
+                {
+                    // An empty string means no path has been set, so a path is built from the
+                    // install directory. A null path from the setter would throw here, and the
+                    // catch would then take over.
+                    if (_JavaPath.Equals(""))
+                    {
+                        _JavaPath = Path.Combine(MyLog.InstallPath, "MeldaTro\\jre\\bin\\java.exe");
+                    }
+                }
+                catch
+                {
+                    _JavaPath = "D:\\PortableDocuments\\App\\MeldaTro_2.16.0_build.160816_bundleJRE_Windows\\jre\\bin\\java.exe";
+                }
+                return _JavaPath;
+            }
+            set
+            {
+                _JavaPath = value;
+            }
+        }
+
+        public string JarPath
+        {
+            get
+            {
+                try
+                {
+                    if (_JarPath.Equals(""))
+                    {
+                        _JarPath = Path.Combine(MyLog.InstallPath, "MeldaTro\\MeldaTro.jar");
+                    }
+                }
+                catch
+                {
+                    _JarPath = "D:\\PortableDocuments\\App\\MeldaTro_2.16.0_build.160816_bundleJRE_Windows\\MeldaTro.jar";
+                }
+
+                return _JarPath;
+            }
+            set
+            {
+                _JarPath = value;
+            }
+        }
+
+        /// <summary>
+        /// Runs one tool process at a time per instance, so concurrent callers queue up.
+        /// </summary>
+        private object thisLock = new object();
+
+        /// <summary>
+        /// Runs the tool up to retry times. It stops on the first run whose first output line lacks
+        /// "Can't", or after the last attempt. It returns the output lines of the last completed
+        /// run, which is empty if that run threw before reading any output. A retry of 0 or less
+        /// returns an empty list without starting a process.
+        /// </summary>
+        public List<string> runTELRAVOCommand(string args, int retry = 3)
+        {
+            lock (thisLock)
+            {
+                List<string> results = new List<string>();
+                for (int i = 0; i < retry; i++)
+                {
+                    try
+                    {
+                        string strOutput = "";
+                        string line = "";
+                        Process p = new Process();
+                        p.StartInfo.FileName = JavaPath;
+                        p.StartInfo.WorkingDirectory = Path.GetDirectoryName(JavaPath);
+                        p.StartInfo.UseShellExecute = false;
+                        p.StartInfo.RedirectStandardOutput = true;
+                        p.StartInfo.CreateNoWindow = true;
+                        p.StartInfo.RedirectStandardInput = true;
+                        p.StartInfo.RedirectStandardError = true;
+                        p.StartInfo.Arguments = " -jar " + JarPath + " " + args;
+
+                        p.Start();
+
+                        // Cleared on each attempt so one run's output never mixes with the next.
+                        results.Clear();
+
+                        // Reading stdout to the end waits until the tool closes its output. Stderr
+                        // is redirected but never read.
+                        using (StreamReader sr = p.StandardOutput)
+                        {
+                            while ((line = sr.ReadLine()) != null)
+                            {
+                                strOutput += line;
+                                results.Add(line);
+                            }
+                            sr.Close();
+                        }
+
+                        p.Close();
+
+                        if (results.Count >= 1 && results[0].Contains("Can't"))
+                        {
+                            continue;
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        // The password is the third space-separated token in args (index 2), so it
+                        // is masked before logging.
+                        MyLog.writeLog("meldatro", "[" + MaskPassword(args) + "]", MyLog.LogLevel.Error, true);
+                        foreach (string line in results)
+                        {
+                            MyLog.writeLog("meldatro", line, MyLog.LogLevel.Error, true);
+                        }
+                    }
+                }
+                return results;
+            }
+        }
+
+        public List<string> runTELRAVOCommand(string ip, string cmdstring)
+        {
+            IPMIcfg cfg = new IPMIcfg();
+
+            string user = cfg.User(ip);
+            string epass = cfg.Encrypted(ip);
+            // User and password are quoted because either may contain spaces or quotes. The IP and
+            // the command string are passed through as given.
+            string args = ip + " " + QuoteArgument(user) + " " + QuoteArgument(AEScrypto.Decrypt(epass)) + " " + cmdstring;
+            return runTELRAVOCommand(args);
+        }
+
+        public List<string> runTELRAVOCommand(string ip, string user, string encrypted, string cmdstring)
+        {
+            IPMIcfg cfg = new IPMIcfg();
+            string args = ip + " " + QuoteArgument(user) + " " + QuoteArgument(AEScrypto.Decrypt(encrypted)) + " " + cmdstring;
+            return runTELRAVOCommand(args);
+        }
+
+        public void find(ListView lv, string start_ip, string end_ip, string User, string Password)
+        {
+            string encrypted_password;
+            string args;
+
+            encrypted_password = AEScrypto.Encrypt(Password);
+            args = "127.0.0.1 " + QuoteArgument(User) + " " + QuoteArgument(Password) + " find " + start_ip + " " + end_ip + " 255.255.255.0";
+            List<string> results = runTELRAVOCommand(args);
+
+            // The first and last output lines are skipped, and each line between them is read as
+            // an IP, a space, then a MAC. A line with no space makes IndexOf return -1, so
+            // Substring throws.
+            for (int i = 1; i < results.Count - 1; i++)
+            {
+                string ip = results[i].Trim().Substring(0, results[i].Trim().IndexOf(" ")).Trim();
+                string mac = results[i].Trim().Substring(results[i].Trim().IndexOf(" "), results[i].Trim().Length - results[i].Trim().IndexOf(" ")).Trim();
+                ListViewItem lvitem = new ListViewItem(ip);
+                lvitem.SubItems.Add(mac);
+                lvitem.SubItems.Add(User);
+                lvitem.SubItems.Add(encrypted_password);
+                lv.Items.Add(lvitem);
+            }
+        }
+
+        /// <summary>
+        /// Wraps value in double quotes using the Windows argument-parsing rules. Backslashes
+        /// before a quote are doubled and the quote itself is escaped, so a\"b becomes "a\\\"b". A
+        /// null or empty value becomes "".
+        /// </summary>
+        private static string QuoteArgument(string value)
+        {
+            StringBuilder sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in value ?? "")
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (c == '"')
+                {
+                    sb.Append('\\', backslashes * 2 + 1);
+                }
+                else
+                {
+                    sb.Append('\\', backslashes);
+                }
+                backslashes = 0;
+                sb.Append(c);
+            }
+            // Trailing backslashes are doubled so they do not escape the closing quote, so a\
+            // becomes "a\\".
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Replaces the third space-separated token with ****. A quoted user name that contains a
+        /// space shifts the tokens, and then the wrong token is masked.
+        /// </summary>
+        private static string MaskPassword(string args)
+        {
+            if (args == null)
+            {
+                return null;
+            }
+            string[] parts = args.Split(' ');
+            if (parts.Length > 2)
+            {
+                parts[2] = "****";
+            }
+            return string.Join(" ", parts);
+        }
+
+    }
+}

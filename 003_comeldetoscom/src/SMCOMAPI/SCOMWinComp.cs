@@ -1,0 +1,26 @@
+using Microsoft.EnterpriseManagement.Common;
+using Microsoft.EnterpriseManagement.Configuration;
+
+namespace com.eldeto.scom.SMCOMAPI
+{
+    public class SCOMWinComp
+    {
+        private static ManagementPackClass _class;
+        /// <summary>
+        /// Resolved on first read and reused afterwards; SCOMSysEntity.Class looks up this same
+        /// class name.
+        /// </summary>
+        public static ManagementPackClass Class
+        {
+            get
+            {
+                if (_class == null)
+                {
+                    _class = OMCF.GetManagementPackClass("Microsoft.Windows.Computer");
+                }
+                return _class;
+            }
+        }
+
+    }
+}

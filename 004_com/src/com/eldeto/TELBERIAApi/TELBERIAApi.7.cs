@@ -1,0 +1,6 @@
+namespace com.Eldeto.TELBERIAApi
+{
+	public partial class TELBERIAApi
+	{
+	}
+}

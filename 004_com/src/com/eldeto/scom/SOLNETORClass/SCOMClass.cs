@@ -1,0 +1,277 @@
+using System;
+
+using System.Runtime.Serialization.Json;
+using com.Eldeto.Log;
+
+namespace com.eldeto.scom.SOLNETORClass
+{
+    /// <summary>
+    /// Root of the discovered-item hierarchy. String properties start empty, never null, so callers
+    /// can Trim or compare them without a null check.
+    /// </summary>
+    public class GenericObject
+    {
+        /// <summary>
+        /// Guid.Empty until SyncIPMI copies in the discovered object's Id. Health events report
+        /// this value, so it must be assigned before an event is raised.
+        /// </summary>
+        public Guid Id { get; set; }
+        public string Name { get; set; } = "";
+        public string HealthState { get; set; } = "";
+        public string LastModified { get; set; } = "";
+    }
+
+    /// <summary>
+    /// This chain of classes is named after the base classes of the Operations Manager class
+    /// library.
+    /// </summary>
+    public class SystemEntity : GenericObject
+    {
+        public string DisplayName { get; set; } = "";
+    }
+
+    public class SystemConfigItem : SystemEntity
+    {
+    }
+
+    public class SystemLogicalEntity : SystemConfigItem
+    {
+    }
+
+    public class SystemDevice : SystemLogicalEntity
+    {
+    }
+
+    public class SystemLocalApplication : SystemLogicalEntity
+    {
+    }
+
+    public class SystemLogicalHardware : SystemLogicalEntity
+    {
+    }
+
+    public class TELRAVOManagementSoftware : SystemLocalApplication
+    {
+    }
+
+    public class TELRAVOService : TELRAVOManagementSoftware
+    {
+        public string ServiceName { get; set; } = "";
+    }
+
+    /// <summary>
+    /// Interval is kept as text.
+    /// </summary>
+    public class SSMConnectorItem : TELRAVOService
+    {
+        public string Interval { get; set; } = "";
+    }
+
+    /// <summary>
+    /// Interval is kept as text. SyncConnector stores "120", meaning seconds.
+    /// </summary>
+    public class IPMIConnectorItem : TELRAVOService
+    {
+        public string Interval { get; set; } = "";
+    }
+
+    public class DMSItem : SystemLocalApplication
+    {
+        public string ServerName { get; set; } = "";
+        public string PrincipalName { get; set; } = "";
+    }
+
+    public class HostItem : SystemDevice
+    {
+        public string SSMAddress { get; set; } = "";
+        public string HostOID { get; set; } = "";
+        public string HostName { get; set; } = "";
+        public string Address { get; set; } = "";
+        public string LastCheck { get; set; } = "";
+        public string Status { get; set; } = "";
+        public string StateType { get; set; } = "";
+        public string StatusInformation { get; set; } = "";
+        public string Type { get; set; } = "";
+    }
+
+    public class ServiceItem : SystemDevice
+    {
+        public string SSMAddress { get; set; } = "";
+        public string HostOID { get; set; } = "";
+        public string ServiceOID { get; set; } = "";
+        public string HostName { get; set; } = "";
+        public string HostAddress { get; set; } = "";
+        public string ServiceName { get; set; } = "";
+        public string LastCheck { get; set; } = "";
+        public string Status { get; set; } = "";
+        public string StatusInformation { get; set; } = "";
+        public string StateType { get; set; } = "";
+    }
+
+    public class SysInfo_ComputerSystemsItem : SystemLogicalEntity
+    {
+        public string csName { get; set; } = "";
+        public string csManufacturer { get; set; } = "";
+        public string csModel { get; set; } = "";
+        public string csNumOfProcessors { get; set; } = "";
+        public string csTotalMemory { get; set; } = "";
+    }
+
+    public class SysInfo_OSItem : SystemLogicalEntity
+    {
+        public string osCaption { get; set; } = "";
+        public string osVersion { get; set; } = "";
+        public string osManufacturer { get; set; } = "";
+        public string osCSDVersion { get; set; } = "";
+    }
+
+    public class SysInfo_ProcessorsItem : SystemLogicalEntity
+    {
+        public string cpuName { get; set; } = "";
+        public string cpuDescription { get; set; } = "";
+        public string cpuSocketDesignation { get; set; } = "";
+        public string cpuManufacturer { get; set; } = "";
+        public string cpuCurrentSpeed { get; set; } = "";
+        public string cpuCoreCount { get; set; } = "";
+        public string cpuCoreEnabled { get; set; } = "";
+    }
+
+    public class SysInfo_MemoryItem : SystemLogicalEntity
+    {
+        public string memTag { get; set; } = "";
+        public string memDeviceLocator { get; set; } = "";
+        public string memManufacturer { get; set; } = "";
+        public string memManufacturingDate { get; set; } = "";
+        public string memPartNumber { get; set; } = "";
+        public string memSerialNumber { get; set; } = "";
+        public string memCapacity { get; set; } = "";
+        public string memSpeed { get; set; } = "";
+    }
+
+    public class SysInfo_DiskDrivesItem : SystemLogicalEntity
+    {
+        public string diskName { get; set; } = "";
+        public string diskInterfaceType { get; set; } = "";
+        public string diskSize { get; set; } = "";
+        public string diskModel { get; set; } = "";
+        public string diskSerialNumber { get; set; } = "";
+        public string diskControllerName { get; set; } = "";
+    }
+
+    public class SysInfo_NetworksItem : SystemLogicalEntity
+    {
+        public string netIPv4Address { get; set; } = "";
+        public string netIPv6Address { get; set; } = "";
+        public string netMACAddress { get; set; } = "";
+        public string netMACAddress2 { get; set; } = "";
+        public string netMACAddress3 { get; set; } = "";
+        public string netMACAddress4 { get; set; } = "";
+        public string netSubnetMask { get; set; } = "";
+        public string netDescription { get; set; } = "";
+    }
+
+    public class SysInfo_BIOSItem : SystemLogicalEntity
+    {
+        public string biosManufacturer { get; set; } = "";
+        public string biosVersion { get; set; } = "";
+        public string biosReleaseDate { get; set; } = "";
+        public string biosSMBIOSMajorVersion { get; set; } = "";
+        public string biosSMBIOSMinorVersion { get; set; } = "";
+        public string biosSMBIOSPresent { get; set; } = "";
+    }
+
+    public class SysInfo_IPMIItem : SystemLogicalEntity
+    {
+        public string bmcIPAddress { get; set; } = "";
+        public string bmcMACAddress { get; set; } = "";
+        public string bmcIPMIRevision { get; set; } = "";
+        public string bmcType { get; set; } = "";
+        public string bmcFWRevision { get; set; } = "";
+        public string bmcNMRevision { get; set; } = "";
+        public string bmcMEFWVersion { get; set; } = "";
+    }
+
+    public class SysInfo_BaseboardsItem : SystemLogicalEntity
+    {
+        public string boardProduct { get; set; } = "";
+        public string boardManufacturer { get; set; } = "";
+        public string boardSerialNumber { get; set; } = "";
+        public string boardAssetTag { get; set; } = "";
+        public string boardVersion { get; set; } = "";
+    }
+
+    /// <summary>
+    /// One per controller. SyncIPMI assigns its Id from the discovered fan object.
+    /// </summary>
+    public class FanItem : SystemLogicalEntity
+    {
+        public string CurrentMode { get; set; } = "";
+        public string SupportStandard { get; set; } = "";
+        public string SupportFull { get; set; } = "";
+        public string SupportOptimal { get; set; } = "";
+        public string SupportPUE2 { get; set; } = "";
+        public string SupportHeavyIO { get; set; } = "";
+        public string SupportPUE3 { get; set; } = "";
+    }
+
+    /// <summary>
+    /// One per controller. SyncIPMI assigns its Id from the discovered object.
+    /// </summary>
+    public class LanCfgItem : SystemLogicalEntity
+    {
+        public string LanIP { get; set; } = "";
+        public string LanMAC { get; set; } = "";
+        public string LanGateway { get; set; } = "";
+        public string LanNetmask { get; set; } = "";
+    }
+
+    /// <summary>
+    /// One per controller, holding chassis, board and product data together. SyncIPMI assigns its
+    /// Id from the discovered object.
+    /// </summary>
+    public class FRUItem : SystemLogicalEntity
+    {
+        public string ChassisType { get; set; } = "";
+        public string ChassisPartNumber { get; set; } = "";
+        public string ChassisSerialNumber { get; set; } = "";
+        public string BoardMfgDatetime { get; set; } = "";
+        public string BoardManufacturerName { get; set; } = "";
+        public string BoardProductName { get; set; } = "";
+        public string BoardSerialNumber { get; set; } = "";
+        public string BoardPartNumber { get; set; } = "";
+        public string ProductManufacturerName { get; set; } = "";
+        public string ProductName { get; set; } = "";
+        public string ProductPartModelNumber { get; set; } = "";
+        public string ProductVersion { get; set; } = "";
+        public string ProductSerialNumber { get; set; } = "";
+        public string ProductAssetTag { get; set; } = "";
+    }
+
+    /// <summary>
+    /// SyncIPMI skips a sensor whose SensorStatus is blank after trimming. Any other status is
+    /// passed through unchanged as the health status. So only the exact strings Status2Level lists
+    /// get a level other than LogAlways.
+    /// </summary>
+    public class SensorItem : SystemLogicalHardware
+    {
+        public string SensorStatus { get; set; } = "";
+        public string SensorID { get; set; } = "";
+        public string SensorNum { get; set; } = "";
+        public string Sensor { get; set; } = "";
+        public string Reading { get; set; } = "";
+        public string LowNR { get; set; } = "";
+        public string LowCT { get; set; } = "";
+        public string HighCT { get; set; } = "";
+        public string HighNR { get; set; } = "";      
+    }
+
+    /// <summary>
+    /// Only a NodekeyStatus of exactly "Activated" is reported as OK. Any other text, including
+    /// empty or a different case, is reported as Fail.
+    /// </summary>
+    public class NodekeyItem : SystemLogicalEntity
+    {
+        public string KeyName { get; set; } = "";
+        public string NodekeyStatus { get; set; } = "";
+    }
+}
