@@ -14,6 +14,14 @@ namespace com.eldeto.scom.SMCOMAPI
         }
 
         /// <summary>
+        /// The negation of string.Equals: ordinal and case-sensitive.
+        /// </summary>
+        public static bool NotEquals(this string value, string other)
+        {
+            return !value.Equals(other);
+        }
+
+        /// <summary>
         /// Doubles single quotes so a value stays inside a quoted criteria literal: a'b becomes
         /// a''b.
         /// </summary>

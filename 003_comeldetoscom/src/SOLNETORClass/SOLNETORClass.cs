@@ -76,6 +76,34 @@ namespace com.eldeto.scom.SOLNETORClass
         public string PrincipalName { get; set; } = "";
     }
     /// <summary>
+    /// One SSM server. _Username and _Encrypted hold the login from the configuration file, the
+    /// password still encrypted.
+    /// </summary>
+    public class SSMItem : SystemLocalApplication
+    {
+        public string IP { get; set; } = "";
+        public string Version { get; set; } = "";
+        public string HostCount { get; set; } = "";
+        public string ServiceCount { get; set; } = "";
+        public string LastCheck { get; set; } = "";
+        public string _Username { get; set; } = "";
+        public string _Encrypted { get; set; } = "";
+    }
+    /// <summary>
+    /// One board-management controller, with the login from the configuration file and the
+    /// versions and power state the tool reports.
+    /// </summary>
+    public class IPMIItem : SystemDevice
+    {
+        public string IP { get; set; } = "";
+        public string Version { get; set; } = "";
+        public string FWVer { get; set; } = "";
+        public string IPMIVer { get; set; } = "";
+        public string ACPIPowerState { get; set; } = "";
+        public string _Username { get; set; } = "";
+        public string _Encrypted { get; set; } = "";
+    }
+    /// <summary>
     /// The Status, StateType and LastCheck fields hold host state as text, so the dashboard gets
     /// the values without any type conversion.
     /// </summary>
@@ -263,6 +291,30 @@ namespace com.eldeto.scom.SOLNETORClass
     {
         public string KeyName { get; set; } = "";
         public string NodekeyStatus { get; set; } = "";
+    }
+    /// <summary>
+    /// One event of a host. Severity and Type keep the codes the SSM server sends.
+    /// </summary>
+    public class EventItem : SystemLogicalEntity
+    {
+        public string EventOID { get; set; } = "";
+        public string TargetOID { get; set; } = "";
+        public string Type { get; set; } = "";
+        public string Severity { get; set; } = "";
+        public string Message { get; set; } = "";
+        public string Time { get; set; } = "";
+    }
+    /// <summary>
+    /// One product key of a host; the dates keep the text the SSM server sends.
+    /// </summary>
+    public class NodePKItem : SystemLogicalEntity
+    {
+        public string KeyName { get; set; } = "";
+        public string LicenseId { get; set; } = "";
+        public string SwVersion { get; set; } = "";
+        public string InvoiceNum { get; set; } = "";
+        public string CreationDate { get; set; } = "";
+        public string ExpirationDate { get; set; } = "";
     }
     #endregion
 }

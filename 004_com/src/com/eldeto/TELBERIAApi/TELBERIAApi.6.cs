@@ -7,7 +7,7 @@ using System.Web.Script.Serialization;
 
 namespace com.Eldeto.TELBERIAApi
 {
-    public class TELBERIAApi
+    public partial class TELBERIAApi
     {
         public static List<eldeto.scom.SOLNETORClass.SSMItem> lvSSMBuffer = new List<eldeto.scom.SOLNETORClass.SSMItem>();
 

@@ -10,6 +10,7 @@ using com.Eldeto.Log;
 using com.Eldeto.Utilities;
 
 using com.eldeto.scom;
+using SOLNETORClass = com.eldeto.scom.SOLNETORClass;
 
 
 
