@@ -315,6 +315,7 @@ namespace com.eldeto.scom.SOLNETORClass
         public string InvoiceNum { get; set; } = "";
         public string CreationDate { get; set; } = "";
         public string ExpirationDate { get; set; } = "";
+        public string LastCheck { get; set; } = "";
     }
     #endregion
 }
