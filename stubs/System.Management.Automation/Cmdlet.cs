@@ -12,6 +12,14 @@ namespace System.Management.Automation
     public abstract class Cmdlet
     {
         internal List<object> Output = new List<object>();
+        internal List<object> Input = new List<object>();
+
+        internal void Run()
+        {
+            BeginProcessing();
+            ProcessRecord();
+            EndProcessing();
+        }
 
         protected virtual void BeginProcessing()
         {
@@ -31,13 +39,13 @@ namespace System.Management.Automation
         }
 
         /// <summary>
-        /// With enumerateCollection a collection is written one element at a time; a string is
-        /// never enumerated.
+        /// With enumerateCollection a collection is written one element at a time; a string or a
+        /// dictionary is never enumerated.
         /// </summary>
         public void WriteObject(object sendToPipeline, bool enumerateCollection)
         {
             System.Collections.IEnumerable items = sendToPipeline as System.Collections.IEnumerable;
-            if (enumerateCollection && items != null && !(sendToPipeline is string))
+            if (enumerateCollection && items != null && !(sendToPipeline is string) && !(sendToPipeline is System.Collections.IDictionary))
             {
                 foreach (object item in items)
                 {
