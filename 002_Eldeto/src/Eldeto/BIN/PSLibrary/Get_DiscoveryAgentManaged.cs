@@ -9,7 +9,6 @@ using System.Web.Script.Serialization;
 using System.Threading;
 
 using com.Eldeto.Log;
-using MyLogVariable=com.Eldeto.Log.MyLogVariable;
 
 
 namespace Eldeto.BIN.PSLibrary
@@ -46,7 +45,7 @@ namespace Eldeto.BIN.PSLibrary
         protected override void ProcessRecord()
         {
             base.ProcessRecord();
-            result = new PSLibrary.ResultData();
+            result = new ResultData();
             result.status = "";
             result.response = "";
 

@@ -8,7 +8,6 @@ using System.Web;
 using System.Dynamic;
 
 using com.Eldeto.Log;
-using MyLogVariable=com.Eldeto.Log.MyLogVariable;
 
 using System.Windows;
 using System.Windows.Forms;
@@ -51,7 +50,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             base.ProcessRecord();
-            result = new PSLibrary.ResultData();
+            result = new ResultData();
             result.status = "";
             result.response = "";
 

@@ -5,7 +5,6 @@ using System.Web;
 using System.Dynamic;
 
 using com.Eldeto.Log;
-using MyLogVariable=com.Eldeto.Log.MyLogVariable;
 
 namespace Eldeto.BIN.PSLibrary
 {
@@ -29,7 +28,7 @@ namespace Eldeto.BIN.PSLibrary
         protected override void ProcessRecord()
         {
             base.ProcessRecord();
-            result = new PSLibrary.ResultData();
+            result = new ResultData();
             result.status = "";
             result.response = "";
 
