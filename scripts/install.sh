@@ -14,10 +14,8 @@ done
 for mp in Core SSM IPMI; do
     cp "$src/MPs/Eldeto.$mp.xml" "$dir/MPs/Eldeto_SCOM_${mp}_ManagementPack_$version.mpb"
 done
-if [ -f "$src/stubs/MeldaTro/bin/MeldaTro.jar" ]; then
-    cp "$src/stubs/MeldaTro/bin/MeldaTro.jar" "$dir/MeldaTro/"
-    [ -f "$dir/MeldaTro/devices.txt" ] || cp "$src/stubs/MeldaTro/bin/devices.txt" "$dir/MeldaTro/"
-fi
+cp "$src/stubs/MeldaTro/bin/Debug/MeldaTro.jar" "$dir/MeldaTro/"
+[ -f "$dir/MeldaTro/devices.txt" ] || cp "$src/stubs/MeldaTro/bin/Debug/devices.txt" "$dir/MeldaTro/"
 ln -sf "$(readlink -f "$(command -v java)")" "$dir/MeldaTro/jre/bin/java.exe"
 [ -f "$dir/SSCS.ini" ] || printf '[Config]\r\nIPMIInterval=120\r\nSSMInterval=120\r\n' > "$dir/SSCS.ini"
 

@@ -66,8 +66,7 @@ namespace Eldeto.BIN.MPInstaller
                 string mpName = "Eldeto_SCOM_Core_ManagementPack_" + currentVersion + ".mpb";
                 if (mpName != null)
                 {
-                    // The path printed here omits the MPs folder that is actually imported from.
-                    Console.WriteLine("Importing Core Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath, mpName));
+                    Console.WriteLine("Importing Core Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Please wait! Do not close this window!");
                     // Core is imported first because SSM and IPMI are imported after it and are
                     // removed before it.
@@ -82,7 +81,7 @@ namespace Eldeto.BIN.MPInstaller
                 mpName = "Eldeto_SCOM_SSM_ManagementPack_" + currentVersion + ".mpb";
                 if (mpName != null)
                 {
-                    Console.WriteLine("Importing SSM Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath, mpName));
+                    Console.WriteLine("Importing SSM Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Please wait! Do not close this window!");
                     ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Done");
@@ -95,7 +94,7 @@ namespace Eldeto.BIN.MPInstaller
                 mpName = "Eldeto_SCOM_IPMI_ManagementPack_" + currentVersion + ".mpb";
                 if (mpName != null)
                 {
-                    Console.WriteLine("Importing IPMI Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath, mpName));
+                    Console.WriteLine("Importing IPMI Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Please wait! Do not close this window!");
                     ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Done");

@@ -52,7 +52,7 @@ namespace com.Eldeto.MeldaTro
                 {
                     if (_JarPath.Equals(""))
                     {
-                        _JarPath = Path.Combine(MyLog.InstallPath, "MeldaTro\\MeldaTro.jar");
+                        _JarPath = Path.Combine(MyLog.InstallPath, "MeldaTro", "MeldaTro.jar");
                     }
                 }
                 catch
