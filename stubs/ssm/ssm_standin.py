@@ -40,7 +40,7 @@ def save():
 
 def text(raw):
     try:
-        return raw.decode("utf-8")
+        return raw.decode("utf-8-sig")
     except UnicodeDecodeError:
         return raw.decode("latin-1")
 
@@ -201,7 +201,7 @@ class Handler(BaseHTTPRequestHandler):
             else:
                 host[what] = text(value)
             save()
-            return self.task(tasks_url, True, what + " updated from " + (filename or "upload"))
+            return self.task(tasks_url, True, what + " updated from " + re.split(r"[\\/]", filename or "upload")[-1])
         if method == "DELETE" and what == "BmcLog":
             host["BmcLog"] = []
             save()
@@ -250,15 +250,15 @@ def main():
         or [a for a in state["data"] if a.startswith("127.")]
     if not addresses or not all(ipaddress.ip_address(a).is_loopback for a in addresses):
         sys.exit("ssm stand-in: listens on loopback addresses only: %s" % addresses)
-    tmp = tempfile.mkdtemp(prefix="ssm-standin-")
-    cert, key = os.path.join(tmp, "cert.pem"), os.path.join(tmp, "key.pem")
-    subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "365",
-                    "-subj", "/CN=SSM stand-in", "-addext", "subjectAltName=" + ",".join("IP:" + a for a in addresses),
-                    "-keyout", key, "-out", cert], check=True, capture_output=True)
-    context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-    context.load_cert_chain(cert, key)
     signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
+    tmp = tempfile.mkdtemp(prefix="ssm-standin-")
     try:
+        cert, key = os.path.join(tmp, "cert.pem"), os.path.join(tmp, "key.pem")
+        subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "365",
+                        "-subj", "/CN=SSM stand-in", "-addext", "subjectAltName=" + ",".join("IP:" + a for a in addresses),
+                        "-keyout", key, "-out", cert], check=True, capture_output=True)
+        context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        context.load_cert_chain(cert, key)
         for a in addresses:
             httpd = ThreadingHTTPServer((a, PORT), Handler)
             httpd.socket = context.wrap_socket(httpd.socket, server_side=True, do_handshake_on_connect=False)
