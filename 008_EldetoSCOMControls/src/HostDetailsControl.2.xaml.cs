@@ -14,6 +14,7 @@ using Microsoft.Practices.Unity;
 using com.eldeto.scom;
 using com.eldeto.scom.SELLEZOSerialization;
 using com.eldeto.scom.SOLNETORClass;
+using SOLNETORClass = com.eldeto.scom.SOLNETORClass;
 
 namespace Eldeto.SCOM.Controls
 {

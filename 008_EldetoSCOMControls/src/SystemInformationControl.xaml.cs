@@ -11,19 +11,16 @@ namespace Eldeto.SCOM.Controls
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.ComponentModel;
-	using Eldeto.SSM.Controls.Common;
 	using Microsoft.EnterpriseManagement.CompositionEngine;
 	using System.ComponentModel.Composition;
 	using System.Windows.Threading;
 	using Microsoft.EnterpriseManagement.Presentation.DataAccess;
 	using Microsoft.EnterpriseManagement.Presentation.Controls;
-	using Eldeto.SSM.Controls.Data;
 	using Microsoft.Practices.Unity;
 	using System.ComponentModel.Design;
 	using com.eldeto.scom.SOLNETORClass;
 	using com.eldeto.scom.SELLEZOSerialization;
 	using System.IO;
-	using Eldeto.SCOM.Common;
 
 
 	[Export()]

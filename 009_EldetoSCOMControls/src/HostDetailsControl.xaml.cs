@@ -9,6 +9,7 @@ using Microsoft.EnterpriseManagement.CompositionEngine;
 using Microsoft.EnterpriseManagement.Presentation.DataAccess;
 using com.eldeto.scom;
 using com.eldeto.scom.SOLNETORClass;
+using SELLEZOSerialization = com.eldeto.scom.SELLEZOSerialization;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 

@@ -12,6 +12,8 @@ namespace Eldeto.SCOM.Controls
     using Microsoft.EnterpriseManagement.Presentation.DataAccess;
     using Microsoft.Practices.Unity;
     using com.eldeto.scom;
+    using SOLNETORClass = com.eldeto.scom.SOLNETORClass;
+    using SELLEZOSerialization = com.eldeto.scom.SELLEZOSerialization;
     using System.Linq;
 
     [Export]
