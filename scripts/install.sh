@@ -8,7 +8,7 @@ version=${2:-1.0.0}
 src=$(cd "$(dirname "$0")/.." && pwd)
 
 mkdir -p "$dir"/{logs,exports,MPs,bin,MeldaTro/jre/bin,scom}
-for p in 001_com 002_Eldeto 004_com 007_com stubs/System.Management.Automation/host; do
+for p in 001_com 002_Eldeto 004_com 007_com stubs/System.Management.Automation/host stubs/OperationsConsole; do
     cp -r "$src/$p/bin/Debug/." "$dir/bin/"
 done
 for mp in Core SSM IPMI; do

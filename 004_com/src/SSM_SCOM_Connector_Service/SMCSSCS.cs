@@ -68,6 +68,7 @@ namespace SSM_SCOM_Connector_Service
             InitializeComponent();
           
             mIPMIMonitor = new System.Timers.Timer();
+            mIPMIMonitor.AutoReset = false;
         }
         protected override void OnCustomCommand(int command)
         {

@@ -51,6 +51,7 @@ namespace SSM_SCOM_Connector_Service
         {
             InitializeComponent();
             this.mSSMMonitor = new System.Timers.Timer();
+            this.mSSMMonitor.AutoReset = false;
 
         }
 
