@@ -5,6 +5,7 @@ using com.eldeto.scom.SMCOMAPI;
 using Microsoft.EnterpriseManagement.Configuration;
 using Xunit;
 
+[Collection("install")]
 public class InstallerTests
 {
     static string MPInstaller(params string[] args)
@@ -31,7 +32,6 @@ public class InstallerTests
     [Fact]
     public void InstallImportsThePacksOnceAndRemoveTakesThemOutInReverse()
     {
-        Assert.True(Directory.Exists(TestInstall.Dir));
         MPInstaller("install");
         string output = MPInstaller("install");
         Assert.Contains("Importing IPMI Management Pack:" + TestInstall.Dir + "\\MPs" + Path.DirectorySeparatorChar + "Eldeto_SCOM_IPMI_ManagementPack_1.0.0.mpb", output);
@@ -59,7 +59,6 @@ public class InstallerTests
     [Fact]
     public void ReadIniGivesTheIntervalAndEmptyForAMissingKey()
     {
-        Assert.True(Directory.Exists(TestInstall.Dir));
         Assert.Equal("120", com.Eldeto.Log.MyLog.ReadIni("Config", "IPMIInterval"));
         Assert.Equal("", com.Eldeto.Log.MyLog.ReadIni("Config", "NoSuchKey"));
     }

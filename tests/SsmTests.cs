@@ -1,0 +1,90 @@
+extern alias ssm;
+using System;
+using System.IO;
+using System.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Web.Script.Serialization;
+using System.Diagnostics.Eventing;
+using com.Eldeto.TELBERIAApi;
+using com.eldeto.scom.SMCOMAPI;
+using Eldeto.BIN.PSLibrary;
+using Xunit;
+using SsmService = ssm::SSM_SCOM_Connector_Service.SMCSSCS;
+
+[Collection("install")]
+public class SsmTests
+{
+    static int Count(string classString, string hostOID)
+    {
+        return OMCF.GetManagementObjects(classString, "[Eldeto.Server.SSM].[IP]='127.0.0.1' And [Eldeto.Server.SSM.Host].[HostOID]='" + hostOID + "'").Count;
+    }
+
+    [Fact]
+    public void EditorSavesServersThatInitSSMDataReadsBack()
+    {
+        TestInstall.EnterSsmServers();
+        TELBERIAApi.InitSSMData();
+        Assert.Equal(new[] { "127.0.0.1", "127.0.0.2" }, TELBERIAApi.lvSSMBuffer.Select(s => s.IP));
+        Assert.Equal("5.2.1", TELBERIAApi.lvSSMBuffer[0].Version);
+        Assert.Equal("2", TELBERIAApi.lvSSMBuffer[0].HostCount);
+        Assert.Equal("NA", TELBERIAApi.lvSSMBuffer[1].HostCount);
+        Assert.Equal(new[] { "1001", "1002" }, TELBERIAApi.lvHostBuffer.Select(h => h.HostOID));
+    }
+
+    [Fact]
+    public void PassRecordsServersHostsAndWhatIsBeneathThemAndMarksVanishedHosts()
+    {
+        TestInstall.ImportPacks();
+        TestInstall.EnterSsmServers();
+        typeof(SsmService).GetField("eventProvider", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, new EventProvider(new Guid("E58F0EBC-0309-4DAF-BEA9-7487A149FD5A")));
+        SsmService.SyncConnector();
+        TELBERIAApi.InitSSMData();
+        SsmService.SyncSSM();
+        TELBERIAApi.InitSSMData();
+        SsmService.SyncSSM();
+
+        Assert.Equal(1, OMCF.GetManagementObjects("Eldeto.Server.SSM.Host.IPMI", "[Eldeto.Server.SSM.Host].[HostOID]='1002'").Count);
+        Assert.Equal(1, Count("Eldeto.Server.SSM.SystemInfo.BIOS", "1001"));
+        Assert.Equal(2, Count("Eldeto.Server.SSM.SystemInfo.Memory", "1001"));
+        Assert.True(Count("Eldeto.Server.SSM.Service", "1001") > 0 && Count("Eldeto.Server.Event", "1001") > 0 && Count("Eldeto.Server.NodePK", "1001") > 0);
+        Assert.Equal(0, OMCF.GetManagementObjects("Eldeto.Server.SSM.Host", "[Eldeto.Server.SSM].[IP]='127.0.0.2'").Count);
+        string events = File.ReadAllText(Path.Combine(TestInstall.Dir, "logs", "events.log"));
+        Assert.Contains("\t10001\t17\t1\t127.0.0.2\t", events);
+        Assert.Contains("\t10002\t17\t4\t127.0.0.1\t1001\t", events);
+
+        string data = TestInstall.StartSsm();
+        string all = File.ReadAllText(data);
+        JavaScriptSerializer json = new JavaScriptSerializer();
+        Dictionary<string, object> state = json.Deserialize<Dictionary<string, object>>(all);
+        ArrayList hosts = (ArrayList)((Dictionary<string, object>)state["127.0.0.1"])["Hosts"];
+        hosts.Remove(hosts.Cast<Dictionary<string, object>>().Single(h => h["HostOID"].Equals("1002")));
+        try
+        {
+            File.WriteAllText(data, json.Serialize(state));
+            TELBERIAApi.InitSSMData();
+            SsmService.SyncSSM();
+        }
+        finally
+        {
+            File.WriteAllText(data, all);
+        }
+        Assert.Equal("UNREACHABLE", OMCF.GetHostObjects("127.0.0.1").Single(h => h.HostOID == "1002").Status);
+        Assert.All(OMCF.GetServiceObjects("127.0.0.1", "1002"), s => Assert.Equal("UNREACHABLE", s.Status));
+    }
+
+    [Fact]
+    public void DeleteHostObjectsRemovesTheHostAndEverythingBeneathIt()
+    {
+        TestInstall.ImportPacks();
+        com.eldeto.scom.SOLNETORClass.HostItem host = new com.eldeto.scom.SOLNETORClass.HostItem { HostOID = "9009", Type = "IPMI" };
+        SCOMHost.CreateObject("dms", "127.0.0.1", host).Commit();
+        SCOMEvent.CreateObject("dms", "127.0.0.1", "9009", new com.eldeto.scom.SOLNETORClass.EventItem { EventOID = "1" }).Commit();
+        SCOMSysInfo_OS.CreateObject("dms", "127.0.0.1", "9009", new com.eldeto.scom.SOLNETORClass.SysInfo_OSItem()).Commit();
+        Assert.Equal(3, OMCF.GetManagementObjects("System.Entity", "[Eldeto.Server.SSM.Host].[HostOID]='9009'").Count);
+        dlgFindSSM.DeleteHostObjects("9009");
+        Assert.Equal(0, OMCF.GetManagementObjects("System.Entity", "[Eldeto.Server.SSM.Host].[HostOID]='9009'").Count);
+    }
+}
