@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
+using com.Eldeto.Log;
+using com.eldeto.scom.SOLNETORClass;
+using com.Eldeto.Utilities;
+
+namespace com.Eldeto.TELBERIAApi
+{
+    public partial class TELBERIAApi
+    {
+        /// <summary>
+        /// Adds the SSM's hosts to lvHostBuffer and their services to lvServiceBuffer, and sets the
+        /// item's Version, HostCount and ServiceCount. Returns 0, or -1 on any failure, with the
+        /// buffers and the item left as they were (counts stay "NA").
+        /// </summary>
+        public static int Get_Hosts(ref SSMItem item)
+        {
+            string IP = item.IP;
+            string _Username = item._Username;
+            string _Encrypted = item._Encrypted;
+
+            string content = "grant_type=client_credentials&username=" + _Username + "&password=" + _Encrypted;
+            byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
+
+            string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
+            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
+            string access_token;
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
+            httpWebRequest.Method = WebRequestMethods.Http.Post;
+            httpWebRequest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_Username + ":" + AEScrypto.Decrypt(_Encrypted)));
+            httpWebRequest.ContentType = "application/x-www-form-urlencoded";
+            httpWebRequest.ContentLength = contentBytes.Length;
+            httpWebRequest.Timeout = _timeout;
+            try
+            {
+                httpWebRequest.GetRequestStream().Write(contentBytes, 0, contentBytes.Length);
+                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                {
+                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                    JavaScriptSerializer jss = new JavaScriptSerializer();
+                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
+                    access_token = res["access_token"];
+                }
+                else
+                {
+                    return -1;
+                }
+            }
+            catch (WebException wex)
+            {
+                if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
+                {
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                }
+                return -1;
+            }
+            catch (Exception ex)
+            {
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                return -1;
+            }
+
+            // Several queries share the token: the version, the host list, then each host's
+            // services. A reply other than 200 ends the call like a failed request.
+            Func<string, dynamic> getData = (string path) =>
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://" + IP + ":8443/SSMWeb/api/" + path);
+                request.Method = WebRequestMethods.Http.Get;
+                request.Headers["Authorization"] = "Bearer " + access_token;
+                request.Timeout = _timeout;
+                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    throw new WebException(response.StatusCode.ToString());
+                }
+                string json = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                return new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(json)["data"];
+            };
+            try
+            {
+                string version = getData("Version")["Version"].ToString();
+                List<HostItem> hosts = new List<HostItem>();
+                List<ServiceItem> services = new List<ServiceItem>();
+                foreach (var zHost in getData("Hosts?size=2000"))
+                {
+                    HostItem host = new HostItem
+                    {
+                        SSMAddress = IP,
+                        HostOID = zHost["HostOID"].ToString(),
+                        HostName = zHost["HostName"].ToString(),
+                        Address = zHost["Address"].ToString(),
+                        LastCheck = zHost["LastCheck"].ToString(),
+                        Status = zHost["Status"].ToString(),
+                        StateType = zHost["StateType"].ToString(),
+                        StatusInformation = zHost["StatusInformation"].ToString(),
+                        Type = zHost["Type"].ToString(),
+                    };
+                    hosts.Add(host);
+                    foreach (var zService in getData("Hosts/" + host.HostOID + "/Services?size=2000"))
+                    {
+                        services.Add(new ServiceItem
+                        {
+                            SSMAddress = IP,
+                            HostOID = host.HostOID,
+                            ServiceOID = zService["ServiceOID"].ToString(),
+                            HostName = host.HostName,
+                            HostAddress = host.Address,
+                            ServiceName = zService["ServiceName"].ToString(),
+                            LastCheck = zService["LastCheck"].ToString(),
+                            Status = zService["Status"].ToString(),
+                            StatusInformation = zService["StatusInformation"].ToString(),
+                            StateType = zService["StateType"].ToString(),
+                        });
+                    }
+                }
+                lvHostBuffer.AddRange(hosts);
+                lvServiceBuffer.AddRange(services);
+                item.Version = version;
+                item.HostCount = hosts.Count.ToString();
+                item.ServiceCount = services.Count.ToString();
+                return 0;
+            }
+            catch (WebException wex)
+            {
+                if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
+                {
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                }
+                return -1;
+            }
+            catch (Exception ex)
+            {
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                return -1;
+            }
+        }
+    }
+}
