@@ -33,8 +33,10 @@ public class SsmTests
         Assert.Equal(new[] { "1001", "1002" }, TELBERIAApi.lvHostBuffer.Select(h => h.HostOID));
     }
 
-    [Fact]
-    public void PassRecordsServersHostsAndWhatIsBeneathThemAndMarksVanishedHosts()
+    /// <summary>
+    /// Packs imported, the two servers entered, the connector registered and a first pass run.
+    /// </summary>
+    static void FirstPass()
     {
         TestInstall.ImportPacks();
         TestInstall.EnterSsmServers();
@@ -43,6 +45,12 @@ public class SsmTests
         SsmService.SyncConnector();
         TELBERIAApi.InitSSMData();
         SsmService.SyncSSM();
+    }
+
+    [Fact]
+    public void PassRecordsServersHostsAndWhatIsBeneathThemAndMarksVanishedHosts()
+    {
+        FirstPass();
         TELBERIAApi.InitSSMData();
         SsmService.SyncSSM();
 
@@ -73,6 +81,26 @@ public class SsmTests
         }
         Assert.Equal("UNREACHABLE", OMCF.GetHostObjects("127.0.0.1").Single(h => h.HostOID == "1002").Status);
         Assert.All(OMCF.GetServiceObjects("127.0.0.1", "1002"), s => Assert.Equal("UNREACHABLE", s.Status));
+    }
+
+    [Fact]
+    public void ServerDroppedFromTheConfigurationIsReportedUnreachable()
+    {
+        FirstPass();
+        using (dlgFindSSM f = new dlgFindSSM())
+        {
+            f.lvList.Items.Cast<System.Windows.Forms.ListViewItem>().Single(i => i.Text == "127.0.0.2").Selected = true;
+            f.Remove();
+            f.Save();
+        }
+        string log = Path.Combine(TestInstall.Dir, "logs", "events.log");
+        int seen = File.ReadAllText(log).Length;
+        TELBERIAApi.InitSSMData();
+        SsmService.SyncSSM();
+        string[] events = File.ReadAllText(log).Substring(seen).Split('\n').Where(l => l.Contains("\t10001\t")).ToArray();
+        Assert.Single(events, l => l.Contains("\t127.0.0.2\t") && l.EndsWith("\tUNREACHABLE"));
+        Assert.Single(events, l => l.Contains("\t127.0.0.1\t") && l.EndsWith("\tUP"));
+        Assert.Equal(2, events.Length);
     }
 
     [Fact]

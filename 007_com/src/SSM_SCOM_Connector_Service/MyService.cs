@@ -538,6 +538,11 @@ namespace SSM_SCOM_Connector_Service
                 UpdateUnreachableHostObject();
 
                 //#1 SSM unreachable
+                lvSCOMssmBuffer.Items.Clear();
+                foreach (EnterpriseManagementObject obj in SMCOMAPI.OMCF.GetManagementObjects(SMCOMAPI.SCOMSSM.Class, ""))
+                {
+                    lvSCOMssmBuffer.Items.Add(new ListViewItem(obj[SMCOMAPI.SCOMSSM.Class, "IP"].Value.ToString()));
+                }
                 foreach (ListViewItem item in lvSCOMssmBuffer.Items)
                 {
                     // The first column of each row holds an SSM address. An address absent from
