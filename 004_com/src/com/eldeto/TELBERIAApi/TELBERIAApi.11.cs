@@ -1,12 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Text;
-using System.Web.Script.Serialization;
-using com.Eldeto.Log;
 using com.eldeto.scom.SOLNETORClass;
-using com.Eldeto.Utilities;
 
 namespace com.Eldeto.TELBERIAApi
 {
@@ -18,102 +11,26 @@ namespace com.Eldeto.TELBERIAApi
         /// </summary>
         public static int Get_SystemInfo_Memory(SSMItem item, string HostOID)
         {
-            string IP = item.IP;
-            string _Username = item._Username;
-            string _Encrypted = item._Encrypted;
-
-            string content = "grant_type=client_credentials&username=" + _Username + "&password=" + _Encrypted;
-            byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
-
-            string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
-            string access_token;
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
-            httpWebRequest.Method = WebRequestMethods.Http.Post;
-            httpWebRequest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_Username + ":" + AEScrypto.Decrypt(_Encrypted)));
-            httpWebRequest.ContentType = "application/x-www-form-urlencoded";
-            httpWebRequest.ContentLength = contentBytes.Length;
-            httpWebRequest.Timeout = _timeout;
-            try
+            return Read_SSM(item, getData =>
             {
-                httpWebRequest.GetRequestStream().Write(contentBytes, 0, contentBytes.Length);
-                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                // Collected first, so a bad entry leaves the buffer unchanged.
+                List<SysInfo_MemoryItem> zItems = new List<SysInfo_MemoryItem>();
+                foreach (var zData in getData("Hosts/" + HostOID + "/SystemInfo/Memory"))
                 {
-                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer jss = new JavaScriptSerializer();
-                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                    access_token = res["access_token"];
-                }
-                else
-                {
-                    return -1;
-                }
-            }
-            catch (WebException wex)
-            {
-                if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
-                {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                }
-                return -1;
-            }
-            catch (Exception ex)
-            {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                return -1;
-            }
-
-            url = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/Memory";
-            httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
-            httpWebRequest.Method = WebRequestMethods.Http.Get;
-            httpWebRequest.Headers["Authorization"] = "Bearer " + access_token;
-            httpWebRequest.Timeout = _timeout;
-            try
-            {
-                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
-                {
-                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer jss = new JavaScriptSerializer();
-                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                    // Collected first, so a bad entry leaves the buffer unchanged.
-                    List<SysInfo_MemoryItem> zItems = new List<SysInfo_MemoryItem>();
-                    foreach (var zData in res["data"])
+                    zItems.Add(new SysInfo_MemoryItem
                     {
-                        zItems.Add(new SysInfo_MemoryItem
-                        {
-                            memTag = zData["Tag"].ToString(),
-                            memDeviceLocator = zData["DeviceLocator"].ToString(),
-                            memManufacturer = zData["Manufacturer"].ToString(),
-                            memManufacturingDate = zData["ManufacturingDate"].ToString(),
-                            memPartNumber = zData["PartNumber"].ToString(),
-                            memSerialNumber = zData["SerialNumber"].ToString(),
-                            memCapacity = zData["Capacity"].ToString(),
-                            memSpeed = zData["Speed"].ToString(),
-                        });
-                    }
-                    lvMemoryBuffer.AddRange(zItems);
-                    return 0;
+                        memTag = zData["Tag"].ToString(),
+                        memDeviceLocator = zData["DeviceLocator"].ToString(),
+                        memManufacturer = zData["Manufacturer"].ToString(),
+                        memManufacturingDate = zData["ManufacturingDate"].ToString(),
+                        memPartNumber = zData["PartNumber"].ToString(),
+                        memSerialNumber = zData["SerialNumber"].ToString(),
+                        memCapacity = zData["Capacity"].ToString(),
+                        memSpeed = zData["Speed"].ToString(),
+                    });
                 }
-                else
-                {
-                    return -1;
-                }
-            }
-            catch (WebException wex)
-            {
-                if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
-                {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                }
-                return -1;
-            }
-            catch (Exception ex)
-            {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                return -1;
-            }
+                lvMemoryBuffer.AddRange(zItems);
+            });
         }
     }
 }

@@ -19,6 +19,60 @@ namespace com.Eldeto.TELBERIAApi
         /// </summary>
         public static int Get_Hosts(ref SSMItem item)
         {
+            SSMItem ssm = item;
+            return Read_SSM(item, getData =>
+            {
+                string version = getData("Version")["Version"].ToString();
+                List<HostItem> hosts = new List<HostItem>();
+                List<ServiceItem> services = new List<ServiceItem>();
+                foreach (var zHost in getData("Hosts?size=2000"))
+                {
+                    HostItem host = new HostItem
+                    {
+                        SSMAddress = ssm.IP,
+                        HostOID = zHost["HostOID"].ToString(),
+                        HostName = zHost["HostName"].ToString(),
+                        Address = zHost["Address"].ToString(),
+                        LastCheck = zHost["LastCheck"].ToString(),
+                        Status = zHost["Status"].ToString(),
+                        StateType = zHost["StateType"].ToString(),
+                        StatusInformation = zHost["StatusInformation"].ToString(),
+                        Type = zHost["Type"].ToString(),
+                    };
+                    hosts.Add(host);
+                    foreach (var zService in getData("Hosts/" + host.HostOID + "/Services?size=2000"))
+                    {
+                        services.Add(new ServiceItem
+                        {
+                            SSMAddress = ssm.IP,
+                            HostOID = host.HostOID,
+                            ServiceOID = zService["ServiceOID"].ToString(),
+                            HostName = host.HostName,
+                            HostAddress = host.Address,
+                            ServiceName = zService["ServiceName"].ToString(),
+                            LastCheck = zService["LastCheck"].ToString(),
+                            Status = zService["Status"].ToString(),
+                            StatusInformation = zService["StatusInformation"].ToString(),
+                            StateType = zService["StateType"].ToString(),
+                        });
+                    }
+                }
+                lvHostBuffer.AddRange(hosts);
+                lvServiceBuffer.AddRange(services);
+                ssm.Version = version;
+                ssm.HostCount = hosts.Count.ToString();
+                ssm.ServiceCount = services.Count.ToString();
+            });
+        }
+
+        /// <summary>
+        /// Asks the SSM for a token, then runs read with a function that gets the "data" of a
+        /// query under SSMWeb/api with that token; a reply other than 200 throws, like a failed
+        /// request. Returns 0 when read ends, or -1 on any failure, which is logged as in the
+        /// other queries.
+        /// </summary>
+        private static int Read_SSM(SSMItem item, Action<Func<string, dynamic>> read)
+        {
             string IP = item.IP;
             string _Username = item._Username;
             string _Encrypted = item._Encrypted;
@@ -65,8 +119,6 @@ namespace com.Eldeto.TELBERIAApi
                 return -1;
             }
 
-            // Several queries share the token: the version, the host list, then each host's
-            // services. A reply other than 200 ends the call like a failed request.
             Func<string, dynamic> getData = (string path) =>
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://" + IP + ":8443/SSMWeb/api/" + path);
@@ -83,46 +135,7 @@ namespace com.Eldeto.TELBERIAApi
             };
             try
             {
-                string version = getData("Version")["Version"].ToString();
-                List<HostItem> hosts = new List<HostItem>();
-                List<ServiceItem> services = new List<ServiceItem>();
-                foreach (var zHost in getData("Hosts?size=2000"))
-                {
-                    HostItem host = new HostItem
-                    {
-                        SSMAddress = IP,
-                        HostOID = zHost["HostOID"].ToString(),
-                        HostName = zHost["HostName"].ToString(),
-                        Address = zHost["Address"].ToString(),
-                        LastCheck = zHost["LastCheck"].ToString(),
-                        Status = zHost["Status"].ToString(),
-                        StateType = zHost["StateType"].ToString(),
-                        StatusInformation = zHost["StatusInformation"].ToString(),
-                        Type = zHost["Type"].ToString(),
-                    };
-                    hosts.Add(host);
-                    foreach (var zService in getData("Hosts/" + host.HostOID + "/Services?size=2000"))
-                    {
-                        services.Add(new ServiceItem
-                        {
-                            SSMAddress = IP,
-                            HostOID = host.HostOID,
-                            ServiceOID = zService["ServiceOID"].ToString(),
-                            HostName = host.HostName,
-                            HostAddress = host.Address,
-                            ServiceName = zService["ServiceName"].ToString(),
-                            LastCheck = zService["LastCheck"].ToString(),
-                            Status = zService["Status"].ToString(),
-                            StatusInformation = zService["StatusInformation"].ToString(),
-                            StateType = zService["StateType"].ToString(),
-                        });
-                    }
-                }
-                lvHostBuffer.AddRange(hosts);
-                lvServiceBuffer.AddRange(services);
-                item.Version = version;
-                item.HostCount = hosts.Count.ToString();
-                item.ServiceCount = services.Count.ToString();
+                read(getData);
                 return 0;
             }
             catch (WebException wex)
