@@ -66,10 +66,9 @@ namespace com.Eldeto.TELBERIAApi
         }
 
         /// <summary>
-        /// Asks the SSM for a token, then runs read with a function that gets the "data" of a
-        /// query under SSMWeb/api with that token; a reply other than 200 throws, like a failed
-        /// request. Returns 0 when read ends, or -1 on any failure, which is logged as in the
-        /// other queries.
+        /// Asks the SSM for a token, then runs read with a function that gets the "data" of a query
+        /// under SSMWeb/api with that token. Returns 0 when read ends, or -1 on any failure, which
+        /// is logged as in the other queries.
         /// </summary>
         private static int Read_SSM(SSMItem item, Action<Func<string, dynamic>> read)
         {
@@ -82,7 +81,6 @@ namespace com.Eldeto.TELBERIAApi
 
             string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
             ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
-            string access_token;
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = WebRequestMethods.Http.Post;
             httpWebRequest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_Username + ":" + AEScrypto.Decrypt(_Encrypted)));
@@ -93,48 +91,28 @@ namespace com.Eldeto.TELBERIAApi
             {
                 httpWebRequest.GetRequestStream().Write(contentBytes, 0, contentBytes.Length);
                 HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
-                {
-                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer jss = new JavaScriptSerializer();
-                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                    access_token = res["access_token"];
-                }
-                else
+                if (httpWebResponse.StatusCode != HttpStatusCode.OK)
                 {
                     return -1;
                 }
-            }
-            catch (WebException wex)
-            {
-                if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
-                {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                }
-                return -1;
-            }
-            catch (Exception ex)
-            {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                return -1;
-            }
+                string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                string access_token = new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(json)["access_token"];
 
-            Func<string, dynamic> getData = (string path) =>
-            {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://" + IP + ":8443/SSMWeb/api/" + path);
-                request.Method = WebRequestMethods.Http.Get;
-                request.Headers["Authorization"] = "Bearer " + access_token;
-                request.Timeout = _timeout;
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                if (response.StatusCode != HttpStatusCode.OK)
+                // The queries share the token. A reply other than 200 ends the call like a failed request.
+                Func<string, dynamic> getData = (string path) =>
                 {
-                    throw new WebException(response.StatusCode.ToString());
-                }
-                string json = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                return new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(json)["data"];
-            };
-            try
-            {
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://" + IP + ":8443/SSMWeb/api/" + path);
+                    request.Method = WebRequestMethods.Http.Get;
+                    request.Headers["Authorization"] = "Bearer " + access_token;
+                    request.Timeout = _timeout;
+                    HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                    if (response.StatusCode != HttpStatusCode.OK)
+                    {
+                        throw new WebException(response.StatusCode.ToString());
+                    }
+                    string data = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                    return new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(data)["data"];
+                };
                 read(getData);
                 return 0;
             }
