@@ -240,8 +240,8 @@ namespace Eldeto.SCOM.Controls
             {
                 // This finally block is the only place the key moves off "init", and it is reached
                 // after the error return as well. "true" means at least one row came back. An
-                // empty result gives "false", which hides the matching tree item.
-                if (args.Result.Count() > 0)
+                // empty or failed result gives "false", which hides the matching tree item.
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetComputerSystemsCommand"] = "true";
                 }
@@ -274,7 +274,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetOSCommand"] = "true";
                 }
@@ -307,7 +307,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetProcessorsCommand"] = "true";
                 }
@@ -340,7 +340,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetMemoryCommand"] = "true";
                 }
@@ -373,7 +373,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetDiskDrivesCommand"] = "true";
                 }
@@ -406,7 +406,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetNetworksCommand"] = "true";
                 }
@@ -439,7 +439,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetBIOSCommand"] = "true";
                 }
@@ -472,7 +472,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetIPMICommand"] = "true";
                 }
@@ -505,7 +505,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetBaseboardsCommand"] = "true";
                 }
@@ -527,9 +527,8 @@ namespace Eldeto.SCOM.Controls
 			}
 			set
 			{
-				// Relies on AddTabControl having already created pageHostStatus and
-				// HostStatusGrid. Any exception here is appended to errorLog.txt rather than
-				// rethrown.
+				// A host record gets its own tab from AddTabControl, as each category record
+				// does. Any exception here is appended to errorLog.txt rather than rethrown.
 				try
 				{
 					// A null value hides the host status tab and keeps the previous _hostStatus.
@@ -550,7 +549,9 @@ namespace Eldeto.SCOM.Controls
 							tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
 							tbMessage.Text = "Host Name: " + hitem.HostName;
 							//Name, Status, Address, LastCheck, StateType, StatusInformation
+							AddTabControl();
 							ClearHostStatusRow();
+							pageHostStatus.Header = "Host Status";
 							AddHostStatusRow("Status", hitem.Status);
 							AddHostStatusRow("Address", hitem.Address);
 							AddHostStatusRow("LastCheck", hitem.LastCheck);

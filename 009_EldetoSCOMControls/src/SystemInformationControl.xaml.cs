@@ -58,9 +58,12 @@ namespace Eldeto.SCOM.Controls
                                 tbMessage.FontSize = 16;
                                 tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                                 tbMessage.Text = "Host Name: "+item.HostName;
-                                // Rows restart at index 0, so the table holds only this host's
+                                // The host gets its own tab, as each category record does, and
+                                // rows restart at index 0, so the table holds only this host's
                                 // fields.
+                                this.AddTabControl();
                                 ClearHostStatusRow();
+                                pageHostStatus.Header = "Host Status";
                                 AddHostStatusRow("Status", item.Status);
                                 AddHostStatusRow("Address", item.Address);
                                 AddHostStatusRow("LastCheck", item.LastCheck);
@@ -426,8 +429,8 @@ namespace Eldeto.SCOM.Controls
             finally
             {
                 // Any returned record marks the category "true", even if none deserialize later.
-                // An empty result marks it "false", so its tree item stays collapsed.
-                if (args.Result.Count() > 0)
+                // An empty or failed result marks it "false", so its tree item stays collapsed.
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetComputerSystemsCommand"] = "true";
                 }
@@ -461,7 +464,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetOSCommand"] = "true";
                 }
@@ -492,7 +495,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetProcessorsCommand"] = "true";
                 }
@@ -524,7 +527,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetMemoryCommand"] = "true";
                 }
@@ -556,7 +559,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetDiskDrivesCommand"] = "true";
                 }
@@ -588,7 +591,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetNetworksCommand"] = "true";
                 }
@@ -620,7 +623,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetBIOSCommand"] = "true";
                 }
@@ -652,7 +655,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetIPMICommand"] = "true";
                 }
@@ -684,7 +687,7 @@ namespace Eldeto.SCOM.Controls
             }
             finally
             {
-                if (args.Result.Count() > 0)
+                if (args.Error == null && args.Result.Count() > 0)
                 {
                     Asyncitems["GetBaseboardsCommand"] = "true";
                 }
