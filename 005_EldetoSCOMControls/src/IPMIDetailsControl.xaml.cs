@@ -101,6 +101,7 @@ namespace Eldeto.SCOM.Controls {
         private const string GetDataObjectsQuery = "Eldeto.Core.Controls.Data!DataProvider/GetDataObjects";
 
         private bool initialized;
+        private int queryCount;
         private System.Windows.Controls.TabControl tb;
         private System.Windows.Controls.TabItem pageIPMIDevice;
 
@@ -160,8 +161,10 @@ namespace Eldeto.SCOM.Controls {
             {
                 if (initialized)
                 {
-                    // The lists are emptied before new commands are sent, so rows from a previous
-                    // address are not mixed into this one.
+                    // The lists are emptied before new commands are sent, and replies to an earlier
+                    // RunQuery are dropped, so rows from a previous address are not mixed into this
+                    // one.
+                    int query = ++queryCount;
                     errors.Clear();
                     ipmiitems.Clear();
                     fanitems.Clear();
@@ -176,31 +179,31 @@ namespace Eldeto.SCOM.Controls {
                     var commandIPMIDetails = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandIPMIDetails.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
                     commandIPMIDetails.Parameters.Add("QueryString", qList);
-                    commandIPMIDetails.CommandCompleted += OnGetIPMIDetailsCommandComplete;
+                    commandIPMIDetails.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandIPMIDetails);
 
                     var commandFan = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFan.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
                     commandFan.Parameters.Add("QueryString", qList);
-                    commandFan.CommandCompleted += OnGetFanCommandComplete;
+                    commandFan.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFan);
 
                     var commandLanCfg = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandLanCfg.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
                     commandLanCfg.Parameters.Add("QueryString", qList);
-                    commandLanCfg.CommandCompleted += OnGetLanCfgCommandComplete;
+                    commandLanCfg.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandLanCfg);
 
                     var commandFRU = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFRU.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
                     commandFRU.Parameters.Add("QueryString", qList);
-                    commandFRU.CommandCompleted += OnGetFRUCommandComplete;
+                    commandFRU.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFRU);
 
                     var commandSensors = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandSensors.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
                     commandSensors.Parameters.Add("QueryString", qList);
-                    commandSensors.CommandCompleted += OnGetSensorsCommandComplete;
+                    commandSensors.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandSensors);
                 }
 

@@ -102,6 +102,7 @@ namespace Eldeto.SCOM.Controls
         } // end OnPropertyChanged
 
         bool initialized;
+        int queryCount;
         /// <summary>
         /// This callback only sets the flag that RunQuery checks.
         /// </summary>
@@ -117,8 +118,9 @@ namespace Eldeto.SCOM.Controls
             // injected by then.
             if (initialized)
             {
-                // Clearing before the new queries go out keeps the previous address's results out
-                // of the lists.
+                // Clearing before the new queries go out, and dropping the replies of any earlier
+                // RunQuery, keeps the previous address's results out of the lists and the tabs.
+                int query = ++queryCount;
                 errors.Clear();
                 ipmiitems.Clear();
                 fanitems.Clear();
@@ -136,32 +138,32 @@ namespace Eldeto.SCOM.Controls
                 AsyncDataCommand<string> command0 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 command0.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
                 command0.Parameters.Add("QueryString", qs);
-                command0.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetIPMIDetailsCommandComplete);
+                command0.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
 
                 Gateway.ExecuteAsync(command0);
                 
                 AsyncDataCommand<string> command1 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 command1.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
                 command1.Parameters.Add("QueryString", qs);
-                command1.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetFanCommandComplete);
+                command1.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
                 Gateway.ExecuteAsync(command1);
 
                 AsyncDataCommand<string> command2 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 command2.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
                 command2.Parameters.Add("QueryString", qs);
-                command2.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetLanCfgCommandComplete);
+                command2.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
                 this.Gateway.ExecuteAsync(command2);
 
                 AsyncDataCommand<string> command3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 command3.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
                 command3.Parameters.Add("QueryString", qs);
-                command3.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetFRUCommandComplete);
+                command3.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
                 Gateway.ExecuteAsync(command3);
 
                 AsyncDataCommand<string> command4 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 command4.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
                 command4.Parameters.Add("QueryString", qs);
-                command4.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetSensorsCommandComplete);
+                command4.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
                 Gateway.ExecuteAsync(command4);
             }
         }
