@@ -38,8 +38,9 @@ namespace Eldeto.SCOM.Controls
         private StackPanel stkHostEvents;
         private Grid HostEventsGrid;
         /// <summary>
-        /// Set by the host-status callback. It is read when the service reply arrives, to decide
-        /// whether to fetch events, and again when event targets are labelled.
+        /// Set by the host-status callback and cleared by RunQuery. It is read when the service
+        /// reply arrives, to decide whether to fetch events, and again when event targets are
+        /// labelled.
         /// </summary>
         private SOLNETORClass.HostItem hostitem = null;
         /// <summary>
@@ -95,6 +96,10 @@ namespace Eldeto.SCOM.Controls
             // GUID setter skips unchanged values.
             if (initialized)
             {
+                // The previous GUID's host, services and events must not be used for this one.
+                hostitem = null;
+                serviceitems = null;
+                pageHostEvents.Visibility = Visibility.Collapsed;
                 String[] HostGUID = _guid.Split(' ');
                 // _guid must hold at least two space-separated parts, IP first and HostOID second;
                 // with fewer, HostGUID[1] throws. For example, "A B" gives
@@ -143,6 +148,16 @@ namespace Eldeto.SCOM.Controls
                         // HostStatus text, and any further results are ignored.
                         break;
                     }
+                    // If the service reply came first, the events query is sent from here.
+                    if (hostitem != null && serviceitems != null)
+                    {
+                        String query = "[Eldeto.Server.SSM].[IP]='" + hostitem.SSMAddress + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + hostitem.HostOID + "'";
+                        var gwc3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                        gwc3.Parameters.Add("ClassString", "Eldeto.Server.Event");
+                        gwc3.Parameters.Add("QueryString", query);
+                        gwc3.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetEventsCommandComplete);
+                        Gateway.ExecuteAsync(gwc3);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -154,7 +169,7 @@ namespace Eldeto.SCOM.Controls
                 hoststatuslist.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
             }
             // An empty result sets HostStatus to null, which collapses the Host Status tab.
-            // hostitem keeps whatever it held before.
+            // hostitem then stays null, so no events are requested.
             HostStatus = hoststatuslist.Count > 0 ? hoststatuslist[0] : null;
         }
 
@@ -179,10 +194,9 @@ namespace Eldeto.SCOM.Controls
                     {
                         serviceitems.Add(item);
                     }
-                    // The events query is only sent from here, and only when the host-status reply
-                    // has already arrived and set hostitem. If the service reply is handled first,
-                    // no events are requested for this GUID and the Host Events tab stays as it
-                    // was.
+                    // The events query is sent from here when the host-status reply has already
+                    // arrived and set hostitem. If the service reply is handled first, the host
+                    // handler sends it instead.
                     if (hostitem != null)
                     {
                         // The events query is built from the deserialized host's SSMAddress and

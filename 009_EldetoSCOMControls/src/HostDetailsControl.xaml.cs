@@ -81,6 +81,10 @@ namespace Eldeto.SCOM.Controls
             // setting the same GUID again after Notify does not start the queries.
             if (this.initialized)
             {
+                // The previous GUID's host, services and events must not be used for this one.
+                hostitem = null;
+                serviceitems = null;
+                this.pageHostEvents.Visibility = Visibility.Collapsed;
                 // The GUID must hold at least two space-separated parts: the first is matched
                 // against [IP] and the second against [HostOID]. With fewer parts, guids[1] throws
                 // IndexOutOfRangeException.
@@ -131,6 +135,16 @@ namespace Eldeto.SCOM.Controls
                         break;
                         
                     }
+                    // If the service reply came first, the event query is sent from here.
+                    if (hostitem != null && serviceitems != null)
+                    {
+                        string QueryString = "[Eldeto.Server.SSM].[IP]='" + hostitem.SSMAddress + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + hostitem.HostOID + "'";
+                        var eventcmd = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                        eventcmd.Parameters.Add("ClassString", "Eldeto.Server.Event");
+                        eventcmd.Parameters.Add("QueryString", QueryString);
+                        eventcmd.CommandCompleted += OnGetEventsCommandComplete;
+                        this.Gateway.ExecuteAsync(eventcmd);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -162,11 +176,10 @@ namespace Eldeto.SCOM.Controls
                     }
                     if (hostitem != null)
                     {
-                        // The event query is sent only from here, after serviceitems has been
-                        // filled, because AddEventsRow resolves each event's target against
-                        // serviceitems and hostitem. It is sent only if the host reply has already
-                        // set hostitem; if the service reply comes first, no events are requested
-                        // for this GUID.
+                        // The event query is sent only after serviceitems has been filled,
+                        // because AddEventsRow resolves each event's target against serviceitems
+                        // and hostitem. It is sent from here if the host reply has already set
+                        // hostitem; if the service reply comes first, the host handler sends it.
                         string QueryString = "[Eldeto.Server.SSM].[IP]='" + hostitem.SSMAddress + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + hostitem.HostOID + "'";
                        
                         var eventcmd = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
@@ -793,7 +806,7 @@ namespace Eldeto.SCOM.Controls
                 // Each service item is checked against the event's TargetOID, first by HostOID and
                 // then by ServiceOID, and the first match wins. With no match, the raw TargetOID
                 // is shown. serviceitems must not be null here, which holds as long as events are
-                // only requested from the service handler.
+                // only requested once the service reply has arrived.
                 foreach (string item in serviceitems)
                 {
                     ServiceItem serviceitem = SELLEZOSerialization.Serializer.Deserialize<ServiceItem>(item);
