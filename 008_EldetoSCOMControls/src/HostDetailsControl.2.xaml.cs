@@ -353,6 +353,7 @@ namespace Eldeto.SCOM.Controls
                                 // shown as the header. This includes the exception and error texts
                                 // built in OnGetHostStatusCommandComplete.
                                 tbMessage.Text = value;
+                                ClearHostStatusRow();
                             }
 
                             hostDetailsData.HostStatusItems = data;

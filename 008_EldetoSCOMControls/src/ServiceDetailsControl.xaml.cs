@@ -147,7 +147,8 @@ namespace Eldeto.SCOM.Controls
         private string _serviceProperties;
         /// <summary>
         /// Null collapses the tab, and rendering runs only for a changed value. When
-        /// deserialization gives null, the raw string itself becomes the header text. Unlike the
+        /// deserialization gives null, the raw string itself becomes the header text over an empty
+        /// grid. Unlike the
         /// SSM setter, LastCheck is converted to UTC here. An exception is logged and the value is
         /// not stored, so rows added before it stay in the grid.
         /// </summary>
@@ -193,6 +194,7 @@ namespace Eldeto.SCOM.Controls
                                 tbMessage.FontSize = 16;
                                 tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                                 tbMessage.Text = value;
+                                ClearServicePropertiesRow();
                             }
                             _serviceProperties = value;
                             OnPropertyChanged("ServiceProperties");

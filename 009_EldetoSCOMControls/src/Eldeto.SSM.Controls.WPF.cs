@@ -327,6 +327,7 @@ namespace Eldeto.SCOM.Controls
                                 this.tbMessage.FontSize = 16;
                                 this.tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                                 this.tbMessage.Text = value;
+                                ClearServicePropertiesRow();
                             }
                             // Stored only after the grid has been rebuilt. If an exception occurs
                             // above, the old value stays, so setting the same string again retries

@@ -329,6 +329,7 @@ namespace Eldeto.SCOM.Controls
                                 tbMessage.FontSize = 16;
                                 tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                                 tbMessage.Text = value;
+                                ClearHostStatusRow();
                             }
             
                             this.hostDetailsData.HostStatusItems = status_itemlist;
