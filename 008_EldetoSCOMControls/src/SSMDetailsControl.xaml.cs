@@ -93,8 +93,8 @@ namespace Eldeto.SCOM.Controls
 
         /// <summary>
         /// Renders only the first result string, because both branches break. An empty result
-        /// leaves the header text and the grid as they were. Any exception, including a null Result
-        /// or an unparsable LastCheck, ends in "Not Available" with the grid collapsed. This path
+        /// leaves the header text and the grid as they were. Any exception, including a null
+        /// Result, ends in "Not Available" with the grid collapsed. This path
         /// never changes the Details tab's visibility; only the SSMProperties setter does.
         /// </summary>
         private void OnGetSSMCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<String>> args)
@@ -122,10 +122,10 @@ namespace Eldeto.SCOM.Controls
                             AddSSMPropertiesRow("HostCount", ss.HostCount);
                             AddSSMPropertiesRow("ServiceCount", ss.ServiceCount);
                             // The offset in LastCheck is applied, so 10:00:00 at +02:00 becomes
-                            // 08:00:00. The result already has Utc kind, so ToUniversalTime below
-                            // returns it unchanged.
-                            DateTime myDateTime = DateTimeOffset.Parse(ss.LastCheck).UtcDateTime;
-                            String istr = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.ToUniversalTime());
+                            // 08:00:00. An unparsable or null LastCheck is shown as received.
+                            DateTimeOffset myDateTime;
+                            bool parsed = DateTimeOffset.TryParse(ss.LastCheck, out myDateTime);
+                            String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : ss.LastCheck;
                             AddSSMPropertiesRow("LastCheck (UTC)", istr);
                             cvGrids.Visibility = Visibility.Visible;
                             break;

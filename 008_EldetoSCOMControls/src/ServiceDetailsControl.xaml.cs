@@ -177,10 +177,11 @@ namespace Eldeto.SCOM.Controls
                                 AddServicePropertiesRow("HostAddress", serv.HostAddress);
                                 AddServicePropertiesRow("ServiceName", serv.ServiceName);
                                 // The offset in LastCheck is applied, so 10:00:00 at +02:00 is
-                                // shown as 08:00:00. An unparsable or null LastCheck throws and
-                                // skips the remaining rows.
-                                DateTime myDateTime = DateTimeOffset.Parse(serv.LastCheck).UtcDateTime;
-                                String istr = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime);
+                                // shown as 08:00:00. An unparsable or null LastCheck is shown as
+                                // received, and the remaining rows are still added.
+                                DateTimeOffset myDateTime;
+                                bool parsed = DateTimeOffset.TryParse(serv.LastCheck, out myDateTime);
+                                String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : serv.LastCheck;
                                 AddServicePropertiesRow("LastCheck (UTC)", istr);
                                 // The name "Status" must match the check in
                                 // AddServicePropertiesRow to get the health icon.

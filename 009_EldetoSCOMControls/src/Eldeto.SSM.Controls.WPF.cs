@@ -305,16 +305,17 @@ namespace Eldeto.SCOM.Controls
                                 AddServicePropertiesRow("HostAddress", serviceitem.HostAddress);
                                 AddServicePropertiesRow("ServiceName", serviceitem.ServiceName);
 
-                                // DateTimeOffset.Parse throws on null or unparsable text, which
-                                // the catch below logs. Text without an offset is read as local
+                                // Null or unparsable text is shown as received, and the rows after
+                                // it are still added. Text without an offset is read as local
                                 // time. For example, "2014-03-05T10:20:30+02:00" becomes 08:20:30
                                 // UTC.
-                                DateTime checkTime = DateTimeOffset.Parse(serviceitem.LastCheck).UtcDateTime;
+                                DateTimeOffset checkTime;
+                                bool parsed = DateTimeOffset.TryParse(serviceitem.LastCheck, out checkTime);
 
                                 // "/" in a custom format is the current culture's date separator,
                                 // and the brackets are literal. The example above prints as
                                 // "2014/03/05 [08:20:30]" where the separator is "/".
-                                string formatedTime = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime);
+                                string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : serviceitem.LastCheck;
                                 AddServicePropertiesRow("LastCheck (UTC)", formatedTime);
                                 AddServicePropertiesRow("Status", serviceitem.Status);
                                 AddServicePropertiesRow("StatusInformation", serviceitem.StatusInformation);
@@ -599,11 +600,11 @@ namespace Eldeto.SCOM.Controls
                             AddSSMPropertiesRow("HostCount", ssm.HostCount);
                             AddSSMPropertiesRow("ServiceCount", ssm.ServiceCount);
 
-                            // As above, Parse throws on null or bad text. Here the catch below
-                            // turns that into "Not Available".
-                            DateTime checkTime = DateTimeOffset.Parse(ssm.LastCheck).UtcDateTime;
+                            // As above, null or bad text is shown as received.
+                            DateTimeOffset checkTime;
+                            bool parsed = DateTimeOffset.TryParse(ssm.LastCheck, out checkTime);
 
-                            string formatedTime = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.ToUniversalTime());
+                            string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : ssm.LastCheck;
                             AddSSMPropertiesRow("LastCheck (UTC)", formatedTime);
 
                             // This handler sets only cvGrids visibility. The Details tab page is
