@@ -20,7 +20,7 @@ namespace com.Eldeto.Log
                 // Read from the registry on first use, and kept once it is non-empty.
                 if (_InstallPath.Equals(""))
                 {
-                    _InstallPath = ReadReg("Install_Dir");
+                    _InstallPath = ReadReg("Install_Dir") ?? "";
                 }
                 return _InstallPath;
             }
@@ -31,10 +31,10 @@ namespace com.Eldeto.Log
             get
             {
                 // Read from the registry on every access, so changes apply without a restart.
-                // "core" is used only when the read throws; a missing value comes back as null.
+                // "core" is used when the value is missing or the read throws.
                 try
                 {
-                    _debugModule = MyLog.ReadReg("DebugModule");
+                    _debugModule = MyLog.ReadReg("DebugModule") ?? "core";
                 }
                 catch
                 {
@@ -131,6 +131,10 @@ namespace com.Eldeto.Log
             {
                 return null;
             }
+            finally
+            {
+                myKey.Close();
+            }
             return ret;
         }
 
@@ -140,7 +144,10 @@ namespace com.Eldeto.Log
             {
                 // Creates the key if it does not exist. Returns false on any failure, such as
                 // lacking write access to HKLM.
-                Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey).SetValue(KeyName, Value);
+                using (RegistryKey myKey = Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey))
+                {
+                    myKey.SetValue(KeyName, Value);
+                }
             }
             catch
             {

@@ -167,7 +167,7 @@ namespace com.Eldeto.Log
             {
                 if (_InstallPath.Equals(""))
                 {
-                    _InstallPath = ReadReg("Install_Dir", "");
+                    _InstallPath = ReadReg("Install_Dir", "") ?? "";
                 }
                 return _InstallPath;
             }
@@ -282,14 +282,20 @@ namespace com.Eldeto.Log
             {
                 return null;
             }
+            finally
+            {
+                key.Close();
+            }
         }
 
         public static bool WriteReg(string KeyName, object Value, string subKey)
         {
             try
             {
-                RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey);
-                key.SetValue(KeyName, Value);
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey))
+                {
+                    key.SetValue(KeyName, Value);
+                }
                 return true;
             }
             catch

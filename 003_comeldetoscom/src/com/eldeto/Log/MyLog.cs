@@ -17,11 +17,11 @@ namespace com.Eldeto.Log
         {
             get
             {
-                // An empty string marks "not yet read", so an empty registry value is read again
-                // on every access.
+                // An empty string marks "not yet read", so an empty or missing registry value is
+                // read again on every access.
                 if (_InstallPath.Equals(""))
                 {
-                    _InstallPath = ReadReg("Install_Dir");                    
+                    _InstallPath = ReadReg("Install_Dir") ?? "";
                 }
                 return _InstallPath;
             }
@@ -33,8 +33,9 @@ namespace com.Eldeto.Log
             {
                 try
                 {                    
-                    // Read from the registry on every access rather than cached.
-                    _debugModule = ReadReg("DebugModule");
+                    // Read from the registry on every access rather than cached; "core" when the
+                    // value is missing.
+                    _debugModule = ReadReg("DebugModule") ?? "core";
                 }
                 catch
                 {
@@ -153,6 +154,10 @@ namespace com.Eldeto.Log
             {
                 return null;
             }
+            finally
+            {
+                rk.Close();
+            }
         }
 
         public static bool WriteReg(string KeyName, object Value, string subKey)
@@ -160,8 +165,10 @@ namespace com.Eldeto.Log
             try
             {
                 // Creates missing keys. Returns false if HKLM cannot be written.
-                RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey);
-                rk.SetValue(KeyName, Value);
+                using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"Software\Eldeto\SCOM_Management_Plugin\" + subKey))
+                {
+                    rk.SetValue(KeyName, Value);
+                }
                 return true;
             }
             catch
