@@ -47,6 +47,29 @@ public class InstallerTests
     }
 
     [Fact]
+    public void InstallReportsPacksItCannotImport()
+    {
+        string ipmi = Path.Combine(TestInstall.Dir, "MPs", "Eldeto_SCOM_IPMI_ManagementPack_1.0.0.mpb");
+        string output;
+        File.Move(ipmi, ipmi + ".away");
+        try
+        {
+            output = MPInstaller("install");
+        }
+        finally
+        {
+            File.Move(ipmi + ".away", ipmi);
+        }
+        Assert.Contains("Done" + Environment.NewLine + "Importing IPMI", output);
+        Assert.EndsWith("window!" + Environment.NewLine + "Import failed! Please try manual import the management packs." + Environment.NewLine + "All done." + Environment.NewLine, output);
+
+        // Without the Install_Dir registry value no pack is found.
+        output = TestInstall.Run("env", "MONO_REGISTRY_PATH=" + Path.Combine(TestInstall.Dir, "no-registry") + " mono " + Path.Combine(TestInstall.Dir, "bin", "MPInstaller.exe") + " install");
+        Assert.Contains("Import failed!", output);
+        Assert.DoesNotContain("Done", output);
+    }
+
+    [Fact]
     public void AnyOtherArgumentDoesNothing()
     {
         TestInstall.ImportPacks();

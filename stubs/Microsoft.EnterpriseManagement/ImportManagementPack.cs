@@ -8,7 +8,7 @@ namespace Microsoft.EnterpriseManagement
 {
     /// <summary>
     /// Imports a management pack file into the local management group; a pack with the same ID is
-    /// replaced.
+    /// replaced. A file that cannot be read or is no pack is a non-terminating error.
     /// </summary>
     [Cmdlet("Import", "SCOMManagementPack")]
     public class ImportSCOMManagementPackCommand : PSCmdlet
@@ -18,8 +18,18 @@ namespace Microsoft.EnterpriseManagement
 
         protected override void ProcessRecord()
         {
+            ManagementPack mp;
+            try
+            {
+                mp = new ManagementPack(Fullname);
+            }
+            catch (Exception e)
+            {
+                WriteError(new ErrorRecord(e, "ImportManagementPack", ErrorCategory.InvalidData, Fullname));
+                return;
+            }
             ManagementGroup mg = new ManagementGroup("localhost");
-            mg.ManagementPacks.ImportManagementPack(new ManagementPack(Fullname));
+            mg.ManagementPacks.ImportManagementPack(mp);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace System.Management.Automation
     {
         internal List<object> Output = new List<object>();
         internal List<object> Input = new List<object>();
+        internal List<object> Errors = new List<object>();
 
         internal void Run()
         {
@@ -36,6 +37,15 @@ namespace System.Management.Automation
         public void WriteObject(object sendToPipeline)
         {
             Output.Add(sendToPipeline);
+        }
+
+        /// <summary>
+        /// Reports a non-terminating error: the command goes on, and the pipeline's Error reader
+        /// and HadErrors show it.
+        /// </summary>
+        public void WriteError(ErrorRecord errorRecord)
+        {
+            Errors.Add(errorRecord);
         }
 
         /// <summary>

@@ -14,9 +14,10 @@ namespace System.Management.Automation
 
         /// <summary>
         /// Runs the statements (split by ';' or a new line, their commands by '|') in order and
-        /// returns the output of them all. In quotes '' or "" stands for one quote character.
+        /// returns the output of them all. In quotes '' or "" stands for one quote character. The
+        /// errors the commands write are added to errors.
         /// </summary>
-        internal static List<object> RunScript(string script)
+        internal static List<object> RunScript(string script, List<object> errors)
         {
             List<object> output = new List<object>();
             List<string> words = new List<string>();
@@ -31,7 +32,7 @@ namespace System.Management.Automation
                 {
                     if (words.Count > 0)
                     {
-                        piped = RunCommand(words, quoted, piped);
+                        piped = RunCommand(words, quoted, piped, errors);
                         words = new List<string>();
                         quoted = new List<bool>();
                     }
@@ -84,9 +85,9 @@ namespace System.Management.Automation
 
         /// <summary>
         /// Runs one command: words[0] is its name, the rest its arguments; input is what the
-        /// command before it in the pipe wrote.
+        /// command before it in the pipe wrote; the errors it writes are added to errors.
         /// </summary>
-        internal static List<object> RunCommand(List<string> words, List<bool> quoted, List<object> input)
+        internal static List<object> RunCommand(List<string> words, List<bool> quoted, List<object> input, List<object> errors)
         {
             Type type = Find(words[0]);
             if (type == null)
@@ -97,6 +98,7 @@ namespace System.Management.Automation
             Bind(cmdlet, words, quoted);
             cmdlet.Input = input;
             cmdlet.Run();
+            errors.AddRange(cmdlet.Errors);
             return cmdlet.Output;
         }
 

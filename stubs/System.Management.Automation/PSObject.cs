@@ -22,6 +22,32 @@ namespace System.Management.Automation
         }
     }
 
+    /// <summary>
+    /// A non-terminating error a cmdlet wrote; ToString gives the exception's message.
+    /// </summary>
+    public class ErrorRecord
+    {
+        public ErrorRecord(Exception exception, string errorId, ErrorCategory errorCategory, object targetObject)
+        {
+            Exception = exception;
+            TargetObject = targetObject;
+        }
+
+        public Exception Exception { get; private set; }
+        public object TargetObject { get; private set; }
+
+        public override string ToString()
+        {
+            return Exception.Message;
+        }
+    }
+
+    public enum ErrorCategory
+    {
+        NotSpecified,
+        InvalidData
+    }
+
     public class RuntimeException : Exception
     {
         public RuntimeException(string message) : base(message)

@@ -68,9 +68,17 @@ namespace System.Management.Automation.Runspaces
         {
             this.runspace = runspace;
             Commands = new CommandCollection();
+            Error = new PipelineReader<object>();
         }
 
         public CommandCollection Commands { get; private set; }
+
+        /// <summary>
+        /// The non-terminating errors the commands wrote; HadErrors tells whether there were any.
+        /// </summary>
+        public PipelineReader<object> Error { get; private set; }
+
+        public bool HadErrors { get; private set; }
 
         public Collection<PSObject> Invoke()
         {
@@ -82,15 +90,33 @@ namespace System.Management.Automation.Runspaces
             foreach (Command command in Commands)
             {
                 objects = command.IsScript
-                    ? Engine.RunScript(command.Text)
-                    : Engine.RunCommand(new List<string> { command.Text }, new List<bool> { false }, objects);
+                    ? Engine.RunScript(command.Text, Error.Items)
+                    : Engine.RunCommand(new List<string> { command.Text }, new List<bool> { false }, objects, Error.Items);
             }
+            HadErrors = Error.Items.Count > 0;
             Collection<PSObject> results = new Collection<PSObject>();
             foreach (object obj in objects)
             {
                 results.Add(new PSObject(obj));
             }
             return results;
+        }
+    }
+
+    public class PipelineReader<T>
+    {
+        internal List<T> Items = new List<T>();
+
+        public int Count
+        {
+            get { return Items.Count; }
+        }
+
+        public Collection<T> ReadToEnd()
+        {
+            Collection<T> all = new Collection<T>(Items);
+            Items = new List<T>();
+            return all;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for PowerShell (System.Management.Automation): a tiny console host, run as
 // `mono PSHost.exe -Command "Import-Module <dll>; Get-..."`. Output as Out-String gives it; an
-// error goes to stderr with exit code 1.
+// error, or an error a command wrote, goes to stderr with exit code 1.
 using System;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
@@ -28,7 +28,11 @@ namespace PSHost
                     Console.Write(obj);
                 }
                 runspace.Close();
-                return 0;
+                foreach (object error in pipeline.Error.ReadToEnd())
+                {
+                    Console.Error.WriteLine(error);
+                }
+                return pipeline.HadErrors ? 1 : 0;
             }
             catch (Exception e)
             {

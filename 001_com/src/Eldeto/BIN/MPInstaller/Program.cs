@@ -15,9 +15,9 @@ namespace Eldeto.BIN.MPInstaller
     class Program
     {
         /// <summary>
-        /// Runs the script in a fresh runspace and returns its text output. Piping through
-        /// Out-String turns the results into display text rather than raw objects. If Invoke
-        /// throws, Close is skipped and the runspace stays open.
+        /// Runs the script in a fresh runspace and returns its text output, or null when a command
+        /// wrote an error. Piping through Out-String turns the results into display text rather
+        /// than raw objects. The runspace is closed even if Invoke throws.
         /// </summary>
         static string RunScript(string scriptText)
         {
@@ -28,8 +28,19 @@ namespace Eldeto.BIN.MPInstaller
             pipeline.Commands.AddScript(scriptText);
             pipeline.Commands.Add("Out-String");
 
-            Collection<PSObject> results = pipeline.Invoke();
-            runspace.Close();
+            Collection<PSObject> results;
+            try
+            {
+                results = pipeline.Invoke();
+            }
+            finally
+            {
+                runspace.Close();
+            }
+            if (pipeline.HadErrors)
+            {
+                return null;
+            }
 
             StringBuilder stringBuilder = new StringBuilder();
             foreach (PSObject obj in results)
@@ -39,14 +50,15 @@ namespace Eldeto.BIN.MPInstaller
             return stringBuilder.ToString();
         }
 
-        public static void ImportMPIfNeed(string path)
+        public static bool ImportMPIfNeed(string path)
         {
             // Each RunScript call opens its own runspace, so this policy change is made in a
             // different runspace from the import that follows.
             RunScript("Set-ExecutionPolicy Unrestricted");
             // Single quotes are doubled so that a path containing an apostrophe stays inside the
-            // quoted PowerShell literal. A null path becomes an empty name.
-            RunScript("Import-SCOMManagementPack -Fullname '" + (path ?? "").Replace("'", "''") + "'");
+            // quoted PowerShell literal. A null path becomes an empty name. False when the import
+            // wrote an error.
+            return RunScript("Import-SCOMManagementPack -Fullname '" + (path ?? "").Replace("'", "''") + "'") != null;
         }
 
         public static void RemoveMPIfNeed(string mpName)
@@ -70,8 +82,7 @@ namespace Eldeto.BIN.MPInstaller
                     Console.WriteLine("Please wait! Do not close this window!");
                     // Core is imported first because SSM and IPMI are imported after it and are
                     // removed before it.
-                    ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
-                    Console.WriteLine("Done");
+                    Console.WriteLine(ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName)) ? "Done" : "Import failed! Please try manual import the management packs.");
                 }
                 else
                 {
@@ -83,8 +94,7 @@ namespace Eldeto.BIN.MPInstaller
                 {
                     Console.WriteLine("Importing SSM Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Please wait! Do not close this window!");
-                    ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
-                    Console.WriteLine("Done");
+                    Console.WriteLine(ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName)) ? "Done" : "Import failed! Please try manual import the management packs.");
                 }
                 else
                 {
@@ -96,8 +106,7 @@ namespace Eldeto.BIN.MPInstaller
                 {
                     Console.WriteLine("Importing IPMI Management Pack:" + System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
                     Console.WriteLine("Please wait! Do not close this window!");
-                    ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName));
-                    Console.WriteLine("Done");
+                    Console.WriteLine(ImportMPIfNeed(System.IO.Path.Combine(com.Eldeto.Log.MyLog.InstallPath + "\\MPs", mpName)) ? "Done" : "Import failed! Please try manual import the management packs.");
                 }
                 else
                 {
