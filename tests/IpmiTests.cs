@@ -95,6 +95,24 @@ public class IpmiTests
     }
 
     [Fact]
+    public void ABmcThatFindListsWithoutAVersionIsActive()
+    {
+        string devices = Path.Combine(TestInstall.Dir, "MeldaTro", "devices.txt");
+        string all = File.ReadAllText(devices);
+        com.Eldeto.MeldaTro.BMCDevice bmc = new com.Eldeto.MeldaTro.BMCDevice("192.0.2.13", "operator", com.Eldeto.Utilities.AEScrypto.Encrypt("Op3rator!"));
+        try
+        {
+            File.WriteAllText(devices, all.Replace("version=EB-0900 BMC 02.10", "version="));
+            Assert.True(bmc.Active(true));
+        }
+        finally
+        {
+            File.WriteAllText(devices, all);
+        }
+        Assert.Equal("", bmc.data.Version);
+    }
+
+    [Fact]
     public void PowerControlChangesThePowerStateTheNextPassRecords()
     {
         TestInstall.ImportPacks();

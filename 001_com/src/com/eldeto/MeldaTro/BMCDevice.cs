@@ -30,9 +30,11 @@ namespace com.Eldeto.MeldaTro
                 // three lines nothing matches and the device counts as inactive.
                 for (int i = 1; i < outputResult.Count - 1; i++)
                 {
-                    if (outputResult[i].Trim().Substring(0, outputResult[i].Trim().IndexOf(" ")).Trim().Equals(data.IP.Trim()))
+                    // A row is the address, then after the first space the version, which may be
+                    // missing; a blank line matches no address.
+                    if (outputResult[i].Trim().Split(' ')[0].Trim().Equals(data.IP.Trim()))
                     {
-                        data.Version = outputResult[i].Trim().Substring(outputResult[i].Trim().IndexOf(" "), outputResult[i].Trim().Length - outputResult[i].Trim().IndexOf(" ")).Trim();
+                        data.Version = outputResult[i].Trim().Substring(outputResult[i].Trim().Split(' ')[0].Length).Trim();
                         result = true;
                         break;
                     }
@@ -417,11 +419,11 @@ namespace com.Eldeto.MeldaTro
                     {
                         // Only the first two tokens are used, split on single spaces. Name and
                         // status must therefore be separated by exactly one space, because runs of
-                        // spaces yield empty tokens.
+                        // spaces yield empty tokens. A line without a space has an empty status.
                         string[] columns = outputResult[i].Split(' ');
                         NodekeyItem item = new NodekeyItem();
                         item.KeyName = columns[0];
-                        item.NodekeyStatus = columns[1];
+                        item.NodekeyStatus = columns.Length > 1 ? columns[1] : "";
                         result.Add(item);
                     }
                 }

@@ -57,14 +57,14 @@ namespace com.Eldeto.MeldaTro
                 // Cleared before probing, so a device that is not found is left with an empty
                 // Version.
                 data.Version = "";
-                // As in MeldaTro.find, the first and last output lines are skipped, and each
-                // line must contain a space.
+                // As in MeldaTro.find, the first and last output lines are skipped. A row is the
+                // address, then after the first space the version, which may be missing.
                 for (int i = 1; i < list.Count - 1; i++)
                 {
-                    string ipval = list[i].Trim().Substring(0, list[i].Trim().IndexOf(" ")).Trim();
+                    string ipval = list[i].Trim().Split(' ')[0];
                     if (ipval.Trim().Equals(data.IP.Trim()))
                     {
-                        string verval = list[i].Trim().Substring(list[i].Trim().IndexOf(" "), list[i].Trim().Length - list[i].Trim().IndexOf(" ")).Trim();
+                        string verval = list[i].Trim().Substring(ipval.Length).Trim();
                         data.Version = verval;
                         b = true;
                         break;
@@ -360,7 +360,7 @@ namespace com.Eldeto.MeldaTro
         }
         /// <summary>
         /// The "No Node product key activated" line ends parsing, which yields an empty list. Every
-        /// other line needs at least two space-separated tokens: key name, then status.
+        /// other line gives key name, then status (empty when the line has no space).
         /// </summary>
         public List<NodekeyItem> NODEKEYs(bool force = false)
         {
@@ -381,7 +381,7 @@ namespace com.Eldeto.MeldaTro
                         var splitlist = returnvalue_list[i].Split(' ');
                         NodekeyItem nk = new NodekeyItem();
                         nk.KeyName = splitlist[0];
-                        nk.NodekeyStatus = splitlist[1];
+                        nk.NodekeyStatus = splitlist.Length > 1 ? splitlist[1] : "";
                         lnk.Add(nk);
                     }
                 }
