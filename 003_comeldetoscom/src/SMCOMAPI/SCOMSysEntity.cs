@@ -7,8 +7,8 @@ namespace com.eldeto.scom.SMCOMAPI
     {
         private static ManagementPackClass _class;
         /// <summary>
-        /// Resolved on first read and reused afterwards; SCOMWinComp.Class looks up this same class
-        /// name.
+        /// Resolved on first read and reused afterwards: System.Entity, the base class that owns
+        /// DisplayName.
         /// </summary>
         public static ManagementPackClass Class
         {
@@ -16,7 +16,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 if (_class == null)
                 {
-                    _class = OMCF.GetManagementPackClass("Microsoft.Windows.Computer");
+                    _class = OMCF.GetManagementPackClass("System.Entity");
                 }
                 return _class;
             }

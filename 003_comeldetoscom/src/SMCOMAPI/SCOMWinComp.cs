@@ -7,8 +7,7 @@ namespace com.eldeto.scom.SMCOMAPI
     {
         private static ManagementPackClass _class;
         /// <summary>
-        /// Resolved on first read and reused afterwards; SCOMSysEntity.Class looks up this same
-        /// class name.
+        /// Resolved on first read and reused afterwards.
         /// </summary>
         public static ManagementPackClass Class
         {
