@@ -102,8 +102,7 @@ namespace com.eldeto.scom.SMCOMAPI
                     // under the old id stay attached to the old one.
                     Guid id = new Guid("31e554a0-375d-49a1-ac28-12c8130d116f");
 
-                    // _cfMgmt is only assigned here, so RemoveConnector needs connector to have
-                    // been read at least once before it is called.
+                    // _cfMgmt is only assigned here; RemoveConnector reads connector first.
                     _cfMgmt = mg.ConnectorFramework;
 
                     try
@@ -144,7 +143,8 @@ namespace com.eldeto.scom.SMCOMAPI
         /// </summary>
         public static void RemoveConnector()
         {
-            _cfMgmt.Cleanup(_monitoringConnector);
+            MonitoringConnector monitoringConnector = connector;
+            _cfMgmt.Cleanup(monitoringConnector);
         }
 
         #region Eldeto Management Pack Class
@@ -707,7 +707,7 @@ namespace com.eldeto.scom.SMCOMAPI
         /// Remove Eldeto Management EnterpriseManagementObject
         /// </summary>
         /// <param name="strGuid">EnterpriseManagementObject Object Guid</param>
-        public void DeleteObject(string strGuid)
+        public bool DeleteObject(string strGuid)
         {
             try
             {
@@ -715,10 +715,12 @@ namespace com.eldeto.scom.SMCOMAPI
                 EnterpriseManagementObject emo = connector.ManagementGroup.EntityObjects.GetObject<EnterpriseManagementObject>(new Guid(strGuid), ObjectQueryOptions.Default);
                 data.Remove(emo);
                 data.Commit(connector);
+                return true;
             }
             catch (Exception ex)
             {
                 MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                return false;
             }
         }
 
@@ -1401,8 +1403,8 @@ namespace com.eldeto.scom.SMCOMAPI
                 IObjectReader<EnterpriseManagementObject> emo_collection = OMCF.connector.ManagementGroup.EntityObjects.GetObjectReader<EnterpriseManagementObject>(OMCF.ServiceClass, ObjectQueryOptions.Default);
                 foreach (EnterpriseManagementObject emo in emo_collection)
                 {
-                    if ((SSMAddress.Equals("") && HostOID.Equals("")) || 
-                        (emo[OMCF.ServiceClass, "SSMAddress"].Value.ToString().Equals(SSMAddress) && emo[OMCF.ServiceClass, "HostOID"].Value.ToString().Equals(HostOID)))
+                    if ((SSMAddress.Equals("") || emo[OMCF.ServiceClass, "SSMAddress"].Value.ToString().Equals(SSMAddress)) &&
+                        (HostOID.Equals("") || emo[OMCF.ServiceClass, "HostOID"].Value.ToString().Equals(HostOID)))
                     {
                         com.eldeto.scom.SOLNETORClass.ServiceItem item = new com.eldeto.scom.SOLNETORClass.ServiceItem();
                         item.Id = emo.Id;
