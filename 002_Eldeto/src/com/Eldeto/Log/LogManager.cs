@@ -174,8 +174,7 @@ namespace com.Eldeto.Log
         }
 
         /// <summary>
-        /// ReadReg returns null when the key is missing, and ToLower on that null throws in
-        /// writeLog, which is then caught there.
+        /// "core" when the value is missing or cannot be read.
         /// </summary>
         public static string DebugModule
         {
@@ -183,7 +182,7 @@ namespace com.Eldeto.Log
             {
                 try
                 {
-                    _debugModule = ReadReg("DebugModule", "");
+                    _debugModule = ReadReg("DebugModule", "") ?? "core";
                 }
                 catch
                 {
