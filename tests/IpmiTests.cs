@@ -4,7 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Diagnostics.Eventing;
+using System.Threading.Tasks;
 using com.Eldeto.Log;
+using com.Eldeto.MeldaTro;
+using com.Eldeto.Utilities;
 using com.eldeto.scom.SMCOMAPI;
 using Eldeto.BIN.PSLibrary;
 using Xunit;
@@ -106,5 +109,64 @@ public class IpmiTests
         Pass();
         Assert.Contains("S5/G2 Soft-Off", Device("192.0.2.12").Replace("\\/", "/"));
         Assert.Contains("BMC cold reset done", TestInstall.PowerShell("Get-BMC_Reset 192.0.2.12").Single().ToString());
+    }
+
+    [Fact]
+    public void ToolRunsFromAFolderWithASpaceWhileJavaWritesLongErrorOutput()
+    {
+        string folder = Path.Combine(TestInstall.Dir, "Program Files", "MeldaTro");
+        Directory.CreateDirectory(folder);
+        foreach (string file in new[] { "MeldaTro.jar", "devices.txt" })
+        {
+            File.Copy(Path.Combine(TestInstall.Dir, "MeldaTro", file), Path.Combine(folder, file), true);
+        }
+        MeldaTro tool = new MeldaTro() { JarPath = Path.Combine(folder, "MeldaTro.jar") };
+        Environment.SetEnvironmentVariable("JAVA_TOOL_OPTIONS", "-Xlog:class*=info:stderr");
+        try
+        {
+            Task<System.Collections.Generic.List<string>> run = Task.Run(() => tool.runTELRAVOCommand("192.0.2.11", "ADMIN", AEScrypto.Encrypt("ADMIN"), "ipmi ver"));
+            Assert.True(run.Wait(60000), "the tool did not end");
+            Assert.Contains("Firmware Revision = 01.71.11", run.Result);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("JAVA_TOOL_OPTIONS", null);
+        }
+        new MeldaTro() { JavaPath = Path.Combine(folder, "no-java") }.runTELRAVOCommand("192.0.2.11", "Site Admin", AEScrypto.Encrypt("Pass word"), "ipmi ver");
+        Assert.Contains("[192.0.2.11 \"Site Admin\" **** ipmi ver]", File.ReadAllText(Path.Combine(TestInstall.Dir, "logs", "Log_meldatro.Txt")));
+    }
+
+    /// <summary>
+    /// A BMC that reports no version text gives "find" a line with only its address, and a node
+    /// key without a status gives a one-word line.
+    /// </summary>
+    [Fact]
+    public void FinderAndProbesTakeLinesWithASingleWord()
+    {
+        string devices = Path.Combine(TestInstall.Dir, "MeldaTro", "devices.txt");
+        string all = File.ReadAllText(devices);
+        BMCDevices bmcs = new BMCDevices();
+        try
+        {
+            File.WriteAllText(devices, all + "\n[192.0.2.14]\nuser=ADMIN\npassword=ADMIN\nnodekey=SFT-DCMS-SINGLE\n");
+            using (dlgFindIPMI f = new dlgFindIPMI())
+            {
+                f.txtStartIP.Text = "192.0.2.11";
+                f.txtEndIP.Text = "192.0.2.14";
+                f.txtUser.Text = "ADMIN";
+                f.txtPassword.Text = "ADMIN";
+                Assert.Equal(3, f.Find());
+                Assert.Equal("", f.lvList.Items.Cast<System.Windows.Forms.ListViewItem>().Single(i => i.Text == "192.0.2.14").SubItems[1].Text);
+            }
+            bmcs.BMCs.Add(new BMCDevice("192.0.2.14", "ADMIN", AEScrypto.Encrypt("ADMIN")));
+            bmcs.init();
+            bmcs.FetchData("nodekey", true);
+        }
+        finally
+        {
+            File.WriteAllText(devices, all);
+        }
+        Assert.True(bmcs.item("192.0.2.14").Active());
+        Assert.Equal("SFT-DCMS-SINGLE", bmcs.item("192.0.2.14").NODEKEYs().Single().KeyName);
     }
 }

@@ -79,11 +79,12 @@ namespace com.Eldeto.MeldaTro
                 // inactive.
                 for (int item = 1; item < (results.Count - 1); item++)
                 {
-                    // A line with no space makes IndexOf return -1 and Substring throw, which ends
-                    // the whole probe with an exception.
-                    if (results[item].Trim().Substring(0, results[item].Trim().IndexOf(" ")).Trim().Equals(this._data.IP.Trim()))
+                    // A space is appended so that a blank line or a line with only an address
+                    // still splits; an address alone gives an empty version.
+                    string line = results[item].Trim() + " ";
+                    if (line.Substring(0, line.IndexOf(" ")).Trim().Equals(this._data.IP.Trim()))
                     {
-                        this._data.Version = results[item].Trim().Substring(results[item].Trim().IndexOf(" "), results[item].Trim().Length - results[item].Trim().IndexOf(" ")).Trim();
+                        this._data.Version = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
                         found = true;
                         break;
                     }
@@ -392,8 +393,8 @@ namespace com.Eldeto.MeldaTro
         }
 
         /// <summary>
-        /// Each key line reads "name status", split on single spaces. A line without a space makes
-        /// strArray2[1] throw.
+        /// Each key line reads "name status", split on single spaces. A line without a space is a
+        /// key with an empty status.
         /// </summary>
         public List<NodekeyItem> NODEKEYs(bool force = false)
         {
@@ -415,7 +416,7 @@ namespace com.Eldeto.MeldaTro
                         string[] strArray2 = results[i].Split(new char[] { ' ' });
                         NodekeyItem item = new NodekeyItem();
                         item.KeyName = strArray2[0];
-                        item.NodekeyStatus = strArray2[1];
+                        item.NodekeyStatus = strArray2.Length > 1 ? strArray2[1] : "";
                         list.Add(item);
                     }
                 }

@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using System.Windows.Forms;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using com.Eldeto.Log;
 using com.Eldeto.Utilities;
 
@@ -98,15 +99,17 @@ namespace com.Eldeto.MeldaTro
                         p.StartInfo.CreateNoWindow = true;
                         p.StartInfo.RedirectStandardInput = true;
                         p.StartInfo.RedirectStandardError = true;
-                        p.StartInfo.Arguments = " -jar " + JarPath + " " + args;
+                        p.StartInfo.Arguments = " -jar " + QuoteArgument(JarPath) + " " + args;
 
                         p.Start();
+                        p.BeginErrorReadLine();
 
                         // Cleared on each attempt so one run's output never mixes with the next.
                         results.Clear();
 
                         // Reading stdout to the end waits until the tool closes its output. Stderr
-                        // is redirected but never read.
+                        // is read and dropped in the background, so a full error pipe cannot block
+                        // the tool.
                         using (StreamReader sr = p.StandardOutput)
                         {
                             while ((line = sr.ReadLine()) != null)
@@ -131,8 +134,8 @@ namespace com.Eldeto.MeldaTro
                     catch (Exception e)
                     {
                         MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
-                        // The password is the third space-separated token in args (index 2), so it
-                        // is masked before logging.
+                        // The password is the third argument in args (index 2), so it is masked
+                        // before logging.
                         MyLog.writeLog("meldatro", "[" + MaskPassword(args) + "]", MyLog.LogLevel.Error, true);
                         foreach (string line in results)
                         {
@@ -173,12 +176,17 @@ namespace com.Eldeto.MeldaTro
             List<string> results = runTELRAVOCommand(args);
 
             // The first and last output lines are skipped, and each line between them is read as
-            // an IP, a space, then a MAC. A line with no space makes IndexOf return -1, so
-            // Substring throws.
+            // an IP, a space, then a MAC. A line with only an IP gets an empty MAC; blank lines and
+            // the tool's "Can't" failure lines are skipped.
             for (int i = 1; i < results.Count - 1; i++)
             {
-                string ip = results[i].Trim().Substring(0, results[i].Trim().IndexOf(" ")).Trim();
-                string mac = results[i].Trim().Substring(results[i].Trim().IndexOf(" "), results[i].Trim().Length - results[i].Trim().IndexOf(" ")).Trim();
+                string line = results[i].Trim() + " ";
+                if (line.Trim().Equals("") || line.Contains("Can't"))
+                {
+                    continue;
+                }
+                string ip = line.Substring(0, line.IndexOf(" ")).Trim();
+                string mac = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
                 ListViewItem lvitem = new ListViewItem(ip);
                 lvitem.SubItems.Add(mac);
                 lvitem.SubItems.Add(User);
@@ -222,8 +230,8 @@ namespace com.Eldeto.MeldaTro
         }
 
         /// <summary>
-        /// Replaces the third space-separated token with ****. A quoted user name that contains a
-        /// space shifts the tokens, and then the wrong token is masked.
+        /// Replaces the third argument, the password, with ****. An argument is a quoted string
+        /// as QuoteArgument writes it, or a run of characters without spaces.
         /// </summary>
         private static string MaskPassword(string args)
         {
@@ -231,7 +239,7 @@ namespace com.Eldeto.MeldaTro
             {
                 return null;
             }
-            string[] parts = args.Split(' ');
+            string[] parts = Regex.Matches(args, "\"(\\\\.|[^\"\\\\])*\"|\\S+").Cast<Match>().Select(m => m.Value).ToArray();
             if (parts.Length > 2)
             {
                 parts[2] = "****";

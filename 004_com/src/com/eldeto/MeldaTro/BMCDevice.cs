@@ -57,14 +57,15 @@ namespace com.Eldeto.MeldaTro
                 // Cleared before probing, so a device that is not found is left with an empty
                 // Version.
                 data.Version = "";
-                // As in MeldaTro.find, the first and last output lines are skipped, and each
-                // line must contain a space.
+                // As in MeldaTro.find, the first and last output lines are skipped. A space is
+                // appended so that a blank line or an address alone still splits.
                 for (int i = 1; i < list.Count - 1; i++)
                 {
-                    string ipval = list[i].Trim().Substring(0, list[i].Trim().IndexOf(" ")).Trim();
+                    string line = list[i].Trim() + " ";
+                    string ipval = line.Substring(0, line.IndexOf(" ")).Trim();
                     if (ipval.Trim().Equals(data.IP.Trim()))
                     {
-                        string verval = list[i].Trim().Substring(list[i].Trim().IndexOf(" "), list[i].Trim().Length - list[i].Trim().IndexOf(" ")).Trim();
+                        string verval = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
                         data.Version = verval;
                         b = true;
                         break;
@@ -360,7 +361,8 @@ namespace com.Eldeto.MeldaTro
         }
         /// <summary>
         /// The "No Node product key activated" line ends parsing, which yields an empty list. Every
-        /// other line needs at least two space-separated tokens: key name, then status.
+        /// other line holds the key name, then the status; a line without a status gives an empty
+        /// one.
         /// </summary>
         public List<NodekeyItem> NODEKEYs(bool force = false)
         {
@@ -381,7 +383,7 @@ namespace com.Eldeto.MeldaTro
                         var splitlist = returnvalue_list[i].Split(' ');
                         NodekeyItem nk = new NodekeyItem();
                         nk.KeyName = splitlist[0];
-                        nk.NodekeyStatus = splitlist[1];
+                        nk.NodekeyStatus = splitlist.Length > 1 ? splitlist[1] : "";
                         lnk.Add(nk);
                     }
                 }

@@ -97,13 +97,16 @@ namespace com.Eldeto.MeldaTro
 							CreateNoWindow = true,
 							RedirectStandardInput = true,
 							RedirectStandardError = true,
-							Arguments = string.Concat(" -jar ", this.JarPath, " ", args)
+							Arguments = string.Concat(" -jar \"", this.JarPath, "\" ", args)
 						};
 						Process process = new Process()
 						{
 							StartInfo = processStartInfo
 						};
 						process.Start();
+						// Standard error is read and dropped in the background, so a full error
+						// pipe cannot block the tool.
+						process.BeginErrorReadLine();
 						// Cleared on every attempt so a retry never appends to the output of the
 						// previous attempt.
 						lines.Clear();
@@ -169,7 +172,8 @@ namespace com.Eldeto.MeldaTro
 		/// <summary>
 		/// Discovery runs with the loopback address as the target. The tool receives the plain
 		/// password, while the list view keeps only the encrypted copy in its fourth column. The
-		/// first and last output lines are skipped.
+		/// first and last output lines are skipped, and so are blank lines and the tool's "Can't"
+		/// failure lines; a line with only an address gets an empty version.
 		/// </summary>
 		public void find(ListView lv, string start_ip, string end_ip, string User, string Password)
 		{
@@ -179,8 +183,14 @@ namespace com.Eldeto.MeldaTro
 			int i = 1;
 			while (i < lines.Count - 1)
 			{
-				string ipAddress = lines[i].Trim().Substring(0, lines[i].Trim().IndexOf(" ")).Trim();
-				string version = lines[i].Trim().Substring(lines[i].Trim().IndexOf(" "), lines[i].Trim().Length - lines[i].Trim().IndexOf(" ")).Trim();
+				string line = lines[i].Trim() + " ";
+				if (line.Trim().Equals("") || line.Contains("Can't"))
+				{
+					i++;
+					continue;
+				}
+				string ipAddress = line.Substring(0, line.IndexOf(" ")).Trim();
+				string version = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
 				ListViewItem listViewItem = new ListViewItem(ipAddress);
 				listViewItem.SubItems.Add(version);
 				listViewItem.SubItems.Add(User);
