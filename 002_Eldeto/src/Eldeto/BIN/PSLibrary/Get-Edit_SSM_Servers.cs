@@ -958,6 +958,7 @@ namespace Eldeto.BIN.PSLibrary
                     retdata = "NG";
                     WriteObject(retdata, true);
                 }
+                response.Close();
 
             }
             catch (System.Net.WebException ex)
@@ -1033,7 +1034,9 @@ namespace Eldeto.BIN.PSLibrary
             request.Timeout = _timeout;
             try
             {
-                request.GetRequestStream().Write(data1, 0, data1.Length);
+                Stream requestStream = request.GetRequestStream();
+                requestStream.Write(data1, 0, data1.Length);
+                requestStream.Close();
                 System.Net.HttpWebResponse response = request.GetResponse() as System.Net.HttpWebResponse;
                 // Clearing is asynchronous. The server must answer 202 Accepted, with the state
                 // location at data.location in its JSON body.
@@ -1045,11 +1048,14 @@ namespace Eldeto.BIN.PSLibrary
                     // Indexing through dynamic throws if "data" or "location" is missing, and that
                     // exception is not a WebException.
                     stage = dict["data"]["location"];
+                    response.Close();
                 }
                 else
                 {
+                    response.Close();
                     result.response = "NG";
                     WriteObject(result.response, true);
+                    return;
                 }
 
             }

@@ -155,18 +155,21 @@ namespace Eldeto.BIN.PSLibrary
 
                 HttpWebResponse resp = request.GetResponse() as HttpWebResponse;
                 // The task path is read from data.location in the 202 body; any other status
-                // leaves resppath_ empty.
+                // writes "NG" and ends the command.
                 if ( resp.StatusCode == HttpStatusCode.Accepted)
                 {
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     JavaScriptSerializer js1 = new JavaScriptSerializer();
                     dynamic data = js1.Deserialize<object>(response);
                     resppath_ = data["data"]["location"];
+                    resp.Close();
                 }
                 else
                 {
+                    resp.Close();
                     response = "NG";
                     base.WriteObject(response, true);
+                    return;
                 }
             }
             catch (WebException webEx)

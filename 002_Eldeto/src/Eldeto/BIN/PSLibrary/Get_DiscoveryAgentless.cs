@@ -67,7 +67,7 @@ namespace Eldeto.BIN.PSLibrary
                 stream.Write(bytes, 0, bytes.Length);
                 
                 // The optional override is only sent when non-empty.
-                if (ovride != "")
+                if (!string.IsNullOrEmpty(ovride))
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
                     str8 = string.Format(str7, "ovride", ovride);
@@ -90,12 +90,14 @@ namespace Eldeto.BIN.PSLibrary
                     JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                     dynamic json = json_serializer.Deserialize<dynamic>(sResponse);
                     jobid = json["data"]["location"];
-
+                    response.Close();
                 }
                 else
                 {
+                    response.Close();
                     sResponse = "NG";
                     WriteObject(sResponse, true);
+                    return;
                 }
             }
             catch (WebException ex)
@@ -111,8 +113,7 @@ namespace Eldeto.BIN.PSLibrary
                 base.WriteObject(base.result, true);
                 return;
             }
-            // When the start request did not return 202, jobid is still empty when this check
-            // runs.
+            // Reached only when the start request returned 202 with the job location.
             if (!this.API2CheckState(jobid, out Output))
             {
                 base.result.status = "NG";

@@ -113,7 +113,7 @@ namespace Eldeto.BIN.PSLibrary
                 bytes = Encoding.UTF8.GetBytes(str2);
                 stream.Write(bytes, 0, bytes.Length);
 
-                if (ovride != "")
+                if (!string.IsNullOrEmpty(ovride))
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
                     str2 = string.Format(str, "ovride", ovride);
@@ -139,11 +139,14 @@ namespace Eldeto.BIN.PSLibrary
                     JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                     dynamic json = json_serializer.Deserialize<dynamic>(sResponse);
                     jobid = json["data"]["location"];
+                    response.Close();
                 }
                 else
                 {
+                    response.Close();
                     sResponse = "NG (Command not accepted.)";
                     WriteObject(sResponse, true);
+                    return;
                 }
             }
             catch (WebException ex)
@@ -159,8 +162,7 @@ namespace Eldeto.BIN.PSLibrary
                 base.WriteObject(base.result, true);
                 return;
             }
-            // Runs even when the service did not return 202; jobid then stays empty and the
-            // outcome depends on how the job check treats an empty id.
+            // Reached only when the service returned 202 with the job location.
             if (!this.API2CheckState(jobid, out Output))
             {
                 base.result.status = "NG";

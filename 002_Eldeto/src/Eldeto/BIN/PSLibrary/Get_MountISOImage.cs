@@ -120,18 +120,20 @@ namespace Eldeto.BIN.PSLibrary
 
                 HttpWebResponse resp = request.GetResponse() as HttpWebResponse;
                 // Only 202 Accepted carries data.location, the task path to poll. Any other
-                // success code writes the bare string "NG", leaves resppath_ empty, and still goes
-                // on to the state check.
+                // success code writes the bare string "NG" and ends the command.
                 if ( resp.StatusCode == HttpStatusCode.Accepted)
                 {
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     dynamic data = js1.Deserialize<object>(response);
                     resppath_ = data["data"]["location"];
+                    resp.Close();
                 }
                 else
                 {
+                    resp.Close();
                     response = "NG";
                     base.WriteObject(response, true);
+                    return;
                 }
             }
             catch (WebException webEx)

@@ -75,11 +75,14 @@ namespace Eldeto.BIN.PSLibrary
                     JavaScriptSerializer js1 = new JavaScriptSerializer();
                     dynamic data = js1.Deserialize<object>(response);
                     imageurl = data["data"]["location"];
+                    resp.Close();
                 }
                 else
                 {
+                    resp.Close();
                     response = "NG";
                     base.WriteObject(response, true);
+                    return;
                 }
             }
             catch (WebException webEx)

@@ -86,11 +86,13 @@ namespace Eldeto.BIN.PSLibrary
                 {
                     StreamReader _StreamReader = new StreamReader(_webResponse.GetResponseStream());
                     response = _StreamReader.ReadToEnd();
+                    _webResponse.Close();
                     return true;
                 }
                 else
                 {
                     response = "http request failed(" + _webResponse.StatusCode.ToString() + ")";
+                    _webResponse.Close();
                     return false;
                 }
             }
@@ -333,15 +335,18 @@ namespace Eldeto.BIN.PSLibrary
                         var encoding = Encoding.GetEncoding("UTF-8");
                         StreamReader _StreamReader = new StreamReader(_webResponse.GetResponseStream(), encoding);
                         jsontext = _StreamReader.ReadToEnd();
+                        _webResponse.Close();
 
                         var serializer = new JavaScriptSerializer();
                         dynamic getdata = serializer.Deserialize<object>(jsontext);
                         status = getdata["data"]["status"];
                         response = getdata["data"]["message"];
+                        produce_state = response;
                     }
                     else
                     {
                         response = "http check status failed(" + _webResponse.StatusCode.ToString() + ")";
+                        _webResponse.Close();
                         return false;
                     }
                 }

@@ -130,9 +130,8 @@ namespace com.Eldeto.Utilities
 
             byte[] bytesDecrypted = AES_Decrypt(bytesToBeDecrypted, passwordBytes);
 
-            // Decodes with the system default code page while encryption used UTF-8, so non-ASCII
-            // text can come back altered.
-            content = Encoding.Default.GetString(bytesDecrypted);
+            // Decodes as UTF-8, the encoding EncryptThenSaveToFile wrote.
+            content = Encoding.UTF8.GetString(bytesDecrypted);
 
         }
 
