@@ -61,6 +61,7 @@ namespace SSM_SCOM_Connector_Service
         public static ListView lvSCOMipmiBuffer = new ListView();
 
         private System.Timers.Timer mIPMIMonitor;
+        private volatile bool mPaused;
         private static DateTime starttime;
 
         public SMCSSCS()
@@ -102,6 +103,7 @@ namespace SSM_SCOM_Connector_Service
 
             MyLog.writeLog("IPMIConnector", "OnPause", MyLog.LogLevel.Information);
 
+            mPaused = true;
             mIPMIMonitor.Stop();
 
             base.OnPause();
@@ -117,6 +119,7 @@ namespace SSM_SCOM_Connector_Service
             mIPMIMonitor.Interval = mUpdateFreq;
 
             mIPMIMonitor.Interval = 1;
+            mPaused = false;
             mIPMIMonitor.Start();
 
             base.OnContinue();
@@ -430,9 +433,10 @@ namespace SSM_SCOM_Connector_Service
                 watch.Stop();
                 // Integer division logs whole seconds, so 2999 ms is logged as 2.
                 MyLog.writeLog("IPMIConnector", "IPMI Montoring Done: " + DateTime.Now.ToString() + " Elapsed:" + (watch.ElapsedMilliseconds / 1000).ToString(), MyLog.LogLevel.Timer);
-                // Convert.ToInt32 returns 0 for a null string, which the clamp below raises to
+                // A missing, empty or non-numeric entry leaves 0, which the clamp below raises to
                 // 120.
-                int it = Convert.ToInt32(MyLog.ReadIni("Config", "IPMIInterval"));
+                int it;
+                int.TryParse(MyLog.ReadIni("Config", "IPMIInterval"), out it);
 
                 // Clamps the interval to 120..3600 seconds: 30 becomes 120 and 7200 becomes 3600.
                 if (it < 120) it = 120;
@@ -440,7 +444,8 @@ namespace SSM_SCOM_Connector_Service
 
                 // Seconds to milliseconds: 300 becomes 300000.
                 mIPMIMonitor.Interval = it * 1000;
-                mIPMIMonitor.Start();
+                // A pass that ends while the service is paused leaves the timer to OnContinue.
+                if (!mPaused) mIPMIMonitor.Start();
             }
         }
     }

@@ -28,6 +28,7 @@ namespace SSM_SCOM_Connector_Service
         /// Elapsed runs on a thread-pool thread, not on the thread that called OnStart.
         /// </summary>
         private System.Timers.Timer mSSMMonitor;
+        private volatile bool mPaused;
         public string LOG_NAME;
         public string ERR_LOG_NAME;
         private static EventProvider eventProvider;
@@ -82,6 +83,7 @@ namespace SSM_SCOM_Connector_Service
         protected override void OnPause()
         {
             MyLog.writeLog("SSMConnector", "OnPause", MyLog.LogLevel.Information, true);
+            this.mPaused = true;
             this.mSSMMonitor.Stop();
             
             base.OnPause();
@@ -96,6 +98,7 @@ namespace SSM_SCOM_Connector_Service
             // As in OnStart, resuming runs a pass almost immediately, and that pass sets the real
             // interval afterwards.
             this.mSSMMonitor.Interval = 1;
+            this.mPaused = false;
             this.mSSMMonitor.Start();
 
             base.OnContinue();
@@ -584,7 +587,7 @@ namespace SSM_SCOM_Connector_Service
         {
             // Stopped on entry because the timer auto-resets. Without this, a pass longer than the
             // interval would start a second, overlapping pass. The finally block restarts the
-            // timer.
+            // timer unless the service is paused.
             mSSMMonitor.Stop();
             starttime = DateTime.Now;
             MyLog.writeLog("SSMConnector", "SSM Monitoring start: " + starttime.ToString(), MyLog.LogLevel.Information, true);
@@ -592,8 +595,8 @@ namespace SSM_SCOM_Connector_Service
             Stopwatch stopWatch = Stopwatch.StartNew();
             try
             {
-                // The finally block restarts the timer even if InitSSMData throws. SyncSSM logs
-                // its own errors and does not rethrow them.
+                // The finally block restarts the timer even if InitSSMData throws, unless the
+                // service is paused. SyncSSM logs its own errors and does not rethrow them.
                 TELBERIAApi.InitSSMData();
                 SyncSSM();
             }
@@ -607,11 +610,14 @@ namespace SSM_SCOM_Connector_Service
                 // The interval is read in seconds and clamped to 120..3600 on every pass, so a
                 // config change applies from the next pass. For example, 30 becomes 120 (120000
                 // ms) and 5000 becomes 3600 (3600000 ms).
-                int freq = Convert.ToInt32(MyLog.ReadIni("Config", "SSMInterval"));
+                // A missing, empty or non-numeric entry leaves 0, which becomes 120.
+                int freq;
+                int.TryParse(MyLog.ReadIni("Config", "SSMInterval"), out freq);
                 if(freq < 120) freq = 120;
                 else if(freq > 3600) freq = 3600;
                 mSSMMonitor.Interval = freq * 1000;
-                mSSMMonitor.Start();
+                // A pass that ends while the service is paused leaves the timer to OnContinue.
+                if (!mPaused) mSSMMonitor.Start();
             }
         }
 
