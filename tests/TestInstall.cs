@@ -30,7 +30,8 @@ public class InstallFixture : ICollectionFixture<InstallFixture>, IDisposable
 
 /// <summary>
 /// One install layout for the whole test run, made by scripts/install.sh in a temporary folder,
-/// with the registry, the management group and the event log of the stand-ins kept there too.
+/// with the registry, the management group, the event log of the stand-ins and Mono's trust store
+/// kept there too.
 /// </summary>
 public static class TestInstall
 {
@@ -48,6 +49,7 @@ public static class TestInstall
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
         Environment.SetEnvironmentVariable("SCOM_STANDIN_DIR", Path.Combine(Dir, "scom"));
         Environment.SetEnvironmentVariable("EVENTLOG_STANDIN_FILE", Path.Combine(Dir, "logs", "events.log"));
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Dir, "config"));
         Run("bash", Path.Combine(Repo, "scripts", "install.sh") + " " + Dir);
     }
 
@@ -74,7 +76,8 @@ public static class TestInstall
     private static Process ssm;
 
     /// <summary>
-    /// Starts the SSM server stand-in once, on a copy of its sample data in the install folder.
+    /// Starts the SSM server stand-in once, on a copy of its sample data in the install folder, and
+    /// trusts the certificate it makes there.
     /// </summary>
     public static string StartSsm()
     {
@@ -91,6 +94,7 @@ public static class TestInstall
             {
             }
             Assert.False(ssm.HasExited, line);
+            Run("cert-sync", "--user " + Path.Combine(Dir, "ssm_standin.pem"));
         }
         return data;
     }

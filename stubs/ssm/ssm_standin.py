@@ -1,9 +1,12 @@
 # Stands in for the SSM server's web API (a server that manages other machines; it cannot be had
-# here). HTTPS on each SSM address of the data file, state kept in that JSON file.
+# here). HTTPS on each SSM address of the data file, state kept in that JSON file. Its certificate
+# (ssm_standin.pem beside the data file, made at the first start for the addresses served, key in
+# ssm_standin.key; delete both to serve other addresses) is validated normally: trust it once with
+# `cert-sync --user <data folder>/ssm_standin.pem`.
 # Settings: SSM_STANDIN_DATA (data file, default data.json beside this script), SSM_STANDIN_PORT
 # (default 8443), SSM_STANDIN_ADDRESSES (comma list of loopback addresses to listen on, default the
 # data file's 127.x keys), SSM_STANDIN_TASK_POLLS (RUNNING answers before a task is done, default 1).
-import base64, ipaddress, json, os, re, secrets, shutil, signal, ssl, subprocess, sys, tempfile
+import base64, ipaddress, json, os, re, secrets, signal, ssl, subprocess, sys
 import threading, time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit, parse_qs
@@ -251,12 +254,13 @@ def main():
     if not addresses or not all(ipaddress.ip_address(a).is_loopback for a in addresses):
         sys.exit("ssm stand-in: listens on loopback addresses only: %s" % addresses)
     signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
-    tmp = tempfile.mkdtemp(prefix="ssm-standin-")
     try:
-        cert, key = os.path.join(tmp, "cert.pem"), os.path.join(tmp, "key.pem")
-        subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "365",
-                        "-subj", "/CN=SSM stand-in", "-addext", "subjectAltName=" + ",".join("IP:" + a for a in addresses),
-                        "-keyout", key, "-out", cert], check=True, capture_output=True)
+        # Mono matches an address against the DNS entries, other clients against the IP entries.
+        cert, key = os.path.join(os.path.dirname(DATA), "ssm_standin.pem"), os.path.join(os.path.dirname(DATA), "ssm_standin.key")
+        if not os.path.exists(cert):
+            subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
+                            "-subj", "/CN=SSM stand-in", "-addext", "subjectAltName=" + ",".join("IP:%s,DNS:%s" % (a, a) for a in addresses),
+                            "-keyout", key, "-out", cert], check=True, capture_output=True)
         context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
         context.load_cert_chain(cert, key)
         for a in addresses:
@@ -267,8 +271,6 @@ def main():
         threading.Event().wait()
     except KeyboardInterrupt:
         pass
-    finally:
-        shutil.rmtree(tmp, ignore_errors=True)
 
 
 if __name__ == "__main__":

@@ -65,15 +65,6 @@ namespace Eldeto.BIN.PSLibrary
 
         public bool API(string uri, out string response)
         {
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -110,15 +101,6 @@ namespace Eldeto.BIN.PSLibrary
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
@@ -183,15 +165,6 @@ namespace Eldeto.BIN.PSLibrary
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
@@ -253,15 +226,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2Request(string uri, out string response, out string location, out string resultURL)
         {
             string jsontext = "";
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
 
             WebRequest _webRequest = WebRequest.Create(uri);
@@ -311,15 +275,6 @@ namespace Eldeto.BIN.PSLibrary
             while (status != "FINISHED" && status!="FAILED")
             {
                 string uri = uriLocation;
-                ServicePointManager.ServerCertificateValidationCallback +=
-                     delegate (
-                            Object sender,
-                            X509Certificate cert,
-                            X509Chain chain,
-                            SslPolicyErrors sslPolicyErrors
-                    ) {
-                        return true;
-                    };
                 WebRequest _webRequest = WebRequest.Create(uri);
                 _webRequest.Method = "GET";
                 _webRequest.Headers["Authorization"] = "Bearer " + Token;
@@ -366,15 +321,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2Result(string uriResult, string Filename, out string response)
         {
             string uri = uriResult;
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -409,15 +355,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2ISOResult(string uriResult, string Filename, out string response)
         {
             string uri = uriResult;
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -472,15 +409,6 @@ namespace Eldeto.BIN.PSLibrary
             byte[] data = encoding.GetBytes(postData);
             string url = "https://" + IP + ":" + Port + "/SSMWeb/api/oauth/token";
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(url);
             _webRequest.Method = "POST";

@@ -80,7 +80,6 @@ namespace com.Eldeto.TELBERIAApi
             byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
 
             string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = WebRequestMethods.Http.Post;
             httpWebRequest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_Username + ":" + AEScrypto.Decrypt(_Encrypted)));

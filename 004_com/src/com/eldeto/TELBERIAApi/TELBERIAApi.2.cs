@@ -28,7 +28,6 @@ namespace com.Eldeto.TELBERIAApi
             byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
 
             string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
             string access_token;
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = WebRequestMethods.Http.Post;
@@ -70,7 +69,6 @@ namespace com.Eldeto.TELBERIAApi
 
            
             url = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/ComputerSystems";
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => { return true; };
 
             httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = WebRequestMethods.Http.Get;

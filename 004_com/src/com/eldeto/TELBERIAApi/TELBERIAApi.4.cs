@@ -30,8 +30,6 @@ namespace com.Eldeto.TELBERIAApi
             byte[] dataStream = new ASCIIEncoding().GetBytes(_BodyParameter);
             _URI = @"https://" + _IP + ":8443/SSMWeb/api/oauth/token";
 
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => true;
-
             HttpWebRequest _Request = (HttpWebRequest)HttpWebRequest.Create(_URI);
             _Request.Method = @"POST";
             _Request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_UserName + ':' + AEScrypto.Decrypt(_Encrypted)));
@@ -77,8 +75,6 @@ namespace com.Eldeto.TELBERIAApi
 
             #region Get_SystemInfo_BIOS
             _URI = "https://" + _IP + ":8443/SSMWeb/api/Hosts/" + HostOID + @"/SystemInfo/BIOS";
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => true;
-
             HttpWebRequest _Request1 = null;
             // create requerst
             _Request1 = (HttpWebRequest)HttpWebRequest.Create(_URI);

@@ -33,18 +33,6 @@ namespace com.Eldeto.TELBERIAApi
 
             //url
             var url = "https://" + IPAddress + ":8443/SSMWeb/api/oauth/token";
-            ServicePointManager.ServerCertificateValidationCallback +=
-                delegate
-                (
-                    object sender,
-                    System.Security.Cryptography.X509Certificates.X509Certificate cert,
-                    System.Security.Cryptography.X509Certificates.X509Chain chain,
-                    System.Net.Security.SslPolicyErrors sslPolicyErrors
-                )
-                {
-                    return true; // **** Always accept
-                };
-
             //step 1
             WebRequest wrRQ = WebRequest.Create(url);
             wrRQ.Method = "POST";
@@ -90,18 +78,6 @@ namespace com.Eldeto.TELBERIAApi
             url = "https://" + IPAddress + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/IPMI";
             // step 2
             
-            ServicePointManager.ServerCertificateValidationCallback +=
-                delegate
-                (
-                    object sender,
-                    System.Security.Cryptography.X509Certificates.X509Certificate cert,
-                    System.Security.Cryptography.X509Certificates.X509Chain chain,
-                    System.Net.Security.SslPolicyErrors sslPolicyErrors
-                )
-                {
-                    return true; // **** Always accept
-                };
-
             wrRQ = WebRequest.Create(url);
             wrRQ.Method = "GET";
             wrRQ.Headers["Authorization"] = "Bearer " + bearer;
