@@ -76,7 +76,7 @@ namespace com.Eldeto.TELBERIAApi
             string _Username = item._Username;
             string _Encrypted = item._Encrypted;
 
-            string content = "grant_type=client_credentials&username=" + _Username + "&password=" + _Encrypted;
+            string content = "grant_type=client_credentials&username=" + Uri.EscapeDataString(_Username) + "&password=" + Uri.EscapeDataString(_Encrypted);
             byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
 
             string url = "https://" + IP + ":8443/SSMWeb/api/oauth/token";
@@ -88,13 +88,19 @@ namespace com.Eldeto.TELBERIAApi
             httpWebRequest.Timeout = _timeout;
             try
             {
-                httpWebRequest.GetRequestStream().Write(contentBytes, 0, contentBytes.Length);
-                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode != HttpStatusCode.OK)
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
-                    return -1;
+                    requestStream.Write(contentBytes, 0, contentBytes.Length);
                 }
-                string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                string json;
+                using (HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse)
+                {
+                    if (httpWebResponse.StatusCode != HttpStatusCode.OK)
+                    {
+                        return -1;
+                    }
+                    json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                }
                 string access_token = new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(json)["access_token"];
 
                 // The queries share the token. A reply other than 200 ends the call like a failed request.
@@ -104,13 +110,15 @@ namespace com.Eldeto.TELBERIAApi
                     request.Method = WebRequestMethods.Http.Get;
                     request.Headers["Authorization"] = "Bearer " + access_token;
                     request.Timeout = _timeout;
-                    HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                    if (response.StatusCode != HttpStatusCode.OK)
+                    using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
                     {
-                        throw new WebException(response.StatusCode.ToString());
+                        if (response.StatusCode != HttpStatusCode.OK)
+                        {
+                            throw new WebException(response.StatusCode.ToString());
+                        }
+                        string data = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                        return new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(data)["data"];
                     }
-                    string data = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                    return new JavaScriptSerializer().Deserialize<Dictionary<string, dynamic>>(data)["data"];
                 };
                 read(getData);
                 return 0;

@@ -23,7 +23,7 @@ namespace com.Eldeto.TELBERIAApi
             string _Username = item._Username;
             string _Encrypted = item._Encrypted;
 
-            string content = "grant_type=client_credentials&username=" + _Username + "&password=" + _Encrypted;
+            string content = "grant_type=client_credentials&username=" + Uri.EscapeDataString(_Username) + "&password=" + Uri.EscapeDataString(_Encrypted);
          
             byte[] contentBytes = new ASCIIEncoding().GetBytes(content);
 
@@ -37,19 +37,24 @@ namespace com.Eldeto.TELBERIAApi
             httpWebRequest.Timeout = _timeout;
               try
                 {
-                httpWebRequest.GetRequestStream().Write(contentBytes, 0, contentBytes.Length);
-                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
-                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer jss = new JavaScriptSerializer();
-                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                    access_token = res["access_token"];
-                   
+                    requestStream.Write(contentBytes, 0, contentBytes.Length);
                 }
-                else
+                using (HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse)
                 {
-                    return -1;
+                    if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer jss = new JavaScriptSerializer();
+                        var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
+                        access_token = res["access_token"];
+                       
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException wex)
@@ -77,28 +82,30 @@ namespace com.Eldeto.TELBERIAApi
 
             try
                 {
-                HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse)
                 {
-                    string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer jss = new JavaScriptSerializer();
-                    var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                    var localHostEntry = Dns.GetHostEntry("LocalHost");
-                    string _localName = localHostEntry.HostName;
-                    SysInfo_ComputerSystemsItem zItemBuffer = new SysInfo_ComputerSystemsItem
+                    if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                     {
-                        csName = res["data"]["Name"].ToString(),
-                        csManufacturer = res["data"]["Manufacturer"].ToString(),
-                        csModel = res["data"]["Model"].ToString(),
-                        csNumOfProcessors = res["data"]["NumOfProcessors"].ToString(),
-                        csTotalMemory = res["data"]["TotalMemory"].ToString(),
-                    };
-                    lvComputerSystemsBuffer.Add(zItemBuffer);
-                    return 0;
-                }
-                else
-                {
-                    return -1;
+                        string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer jss = new JavaScriptSerializer();
+                        var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
+                        var localHostEntry = Dns.GetHostEntry("LocalHost");
+                        string _localName = localHostEntry.HostName;
+                        SysInfo_ComputerSystemsItem zItemBuffer = new SysInfo_ComputerSystemsItem
+                        {
+                            csName = res["data"]["Name"].ToString(),
+                            csManufacturer = res["data"]["Manufacturer"].ToString(),
+                            csModel = res["data"]["Model"].ToString(),
+                            csNumOfProcessors = res["data"]["NumOfProcessors"].ToString(),
+                            csTotalMemory = res["data"]["TotalMemory"].ToString(),
+                        };
+                        lvComputerSystemsBuffer.Add(zItemBuffer);
+                        return 0;
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
 

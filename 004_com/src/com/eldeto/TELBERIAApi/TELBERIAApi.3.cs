@@ -32,7 +32,7 @@ namespace com.Eldeto.TELBERIAApi
             string password = item._Encrypted;  
 
             //1. Get Token
-            string parameters = "grant_type=client_credentials" + "&username=" + username + "&password=" + password;
+            string parameters = "grant_type=client_credentials" + "&username=" + Uri.EscapeDataString(username) + "&password=" + Uri.EscapeDataString(password);
             byte[] postBytes = Encoding.ASCII.GetBytes(parameters);
 
             var uri = "https://" + ip + ":8443/SSMWeb/api/oauth/token";
@@ -52,23 +52,27 @@ namespace com.Eldeto.TELBERIAApi
             request.Timeout = _timeout;
             try
             {
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(postBytes, 0, postBytes.Length);
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(postBytes, 0, postBytes.Length);
+                }
                 // Any status outside 2xx makes GetResponse throw a WebException, so the else
                 // branch below only sees other 2xx codes.
-                var httpResponse = request.GetResponse() as HttpWebResponse;
-                if (httpResponse.StatusCode == HttpStatusCode.OK)
+                using (var httpResponse = request.GetResponse() as HttpWebResponse)
                 {
-                    var responseText = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    var sr1 = serializer.Deserialize<Dictionary<string, dynamic>>(responseText);
-                    // Throws KeyNotFoundException if the reply has no access_token; the general
-                    // catch below turns that into -1.
-                    access_token = sr1["access_token"];
-                }
-                else
-                {
-                    return -1;
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        var responseText = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer serializer = new JavaScriptSerializer();
+                        var sr1 = serializer.Deserialize<Dictionary<string, dynamic>>(responseText);
+                        // Throws KeyNotFoundException if the reply has no access_token; the general
+                        // catch below turns that into -1.
+                        access_token = sr1["access_token"];
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException wex)
@@ -97,33 +101,35 @@ namespace com.Eldeto.TELBERIAApi
             request.Timeout = _timeout;
             try
             {
-                var httpResponse = request.GetResponse() as HttpWebResponse;
-                if (httpResponse.StatusCode == HttpStatusCode.OK)
+                using (var httpResponse = request.GetResponse() as HttpWebResponse)
                 {
-                    var responseText = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    // The reply must hold a "data" object with Caption, Version, Manufacturer and
-                    // CSDVersion; a missing key or a null value throws and yields -1 with no entry
-                    // added.
-                    var obj = serializer.Deserialize<Dictionary<string, dynamic>>(responseText);
-                    // This local host name is not used in the entry built below.
-                    var strHostname = System.Net.Dns.GetHostEntry("LocalHost").HostName;
-
-                    SysInfo_OSItem os = new SysInfo_OSItem
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
-                        osCaption = obj["data"]["Caption"].ToString(),
-                        osVersion = obj["data"]["Version"].ToString(),
-                        osManufacturer = obj["data"]["Manufacturer"].ToString(),
-                        osCSDVersion = obj["data"]["CSDVersion"].ToString(),
-                    };
+                        var responseText = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer serializer = new JavaScriptSerializer();
+                        // The reply must hold a "data" object with Caption, Version, Manufacturer and
+                        // CSDVersion; a missing key or a null value throws and yields -1 with no entry
+                        // added.
+                        var obj = serializer.Deserialize<Dictionary<string, dynamic>>(responseText);
+                        // This local host name is not used in the entry built below.
+                        var strHostname = System.Net.Dns.GetHostEntry("LocalHost").HostName;
 
-                    lvOSBuffer.Add(os);
+                        SysInfo_OSItem os = new SysInfo_OSItem
+                        {
+                            osCaption = obj["data"]["Caption"].ToString(),
+                            osVersion = obj["data"]["Version"].ToString(),
+                            osManufacturer = obj["data"]["Manufacturer"].ToString(),
+                            osCSDVersion = obj["data"]["CSDVersion"].ToString(),
+                        };
 
-                    return 0;
-                }
-                else
-                {
-                    return -1;
+                        lvOSBuffer.Add(os);
+
+                        return 0;
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException wex)

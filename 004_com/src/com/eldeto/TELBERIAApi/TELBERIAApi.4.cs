@@ -26,7 +26,7 @@ namespace com.Eldeto.TELBERIAApi
             string responseData = "";
             string token;
 
-            string _BodyParameter = @"grant_type=client_credentials&username=" + _UserName + "&password=" + _Encrypted;
+            string _BodyParameter = @"grant_type=client_credentials&username=" + Uri.EscapeDataString(_UserName) + "&password=" + Uri.EscapeDataString(_Encrypted);
             byte[] dataStream = new ASCIIEncoding().GetBytes(_BodyParameter);
             _URI = @"https://" + _IP + ":8443/SSMWeb/api/oauth/token";
 
@@ -43,19 +43,21 @@ namespace com.Eldeto.TELBERIAApi
                 {
                     stream.Write(dataStream, 0, dataStream.Length);
                 }
-                var response = _Request.GetResponse() as HttpWebResponse;
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (var response = _Request.GetResponse() as HttpWebResponse)
                 {
-                    var sr = new StreamReader(response.GetResponseStream());
-                    responseData = sr.ReadToEnd();
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        var sr = new StreamReader(response.GetResponseStream());
+                        responseData = sr.ReadToEnd();
 
-                    var JSONObj = new JavaScriptSerializer();
-                    var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
-                    token = CpuDict["access_token"];
-                }
-                else
-                {
-                    return -1;
+                        var JSONObj = new JavaScriptSerializer();
+                        var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
+                        token = CpuDict["access_token"];
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException e)
@@ -85,31 +87,33 @@ namespace com.Eldeto.TELBERIAApi
 
             try
             {
-                var response = _Request1.GetResponse() as HttpWebResponse;
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (var response = _Request1.GetResponse() as HttpWebResponse)
                 {
-                    string strHostName = Dns.GetHostEntry("LocalHost").HostName;
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        string strHostName = Dns.GetHostEntry("LocalHost").HostName;
 
-                    var sr = new StreamReader(response.GetResponseStream());
-                    responseData = sr.ReadToEnd();
+                        var sr = new StreamReader(response.GetResponseStream());
+                        responseData = sr.ReadToEnd();
 
-                    var JSONObj = new JavaScriptSerializer();
-                    var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
+                        var JSONObj = new JavaScriptSerializer();
+                        var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
 
-                    SysInfo_BIOSItem temp = new SysInfo_BIOSItem();
-                    temp.biosManufacturer = CpuDict["data"]["Manufacturer"].ToString();
-                    temp.biosVersion = CpuDict["data"]["Version"].ToString();
-                    temp.biosReleaseDate = CpuDict["data"]["ReleaseDate"].ToString();
-                    temp.biosSMBIOSMajorVersion = CpuDict["data"]["SMBIOSMajorVersion"].ToString();
-                    temp.biosSMBIOSMinorVersion = CpuDict["data"]["SMBIOSMinorVersion"].ToString();
-                    temp.biosSMBIOSPresent = CpuDict["data"]["SMBIOSPresent"].ToString();
+                        SysInfo_BIOSItem temp = new SysInfo_BIOSItem();
+                        temp.biosManufacturer = CpuDict["data"]["Manufacturer"].ToString();
+                        temp.biosVersion = CpuDict["data"]["Version"].ToString();
+                        temp.biosReleaseDate = CpuDict["data"]["ReleaseDate"].ToString();
+                        temp.biosSMBIOSMajorVersion = CpuDict["data"]["SMBIOSMajorVersion"].ToString();
+                        temp.biosSMBIOSMinorVersion = CpuDict["data"]["SMBIOSMinorVersion"].ToString();
+                        temp.biosSMBIOSPresent = CpuDict["data"]["SMBIOSPresent"].ToString();
 
-                    lvBIOSBuffer.Add(temp);
-                    return 0;
-                }
-                else
-                {
-                    return -1;
+                        lvBIOSBuffer.Add(temp);
+                        return 0;
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException e)

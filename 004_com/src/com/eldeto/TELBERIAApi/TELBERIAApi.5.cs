@@ -23,7 +23,7 @@ namespace com.Eldeto.TELBERIAApi
             String ResponseBody = "";
             String bearer = "";
 
-            String postdata = "grant_type=client_credentials&username=" + UserName + "&password=" + Password;
+            String postdata = "grant_type=client_credentials&username=" + Uri.EscapeDataString(UserName) + "&password=" + Uri.EscapeDataString(Password);
 
             // Construct an instance of the ASCII encoder:
             ASCIIEncoding encoding = new ASCIIEncoding();
@@ -46,16 +46,18 @@ namespace com.Eldeto.TELBERIAApi
                 using (Stream stream = wrRQ.GetRequestStream())
                     stream.Write(b, 0, b.Length);
 
-                HttpWebResponse resp = wrRQ.GetResponse() as HttpWebResponse;
-                if (resp.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse resp = wrRQ.GetResponse() as HttpWebResponse)
                 {
-                    ResponseBody = new StreamReader(resp.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer ser = new JavaScriptSerializer();
-                    Dictionary<String, dynamic> dictRmessage = ser.Deserialize<Dictionary<String, dynamic>>(ResponseBody);
-                    bearer = dictRmessage["access_token"];
+                    if (resp.StatusCode == HttpStatusCode.OK)
+                    {
+                        ResponseBody = new StreamReader(resp.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer ser = new JavaScriptSerializer();
+                        Dictionary<String, dynamic> dictRmessage = ser.Deserialize<Dictionary<String, dynamic>>(ResponseBody);
+                        bearer = dictRmessage["access_token"];
+                    }
+                    else
+                        return -1;
                 }
-                else
-                    return -1;
             }
             catch (WebException we)
             {
@@ -85,38 +87,40 @@ namespace com.Eldeto.TELBERIAApi
 
             try
             {
-                HttpWebResponse resp = wrRQ.GetResponse() as HttpWebResponse;                
-                if (resp.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse resp = wrRQ.GetResponse() as HttpWebResponse)
                 {
-                    ResponseBody = new StreamReader(resp.GetResponseStream()).ReadToEnd();
-                    JavaScriptSerializer ser = new JavaScriptSerializer();
-                    Dictionary<String, dynamic> dictRmessage = ser.Deserialize<Dictionary<String, dynamic>>(ResponseBody);
+                    if (resp.StatusCode == HttpStatusCode.OK)
+                    {
+                        ResponseBody = new StreamReader(resp.GetResponseStream()).ReadToEnd();
+                        JavaScriptSerializer ser = new JavaScriptSerializer();
+                        Dictionary<String, dynamic> dictRmessage = ser.Deserialize<Dictionary<String, dynamic>>(ResponseBody);
 
-                    string hostname = System.Net.Dns.GetHostEntry("LocalHost").HostName;
+                        string hostname = System.Net.Dns.GetHostEntry("LocalHost").HostName;
                                         
-                    com.eldeto.scom.SOLNETORClass.SysInfo_IPMIItem item_IPMI = new com.eldeto.scom.SOLNETORClass.SysInfo_IPMIItem();
-                    #region add sys info                    
-                    // Monitor IPAddress
-                    item_IPMI.bmcIPAddress = dictRmessage["data"]["IPAddress"].ToString();
+                        com.eldeto.scom.SOLNETORClass.SysInfo_IPMIItem item_IPMI = new com.eldeto.scom.SOLNETORClass.SysInfo_IPMIItem();
+                        #region add sys info                    
+                        // Monitor IPAddress
+                        item_IPMI.bmcIPAddress = dictRmessage["data"]["IPAddress"].ToString();
 
-                    item_IPMI.bmcMACAddress = dictRmessage["data"]["MACAddress"].ToString();
+                        item_IPMI.bmcMACAddress = dictRmessage["data"]["MACAddress"].ToString();
                     
-                    item_IPMI.bmcIPMIRevision = dictRmessage["data"]["IPMIRevision"].ToString();
+                        item_IPMI.bmcIPMIRevision = dictRmessage["data"]["IPMIRevision"].ToString();
 
-                    item_IPMI.bmcType = dictRmessage["data"]["Type"].ToString();
+                        item_IPMI.bmcType = dictRmessage["data"]["Type"].ToString();
 
-                    item_IPMI.bmcFWRevision = dictRmessage["data"]["FWRevision"].ToString();
+                        item_IPMI.bmcFWRevision = dictRmessage["data"]["FWRevision"].ToString();
 
-                    item_IPMI.bmcNMRevision = dictRmessage["data"]["NMRevision"].ToString();
+                        item_IPMI.bmcNMRevision = dictRmessage["data"]["NMRevision"].ToString();
 
-                    item_IPMI.bmcMEFWVersion = dictRmessage["data"]["MEFWVersion"].ToString();
-                    #endregion
+                        item_IPMI.bmcMEFWVersion = dictRmessage["data"]["MEFWVersion"].ToString();
+                        #endregion
 
-                    lvIPMIBuffer.Add(item_IPMI);
-                    return 0;
+                        lvIPMIBuffer.Add(item_IPMI);
+                        return 0;
+                    }
+                    else
+                        return -1;
                 }
-                else
-                    return -1;
             }
             catch (WebException we)
             {

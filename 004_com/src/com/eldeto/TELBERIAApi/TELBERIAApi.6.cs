@@ -47,9 +47,9 @@ namespace com.Eldeto.TELBERIAApi
             String sresult = "";
             String token;
 
-            // username and password are concatenated without URL encoding, so characters such as
-            // '&', '=' or '+' in them change how the form body is parsed.
-            String body = "grant_type=client_credentials&username=" + username + "&password=" + password;
+            // username and password are URL encoded, so characters such as '&', '=' or '+' in them
+            // reach the server as they are.
+            String body = "grant_type=client_credentials&username=" + Uri.EscapeDataString(username) + "&password=" + Uri.EscapeDataString(password);
             byte[] data = new System.Text.ASCIIEncoding().GetBytes(body);
 
             //Set the URL
@@ -69,27 +69,31 @@ namespace com.Eldeto.TELBERIAApi
 
             try
             {
-                Stream stream = objWebRequest.GetRequestStream();
-                stream.Write(data, 0, data.Length);
+                using (Stream stream = objWebRequest.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
 
                 // GetResponse throws WebException for 4xx/5xx responses, so the else branch below
                 // only sees other non-OK success codes.
-                HttpWebResponse objWebResponse = objWebRequest.GetResponse() as HttpWebResponse;
-
-                if (objWebResponse.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse objWebResponse = objWebRequest.GetResponse() as HttpWebResponse)
                 {
-                    sresult = new StreamReader(objWebResponse.GetResponseStream()).ReadToEnd();
 
-                    var jss = new JavaScriptSerializer();
-                    var dict = jss.Deserialize<Dictionary<string, dynamic>>(sresult);
+                    if (objWebResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        sresult = new StreamReader(objWebResponse.GetResponseStream()).ReadToEnd();
 
-                    // Throws KeyNotFoundException if the reply has no access_token; the general
-                    // catch below logs it and returns -1.
-                    token = (string)dict["access_token"];
-                }
-                else
-                {
-                    return -1;
+                        var jss = new JavaScriptSerializer();
+                        var dict = jss.Deserialize<Dictionary<string, dynamic>>(sresult);
+
+                        // Throws KeyNotFoundException if the reply has no access_token; the general
+                        // catch below logs it and returns -1.
+                        token = (string)dict["access_token"];
+                    }
+                    else
+                    {
+                        return -1;
+                    }
                 }
             }
             catch (WebException ex)
@@ -126,37 +130,39 @@ namespace com.Eldeto.TELBERIAApi
 
             try
             {
-                HttpWebResponse hr = or.GetResponse() as HttpWebResponse;
-
-                if (hr.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse hr = or.GetResponse() as HttpWebResponse)
                 {
-                    sresult = new StreamReader(hr.GetResponseStream()).ReadToEnd();
 
-                    var ojss = new JavaScriptSerializer();
-                    var odict = ojss.Deserialize<Dictionary<string, dynamic>>(sresult);
+                    if (hr.StatusCode == HttpStatusCode.OK)
+                    {
+                        sresult = new StreamReader(hr.GetResponseStream()).ReadToEnd();
 
-                    String hostname = Dns.GetHostEntry("LocalHost").HostName;
+                        var ojss = new JavaScriptSerializer();
+                        var odict = ojss.Deserialize<Dictionary<string, dynamic>>(sresult);
 
-                    eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem ifo = new eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem();
+                        String hostname = Dns.GetHostEntry("LocalHost").HostName;
 
-                    // Each field requires data to be an object holding all five keys with non-null
-                    // values; a missing key or null value throws and is logged by the general
-                    // catch, and nothing is added to the buffer.
-                    ifo.boardProduct = odict["data"]["Product"].ToString();
-                    ifo.boardManufacturer = odict["data"]["Manufacturer"].ToString();
-                    ifo.boardSerialNumber = odict["data"]["SerialNumber"].ToString();
-                    ifo.boardAssetTag = odict["data"]["AssetTag"].ToString();
-                    ifo.boardVersion = odict["data"]["Version"].ToString();
+                        eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem ifo = new eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem();
 
-                    // The list is static and shared, so it grows with every successful call until
-                    // something else clears it; it is not synchronized, so concurrent calls need
-                    // outside locking.
-                    lvBaseboardsBuffer.Add(ifo);
+                        // Each field requires data to be an object holding all five keys with non-null
+                        // values; a missing key or null value throws and is logged by the general
+                        // catch, and nothing is added to the buffer.
+                        ifo.boardProduct = odict["data"]["Product"].ToString();
+                        ifo.boardManufacturer = odict["data"]["Manufacturer"].ToString();
+                        ifo.boardSerialNumber = odict["data"]["SerialNumber"].ToString();
+                        ifo.boardAssetTag = odict["data"]["AssetTag"].ToString();
+                        ifo.boardVersion = odict["data"]["Version"].ToString();
 
-                    return 0;
+                        // The list is static and shared, so it grows with every successful call until
+                        // something else clears it; it is not synchronized, so concurrent calls need
+                        // outside locking.
+                        lvBaseboardsBuffer.Add(ifo);
+
+                        return 0;
+                    }
+                    else
+                        return -1;
                 }
-                else
-                    return -1;
             }
             catch (WebException ex)
             {
