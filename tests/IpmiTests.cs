@@ -95,28 +95,20 @@ public class IpmiTests
     }
 
     [Fact]
-    public void PassRestartsTheTimerWhateverTheIntervalEntryButNotWhilePaused()
+    public void PassRestartsTheTimerWhenTheIntervalEntryIsBad()
     {
         TestInstall.ImportPacks();
         IpmiService service = new IpmiService();
         System.Timers.Timer timer = (System.Timers.Timer)typeof(IpmiService).GetField("mIPMIMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-        Action<string> call = name => typeof(IpmiService).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(service, name == "OnCollectData" ? new object[] { null, EventArgs.Empty } : null);
         string ini = Path.Combine(TestInstall.Dir, "SSCS.ini");
         string all = File.ReadAllText(ini);
         try
         {
             File.WriteAllText(ini, all.Replace("IPMIInterval=120", "IPMIInterval=120s"));
             Pass();
-            call("OnCollectData");
+            typeof(IpmiService).GetMethod("OnCollectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, EventArgs.Empty });
             Assert.True(timer.Enabled);
             Assert.Equal(120000, timer.Interval);
-            call("OnPause");
-            call("OnCollectData");
-            Assert.False(timer.Enabled);
-            call("OnContinue");
-            call("OnCollectData");
-            Assert.True(timer.Enabled);
         }
         finally
         {

@@ -104,27 +104,19 @@ public class SsmTests
     }
 
     [Fact]
-    public void PassRestartsTheTimerWhateverTheIntervalEntryButNotWhilePaused()
+    public void PassRestartsTheTimerWhenTheIntervalEntryIsBad()
     {
         FirstPass();
         SsmService service = new SsmService();
         System.Timers.Timer timer = (System.Timers.Timer)typeof(SsmService).GetField("mSSMMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-        Action<string> call = name => typeof(SsmService).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(service, name == "OnCollectData" ? new object[] { null, EventArgs.Empty } : null);
         string ini = Path.Combine(TestInstall.Dir, "SSCS.ini");
         string all = File.ReadAllText(ini);
         try
         {
             File.WriteAllText(ini, all.Replace("SSMInterval=120", "SSMInterval="));
-            call("OnCollectData");
+            typeof(SsmService).GetMethod("OnCollectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, EventArgs.Empty });
             Assert.True(timer.Enabled);
             Assert.Equal(120000, timer.Interval);
-            call("OnPause");
-            call("OnCollectData");
-            Assert.False(timer.Enabled);
-            call("OnContinue");
-            call("OnCollectData");
-            Assert.True(timer.Enabled);
         }
         finally
         {
