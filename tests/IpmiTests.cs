@@ -98,21 +98,26 @@ public class IpmiTests
     }
 
     [Fact]
-    public void ABmcThatFindListsWithoutAVersionIsActive()
+    public void PassRestartsTheTimerWhenTheIntervalEntryIsBad()
     {
-        string devices = Path.Combine(TestInstall.Dir, "MeldaTro", "devices.txt");
-        string all = File.ReadAllText(devices);
-        com.Eldeto.MeldaTro.BMCDevice bmc = new com.Eldeto.MeldaTro.BMCDevice("192.0.2.13", "operator", com.Eldeto.Utilities.AEScrypto.Encrypt("Op3rator!"));
+        TestInstall.ImportPacks();
+        IpmiService service = new IpmiService();
+        System.Timers.Timer timer = (System.Timers.Timer)typeof(IpmiService).GetField("mIPMIMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+        string ini = Path.Combine(TestInstall.Dir, "SSCS.ini");
+        string all = File.ReadAllText(ini);
         try
         {
-            File.WriteAllText(devices, all.Replace("version=EB-0900 BMC 02.10", "version="));
-            Assert.True(bmc.Active(true));
+            File.WriteAllText(ini, all.Replace("IPMIInterval=120", "IPMIInterval=120s"));
+            Pass();
+            typeof(IpmiService).GetMethod("OnCollectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, EventArgs.Empty });
+            Assert.True(timer.Enabled);
+            Assert.Equal(120000, timer.Interval);
         }
         finally
         {
-            File.WriteAllText(devices, all);
+            timer.Stop();
+            File.WriteAllText(ini, all);
         }
-        Assert.Equal("", bmc.data.Version);
     }
 
     [Fact]

@@ -104,6 +104,28 @@ public class SsmTests
     }
 
     [Fact]
+    public void PassRestartsTheTimerWhenTheIntervalEntryIsBad()
+    {
+        FirstPass();
+        SsmService service = new SsmService();
+        System.Timers.Timer timer = (System.Timers.Timer)typeof(SsmService).GetField("mSSMMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+        string ini = Path.Combine(TestInstall.Dir, "SSCS.ini");
+        string all = File.ReadAllText(ini);
+        try
+        {
+            File.WriteAllText(ini, all.Replace("SSMInterval=120", "SSMInterval="));
+            typeof(SsmService).GetMethod("OnCollectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, EventArgs.Empty });
+            Assert.True(timer.Enabled);
+            Assert.Equal(120000, timer.Interval);
+        }
+        finally
+        {
+            timer.Stop();
+            File.WriteAllText(ini, all);
+        }
+    }
+
+    [Fact]
     public void DeleteHostObjectsRemovesTheHostAndEverythingBeneathIt()
     {
         TestInstall.ImportPacks();

@@ -65,15 +65,6 @@ namespace Eldeto.BIN.PSLibrary
 
         public bool API(string uri, out string response)
         {
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -112,15 +103,6 @@ namespace Eldeto.BIN.PSLibrary
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
@@ -185,15 +167,6 @@ namespace Eldeto.BIN.PSLibrary
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
@@ -255,15 +228,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2Request(string uri, out string response, out string location, out string resultURL)
         {
             string jsontext = "";
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
 
             WebRequest _webRequest = WebRequest.Create(uri);
@@ -313,15 +277,6 @@ namespace Eldeto.BIN.PSLibrary
             while (status != "FINISHED" && status!="FAILED")
             {
                 string uri = uriLocation;
-                ServicePointManager.ServerCertificateValidationCallback +=
-                     delegate (
-                            Object sender,
-                            X509Certificate cert,
-                            X509Chain chain,
-                            SslPolicyErrors sslPolicyErrors
-                    ) {
-                        return true;
-                    };
                 WebRequest _webRequest = WebRequest.Create(uri);
                 _webRequest.Method = "GET";
                 _webRequest.Headers["Authorization"] = "Bearer " + Token;
@@ -371,15 +326,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2Result(string uriResult, string Filename, out string response)
         {
             string uri = uriResult;
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -414,15 +360,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2ISOResult(string uriResult, string Filename, out string response)
         {
             string uri = uriResult;
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -477,15 +414,6 @@ namespace Eldeto.BIN.PSLibrary
             byte[] data = encoding.GetBytes(postData);
             string url = "https://" + IP + ":" + Port + "/SSMWeb/api/oauth/token";
 
-            ServicePointManager.ServerCertificateValidationCallback +=
-                 delegate (
-                        Object sender,
-                        X509Certificate cert,
-                        X509Chain chain,
-                        SslPolicyErrors sslPolicyErrors
-                ) {
-                    return true;
-                };
 
             WebRequest _webRequest = WebRequest.Create(url);
             _webRequest.Method = "POST";
