@@ -78,7 +78,6 @@ namespace com.Eldeto.TELBERIAApi
                 // only sees other non-OK success codes.
                 using (HttpWebResponse objWebResponse = objWebRequest.GetResponse() as HttpWebResponse)
                 {
-
                     if (objWebResponse.StatusCode == HttpStatusCode.OK)
                     {
                         sresult = new StreamReader(objWebResponse.GetResponseStream()).ReadToEnd();
@@ -132,7 +131,6 @@ namespace com.Eldeto.TELBERIAApi
             {
                 using (HttpWebResponse hr = or.GetResponse() as HttpWebResponse)
                 {
-
                     if (hr.StatusCode == HttpStatusCode.OK)
                     {
                         sresult = new StreamReader(hr.GetResponseStream()).ReadToEnd();
