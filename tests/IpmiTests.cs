@@ -161,7 +161,7 @@ public class IpmiTests
 
     /// <summary>
     /// A BMC that reports no version text gives "find" a line with only its address, and a node
-    /// key without a status gives a one-word line.
+    /// key without a status gives a one-word line. Its password holds a space.
     /// </summary>
     [Fact]
     public void FinderAndProbesTakeLinesWithASingleWord()
@@ -171,17 +171,17 @@ public class IpmiTests
         BMCDevices bmcs = new BMCDevices();
         try
         {
-            File.WriteAllText(devices, all + "\n[192.0.2.14]\nuser=ADMIN\npassword=ADMIN\nnodekey=SFT-DCMS-SINGLE\n");
+            File.WriteAllText(devices, all + "\n[192.0.2.14]\nuser=ADMIN\npassword=AD MIN\nnodekey=SFT-DCMS-SINGLE\n");
             using (dlgFindIPMI f = new dlgFindIPMI())
             {
                 f.txtStartIP.Text = "192.0.2.11";
                 f.txtEndIP.Text = "192.0.2.14";
                 f.txtUser.Text = "ADMIN";
-                f.txtPassword.Text = "ADMIN";
-                Assert.Equal(3, f.Find());
+                f.txtPassword.Text = "AD MIN";
+                Assert.Equal(1, f.Find());
                 Assert.Equal("", f.lvList.Items.Cast<System.Windows.Forms.ListViewItem>().Single(i => i.Text == "192.0.2.14").SubItems[1].Text);
             }
-            bmcs.BMCs.Add(new BMCDevice("192.0.2.14", "ADMIN", AEScrypto.Encrypt("ADMIN")));
+            bmcs.BMCs.Add(new BMCDevice("192.0.2.14", "ADMIN", AEScrypto.Encrypt("AD MIN")));
             bmcs.init();
             bmcs.FetchData("nodekey", true);
         }

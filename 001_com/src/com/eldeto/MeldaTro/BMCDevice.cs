@@ -21,7 +21,7 @@ namespace com.Eldeto.MeldaTro
             {
                 bool result = false;
                 MeldaTro smtool = new MeldaTro();
-                string command = "127.0.0.1 " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
+                string command = "127.0.0.1 " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
                 // Cleared first so a device that stops answering does not keep its earlier version
                 // string.
@@ -56,7 +56,7 @@ namespace com.Eldeto.MeldaTro
                 List<SensorItem> result = new List<SensorItem>();
 
                 MeldaTro smtool = new MeldaTro();
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi sensor --full";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi sensor --full";
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
 
                 for (int i = 0; i < outputResult.Count; i++)
@@ -110,7 +110,7 @@ namespace com.Eldeto.MeldaTro
 
                 string result = "";
                 MeldaTro smtool = new MeldaTro();
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi acpi";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi acpi";
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
                 for (int i = 0; i < outputResult.Count; i++)
                 {
@@ -135,7 +135,7 @@ namespace com.Eldeto.MeldaTro
             {
                 FRUItem result = new FRUItem();
 
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi fru";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi fru";
                 MeldaTro smtool = new MeldaTro();
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
                 // Chassis fields default to "" when the reply lacks them. Board and product fields
@@ -250,28 +250,28 @@ namespace com.Eldeto.MeldaTro
             if (force || _bmclan == null)
             {
                 LanCfgItem result = new LanCfgItem();
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan ip";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan ip";
                 MeldaTro smtool1 = new MeldaTro();
                 List<string> outputResult1 = null;
                 {
                     outputResult1 = smtool1.runTELRAVOCommand(command, 3);
                 };
 
-                command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan mac";
+                command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan mac";
                 MeldaTro smtool2 = new MeldaTro();
                 List<string> outputResult2 = null;
                 {
                     outputResult2 = smtool2.runTELRAVOCommand(command, 3);
                 };
 
-                command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan gateway";
+                command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan gateway";
                 MeldaTro smtool3 = new MeldaTro();
                 List<string> outputResult3 = null;
                 {
                     outputResult3 = smtool3.runTELRAVOCommand(command, 3);
                 };
 
-                command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan netmask";
+                command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan netmask";
                 MeldaTro smtool4 = new MeldaTro();
                 List<string> outputResult4 = null;
                 {
@@ -307,7 +307,7 @@ namespace com.Eldeto.MeldaTro
         /// </summary>
         public void VERs(bool force = false)
         {
-            string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi ver";
+            string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi ver";
             MeldaTro smtool = new MeldaTro();
             List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
             for (int i = 0; i < outputResult.Count; i++)
@@ -338,7 +338,7 @@ namespace com.Eldeto.MeldaTro
                 FanItem result = new FanItem();
 
                 
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi fan";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi fan";
 
                 MeldaTro smtool = new MeldaTro();
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
@@ -404,7 +404,7 @@ namespace com.Eldeto.MeldaTro
             if (force || _nodekeys == null)
             {
                 List<NodekeyItem> result = new List<NodekeyItem>();
-                string command = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " nodekey list";
+                string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " nodekey list";
                 MeldaTro smtool = new MeldaTro();
                 List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
                 for (int i = 0; i < outputResult.Count; i++)

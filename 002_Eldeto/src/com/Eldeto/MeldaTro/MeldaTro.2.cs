@@ -69,7 +69,7 @@ namespace com.Eldeto.MeldaTro
                 // The probe goes through the local host and runs "find" over a range whose start
                 // and end are both this address, with a host mask, so at most this one device
                 // should answer.
-                string cmd = "127.0.0.1 " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " find " + this._data.IP + " " + this._data.IP + " 255.255.255.255";
+                string cmd = "127.0.0.1 " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " find " + this._data.IP + " " + this._data.IP + " 255.255.255.255";
                 // Every command line here is "address user password command"; the password is
                 // decrypted just before the call and travels as plain text in the argument string.
                 List<string> results = tool.runTELRAVOCommand(cmd, 3);
@@ -104,7 +104,7 @@ namespace com.Eldeto.MeldaTro
             {
                 List<SensorItem> list = new List<SensorItem>();
                 MeldaTro tool = new MeldaTro();
-                string str = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi sensor --full";
+                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi sensor --full";
                 List<string> results = tool.runTELRAVOCommand(str, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
@@ -157,7 +157,7 @@ namespace com.Eldeto.MeldaTro
             if (force || this._data.ACPIPowerState.Equals(""))
             {
                 string str = "";
-                string str2 = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi acpi";
+                string str2 = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi acpi";
                 List<string> results = new MeldaTro().runTELRAVOCommand(str2, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
@@ -184,7 +184,7 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._frus == null))
             {
                 FRUItem item = new FRUItem();
-                string str = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi fru";
+                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fru";
                 List<string> results = new MeldaTro().runTELRAVOCommand(str, 3);
                 item.ChassisType = "";
                 item.ChassisPartNumber = "";
@@ -270,16 +270,16 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._bmclan == null))
             {
                 LanCfgItem item = new LanCfgItem();
-                string cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi lan ip";
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi lan ip";
                 List<string> results = new List<string>();
                 results = new MeldaTro().runTELRAVOCommand(cmd, 3);
-                cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi lan mac";
+                cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi lan mac";
                 List<string> list2 = new List<string>();
                 list2 = new MeldaTro().runTELRAVOCommand(cmd, 3);
-                cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi lan gateway";
+                cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi lan gateway";
                 List<string> list3 = new List<string>();
                 list3 = new MeldaTro().runTELRAVOCommand(cmd, 3);
-                cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi lan netmask";
+                cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi lan netmask";
                 List<string> list4 = new List<string>();
                 list4 = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 foreach (string str2 in results)
@@ -309,7 +309,7 @@ namespace com.Eldeto.MeldaTro
         /// </summary>
         public void VERs(bool force = false)
         {
-            string cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi ver";
+            string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi ver";
             List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
             for (int i = 0; i < results.Count; i++)
             {
@@ -337,7 +337,7 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._fan == null))
             {
                 FanItem item = new FanItem();
-                string cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " ipmi fan";
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fan";
                 List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 item.CurrentMode = "";
                 item.SupportStandard = "false";
@@ -401,7 +401,7 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._nodekeys == null))
             {
                 List<NodekeyItem> list = new List<NodekeyItem>();
-                string cmd = this._data.IP + " " + this._data._Username + " " + AEScrypto.Decrypt(this._data._Encrypted) + " nodekey list";
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " nodekey list";
                 List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 for (int i = 0; i < results.Count; i++)
                 {

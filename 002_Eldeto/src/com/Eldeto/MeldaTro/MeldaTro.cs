@@ -200,7 +200,7 @@ namespace com.Eldeto.MeldaTro
         /// before a quote are doubled and the quote itself is escaped, so a\"b becomes "a\\\"b". A
         /// null or empty value becomes "".
         /// </summary>
-        private static string QuoteArgument(string value)
+        internal static string QuoteArgument(string value)
         {
             StringBuilder sb = new StringBuilder("\"");
             int backslashes = 0;

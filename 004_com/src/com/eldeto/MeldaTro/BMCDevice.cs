@@ -52,7 +52,7 @@ namespace com.Eldeto.MeldaTro
             {
                 bool b = false;
                 MeldaTro smcoptimt = new MeldaTro();
-                string args = "127.0.0.1 " + data._Username + " "+ AEScrypto.Decrypt(data._Encrypted) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
+                string args = "127.0.0.1 " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
                 List<string> list = smcoptimt.runTELRAVOCommand(args, 3);
                 // Cleared before probing, so a device that is not found is left with an empty
                 // Version.
@@ -86,7 +86,7 @@ namespace com.Eldeto.MeldaTro
             {
                 List<SensorItem> sis = new List<SensorItem>();
                 MeldaTro smcoptimt = new MeldaTro();
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) +" ipmi sensor --full";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) +" ipmi sensor --full";
                 var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
                 {
@@ -133,7 +133,7 @@ namespace com.Eldeto.MeldaTro
             if (force == true || data.ACPIPowerState.Equals(""))
             {
                 string _rt = "";
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi acpi";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi acpi";
                 MeldaTro smcoptimt = new MeldaTro();
                 var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
@@ -161,7 +161,7 @@ namespace com.Eldeto.MeldaTro
             if (force == true || _frus == null)
             {
                 FRUItem fru = new FRUItem();
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted)+ " ipmi fru";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted))+ " ipmi fru";
                 MeldaTro smcoptimt = new MeldaTro();
                 var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
 
@@ -232,20 +232,20 @@ namespace com.Eldeto.MeldaTro
             if (force == true || _bmclan == null)
             {
                 LanCfgItem lcg = new LanCfgItem();
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan ip";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan ip";
                 MeldaTro smcoptimt = new MeldaTro();
                 List<string> returnvalue_list = null ;
                 returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
-                args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan mac";
+                args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan mac";
                 MeldaTro smcoptimt2 = new MeldaTro();
                 List<string> returnvalue_list2 = null;
                 returnvalue_list2 = smcoptimt2.runTELRAVOCommand(args, 3);
-                args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan gateway";
+                args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan gateway";
                 MeldaTro smcoptimt3 = new MeldaTro();
                 List<string> returnvalue_list3 = null;
                 returnvalue_list3 = smcoptimt3.runTELRAVOCommand(args, 3);
 
-                args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi lan netmask";
+                args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan netmask";
                 MeldaTro smcoptimt4 = new MeldaTro();
                 List<string> returnvalue_list4 = null;
                 returnvalue_list4 = smcoptimt4.runTELRAVOCommand(args, 3);
@@ -276,7 +276,7 @@ namespace com.Eldeto.MeldaTro
         public void VERs(bool force = false)
         {
             //# ipmi version
-            string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " ipmi ver";
+            string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi ver";
             MeldaTro smcoptimt5 = new MeldaTro();
             var returnvalue_list5 = smcoptimt5.runTELRAVOCommand(args, 3);
             for (int i = 0; i < returnvalue_list5.Count; i++)
@@ -303,7 +303,7 @@ namespace com.Eldeto.MeldaTro
             if (force == true || _fan == null)
             {
                 FanItem fan = new FanItem();
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted)  + " ipmi fan";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted))  + " ipmi fan";
                 MeldaTro smcoptimt = new MeldaTro();
                 var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
                 fan.CurrentMode = "";
@@ -367,7 +367,7 @@ namespace com.Eldeto.MeldaTro
             if (force == true || _nodekeys == null)
             {
                 List<NodekeyItem> lnk = new List<NodekeyItem>();
-                string args = data.IP + " " + data._Username + " " + AEScrypto.Decrypt(data._Encrypted) + " nodekey list";
+                string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " nodekey list";
                 MeldaTro smcoptimt = new MeldaTro();
                 var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
