@@ -65,7 +65,6 @@ namespace Eldeto.BIN.PSLibrary
 
         public bool API(string uri, out string response)
         {
-
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
             _webRequest.Headers["Authorization"] = "Bearer " + Token;
@@ -102,7 +101,6 @@ namespace Eldeto.BIN.PSLibrary
             location = "";
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
-
 
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
@@ -167,7 +165,6 @@ namespace Eldeto.BIN.PSLibrary
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundaryBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + formDataBoundary + "\r\n");
 
-
             HttpWebRequest _webRequest = (HttpWebRequest)WebRequest.Create(uri);
             _webRequest.ContentType = "multipart/form-data; boundary=" + formDataBoundary;
             _webRequest.Method = "PUT";
@@ -228,7 +225,6 @@ namespace Eldeto.BIN.PSLibrary
         public bool API2Request(string uri, out string response, out string location, out string resultURL)
         {
             string jsontext = "";
-
 
             WebRequest _webRequest = WebRequest.Create(uri);
             _webRequest.Method = "GET";
@@ -413,7 +409,6 @@ namespace Eldeto.BIN.PSLibrary
             string postData = "grant_type=client_credentials&username=" + this.Usr + "&password=" + this.Pwd;
             byte[] data = encoding.GetBytes(postData);
             string url = "https://" + IP + ":" + Port + "/SSMWeb/api/oauth/token";
-
 
             WebRequest _webRequest = WebRequest.Create(url);
             _webRequest.Method = "POST";
