@@ -406,7 +406,7 @@ namespace Eldeto.BIN.PSLibrary
                 return "";
             }
             ASCIIEncoding encoding = new ASCIIEncoding();
-            string postData = "grant_type=client_credentials&username=" + this.Usr + "&password=" + this.Pwd;
+            string postData = "grant_type=client_credentials&username=" + Uri.EscapeDataString(this.Usr) + "&password=" + Uri.EscapeDataString(this.Pwd);
             byte[] data = encoding.GetBytes(postData);
             string url = "https://" + IP + ":" + Port + "/SSMWeb/api/oauth/token";
 
