@@ -145,12 +145,12 @@ namespace Eldeto.BIN.MPInstaller
             // Any argument count other than one, or an unknown word, exits silently. The
             // comparison is ordinal and case-sensitive, so "Install" is ignored.
             if (args.Length == 1)
-                if (args[0].ToString().Equals("install"))
+                if (args[0].Equals("install"))
                 {
                     importMP();
                     return;
                 }
-                else if (args[0].ToString().Equals("remove"))
+                else if (args[0].Equals("remove"))
                 {
                     removeMP();
                     return;
