@@ -20,9 +20,9 @@ namespace com.Eldeto.MeldaTro
             if (force)
             {
                 bool result = false;
-                MeldaTro smtool = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 string command = "127.0.0.1 " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
                 // Cleared first so a device that stops answering does not keep its earlier version
                 // string.
                 data.Version = "";
@@ -55,9 +55,9 @@ namespace com.Eldeto.MeldaTro
             {
                 List<SensorItem> result = new List<SensorItem>();
 
-                MeldaTro smtool = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi sensor --full";
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
 
                 for (int i = 0; i < outputResult.Count; i++)
                 {
@@ -109,9 +109,9 @@ namespace com.Eldeto.MeldaTro
             {
 
                 string result = "";
-                MeldaTro smtool = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi acpi";
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
                 for (int i = 0; i < outputResult.Count; i++)
                 {
                     // Only the text between the first and second colon is kept: "ACPI Power Status
@@ -136,8 +136,8 @@ namespace com.Eldeto.MeldaTro
                 FRUItem result = new FRUItem();
 
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi fru";
-                MeldaTro smtool = new MeldaTro();
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                MeldaTro tool = new MeldaTro();
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
                 // Chassis fields default to "" when the reply lacks them. Board and product fields
                 // are left unset instead.
                 result.ChassisType = "";
@@ -251,31 +251,31 @@ namespace com.Eldeto.MeldaTro
             {
                 LanCfgItem result = new LanCfgItem();
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan ip";
-                MeldaTro smtool1 = new MeldaTro();
+                MeldaTro tool1 = new MeldaTro();
                 List<string> outputResult1 = null;
                 {
-                    outputResult1 = smtool1.runTELRAVOCommand(command, 3);
+                    outputResult1 = tool1.runTELRAVOCommand(command, 3);
                 };
 
                 command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan mac";
-                MeldaTro smtool2 = new MeldaTro();
+                MeldaTro tool2 = new MeldaTro();
                 List<string> outputResult2 = null;
                 {
-                    outputResult2 = smtool2.runTELRAVOCommand(command, 3);
+                    outputResult2 = tool2.runTELRAVOCommand(command, 3);
                 };
 
                 command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan gateway";
-                MeldaTro smtool3 = new MeldaTro();
+                MeldaTro tool3 = new MeldaTro();
                 List<string> outputResult3 = null;
                 {
-                    outputResult3 = smtool3.runTELRAVOCommand(command, 3);
+                    outputResult3 = tool3.runTELRAVOCommand(command, 3);
                 };
 
                 command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan netmask";
-                MeldaTro smtool4 = new MeldaTro();
+                MeldaTro tool4 = new MeldaTro();
                 List<string> outputResult4 = null;
                 {
-                    outputResult4 = smtool4.runTELRAVOCommand(command, 3);
+                    outputResult4 = tool4.runTELRAVOCommand(command, 3);
                 };
 
                 // Each loop keeps only the last output line of its command. An empty output leaves
@@ -308,8 +308,8 @@ namespace com.Eldeto.MeldaTro
         public void VERs(bool force = false)
         {
             string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi ver";
-            MeldaTro smtool = new MeldaTro();
-            List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+            MeldaTro tool = new MeldaTro();
+            List<string> outputResult = tool.runTELRAVOCommand(command, 3);
             for (int i = 0; i < outputResult.Count; i++)
             {
                 if (i >= 0 && !outputResult[i].Equals("") && !outputResult[i].Contains("Can't"))
@@ -340,8 +340,8 @@ namespace com.Eldeto.MeldaTro
                 
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi fan";
 
-                MeldaTro smtool = new MeldaTro();
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                MeldaTro tool = new MeldaTro();
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
                 // Support flags are the strings "true" and "false", not booleans. They start as
                 // "false", so modes absent from the reply read as unsupported.
                 result.CurrentMode = "";
@@ -405,8 +405,8 @@ namespace com.Eldeto.MeldaTro
             {
                 List<NodekeyItem> result = new List<NodekeyItem>();
                 string command = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " nodekey list";
-                MeldaTro smtool = new MeldaTro();
-                List<string> outputResult = smtool.runTELRAVOCommand(command, 3);
+                MeldaTro tool = new MeldaTro();
+                List<string> outputResult = tool.runTELRAVOCommand(command, 3);
                 for (int i = 0; i < outputResult.Count; i++)
                 {
                     // This exact line ends parsing and leaves the list empty; any lines after it
