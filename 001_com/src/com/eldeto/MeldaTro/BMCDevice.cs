@@ -63,33 +63,33 @@ namespace com.Eldeto.MeldaTro
                 {
                     if (i >= 4 && !outputResult[i].Equals("") && !outputResult[i].Contains("Can't"))
                     {
-                        string[] cloumnsValue = outputResult[i].Split('|');
+                        string[] columnsValue = outputResult[i].Split('|');
 
                         SensorItem sensorItem = new SensorItem();
                         // Ten '|' fields carry the four threshold columns in fields 5 to 8; six
                         // fields carry none. Name and Sensor both take field 3. Any other field
                         // count still adds an item whose fields are left unset.
-                        if (cloumnsValue.Count() == 10)
+                        if (columnsValue.Count() == 10)
                         {
-                            sensorItem.Name = cloumnsValue[3];
-                            sensorItem.SensorStatus = cloumnsValue[0];
-                            sensorItem.SensorID = cloumnsValue[1];
-                            sensorItem.SensorNum = cloumnsValue[2];
-                            sensorItem.Sensor = cloumnsValue[3];
-                            sensorItem.Reading = cloumnsValue[4];
-                            sensorItem.LowNR = cloumnsValue[5];
-                            sensorItem.LowCT = cloumnsValue[6];
-                            sensorItem.HighCT = cloumnsValue[7];
-                            sensorItem.HighNR = cloumnsValue[8];
+                            sensorItem.Name = columnsValue[3];
+                            sensorItem.SensorStatus = columnsValue[0];
+                            sensorItem.SensorID = columnsValue[1];
+                            sensorItem.SensorNum = columnsValue[2];
+                            sensorItem.Sensor = columnsValue[3];
+                            sensorItem.Reading = columnsValue[4];
+                            sensorItem.LowNR = columnsValue[5];
+                            sensorItem.LowCT = columnsValue[6];
+                            sensorItem.HighCT = columnsValue[7];
+                            sensorItem.HighNR = columnsValue[8];
                         }
-                        else if (cloumnsValue.Count() == 6)
+                        else if (columnsValue.Count() == 6)
                         {
-                            sensorItem.Name = cloumnsValue[3];
-                            sensorItem.SensorStatus = cloumnsValue[0];
-                            sensorItem.SensorID = cloumnsValue[1];
-                            sensorItem.SensorNum = cloumnsValue[2];
-                            sensorItem.Sensor = cloumnsValue[3];
-                            sensorItem.Reading = cloumnsValue[4];
+                            sensorItem.Name = columnsValue[3];
+                            sensorItem.SensorStatus = columnsValue[0];
+                            sensorItem.SensorID = columnsValue[1];
+                            sensorItem.SensorNum = columnsValue[2];
+                            sensorItem.Sensor = columnsValue[3];
+                            sensorItem.Reading = columnsValue[4];
                         };
                         result.Add(sensorItem);
                     }
