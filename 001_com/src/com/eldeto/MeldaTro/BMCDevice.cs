@@ -355,7 +355,7 @@ namespace com.Eldeto.MeldaTro
                 {
                     if (i >= 0 && !outputResult[i].Equals("") && !outputResult[i].Contains("Can't"))
                     {
-                        String lowerString = outputResult[i].ToString().ToLower();
+                        String lowerString = outputResult[i].ToLower();
                         // The mode line is found case-insensitively. Its value is taken only when
                         // the line holds exactly one bracket pair. For example, "Current fan speed
                         // mode is [Optimal]" gives "Optimal", untrimmed.

@@ -94,7 +94,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("meldatro", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
         /// <summary>
@@ -188,7 +188,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("meldatro", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }
