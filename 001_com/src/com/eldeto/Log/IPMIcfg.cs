@@ -50,29 +50,29 @@ namespace com.Eldeto.Log
                     {
                         MemoryStream cfg;
                         AEScrypto.LoadFileAndDecrypt(MyLog.IPMICfgFile, out cfg);
-                        StreamReader IPMIcfg = new StreamReader(cfg);
+                        StreamReader reader = new StreamReader(cfg);
                         try
                         {
                             //读取buffer数据  
                             _items.Clear();
-                            while (IPMIcfg.Peek() >= 0)
+                            while (reader.Peek() >= 0)
                             {
                                 // Each line is "address;version;user;encrypted password". Field 0
                                 // serves as both Name and IP.
-                                string[] cold = IPMIcfg.ReadLine().Split(';');
+                                string[] fields = reader.ReadLine().Split(';');
                                 IPMIItem item = new IPMIItem();
-                                item.Name = cold[0];
-                                item.IP = cold[0];
-                                item.Version = cold[1];
-                                item._Username = cold[2];
-                                item._Encrypted = cold[3];
+                                item.Name = fields[0];
+                                item.IP = fields[0];
+                                item.Version = fields[1];
+                                item._Username = fields[2];
+                                item._Encrypted = fields[3];
 
                                 _items.Add(item);
                             }
                         }
                         finally
                         {
-                            IPMIcfg.Close();
+                            reader.Close();
                         }
                     };
                 }
