@@ -53,7 +53,7 @@ namespace com.Eldeto.Log
                 // and Timer messages are dropped by default.
                 if (!int.TryParse(ReadReg("errLevel"), out _DebugLevel))
                 {
-                    return _DebugLevel = 3;
+                    return _DebugLevel = (int)LogLevel.Information;
                 }
                 return _DebugLevel;
             }
@@ -191,7 +191,7 @@ namespace com.Eldeto.Log
                             };
                         }
                     }
-                    else if (DebugModule.ToLower().Contains(module.ToLower()) || (int)lv <= 1)
+                    else if (DebugModule.ToLower().Contains(module.ToLower()) || (int)lv <= (int)LogLevel.Error)
                     {
                         if ((int)lv <= DebugLevel)
                         {
