@@ -73,22 +73,22 @@ namespace com.Eldeto.MeldaTro
         {
             try
             {
-                List<Thread> threadss = new List<Thread>();
+                List<Thread> threads = new List<Thread>();
                 foreach (BMCDevice dev in BMCs)
                 {
-                    Thread threads = new Thread(delegate()
+                    Thread thread = new Thread(delegate()
                     {
                         dev.Active(true);
                     });
-                    threads.Start();
-                    threadss.Add(threads);
+                    thread.Start();
+                    threads.Add(thread);
                 };
-                foreach (var reatl in threadss)
+                foreach (var thread in threads)
                 {
                     // Each Join waits up to 60 s, one after another, so the total wait can reach
                     // 60 s per device. A thread that times out keeps running and may set its flag
                     // after this returns.
-                    reatl.Join(60000);
+                    thread.Join(60000);
                 }
 
             }
@@ -106,83 +106,83 @@ namespace com.Eldeto.MeldaTro
         {
             try
             {
-                List<Thread> threadss = new List<Thread>();
+                List<Thread> threads = new List<Thread>();
                 foreach (BMCDevice dev in BMCs)
                 {
                     if (dev.Active())
                     {
                         if (datatype.Equals("sensor"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.Sensors(force);
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("acpipower"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.ACPIPowerState(force);
 
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("fru"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.FRUs(force);
 
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("lan"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.BMCLan(force);
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("version"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.VERs(force);
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("fan"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.Fan(force);
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("nodekey"))
                         {
-                            Thread threads = new Thread(delegate()
+                            Thread thread = new Thread(delegate()
                             {
                                 dev.NODEKEYs(force);
                             });
-                            threads.Start();
-                            threadss.Add(threads);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                     }
                 };
-                foreach (var reatl in threadss)
+                foreach (var thread in threads)
                 {
                     // Same 60 s per-thread wait as in init. Threads still running after it may
                     // fill the device caches later.
-                    reatl.Join(60000);
+                    thread.Join(60000);
                 }
 
             }
