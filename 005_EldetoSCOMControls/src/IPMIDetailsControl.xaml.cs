@@ -84,7 +84,7 @@ namespace Eldeto.SCOM.Controls {
 
 
             pgBMCSetting.Visibility = Visibility.Collapsed;
-            pgUsers.Visibility = Visibility.Collapsed;
+            pgFRU.Visibility = Visibility.Collapsed;
             cvGrids.Visibility = Visibility.Collapsed;
 
         }
@@ -129,7 +129,7 @@ namespace Eldeto.SCOM.Controls {
                     pgSensor.Visibility = Visibility.Collapsed;
                     pgIPMI.Visibility = Visibility.Collapsed;
                     pgBMCSetting.Visibility = Visibility.Collapsed;
-                    pgUsers.Visibility = Visibility.Collapsed;
+                    pgFRU.Visibility = Visibility.Collapsed;
 
 
                     // The outer grid is made visible only by the device-details handler. If that
@@ -392,7 +392,7 @@ namespace Eldeto.SCOM.Controls {
                             BPN.Text = info.BoardProductName;
                             BS.Text = info.BoardSerialNumber;
                             BP.Text = info.BoardPartNumber;
-                            pgUsers.Visibility = Visibility.Visible;
+                            pgFRU.Visibility = Visibility.Visible;
 
                         }
                     }
