@@ -81,7 +81,7 @@ namespace Eldeto.SCOM.Controls
 
             this.pgBMCSetting.Visibility = System.Windows.Visibility.Collapsed;
 
-            this.pgUsers.Visibility = System.Windows.Visibility.Collapsed;
+            this.pgFRU.Visibility = System.Windows.Visibility.Collapsed;
 
             this.cvGrids.Visibility = System.Windows.Visibility.Collapsed;
         }
@@ -346,7 +346,7 @@ namespace Eldeto.SCOM.Controls
                             this.BS.Text = item.BoardSerialNumber;
                             this.BP.Text = item.BoardPartNumber;
 
-                            this.pgUsers.Visibility = System.Windows.Visibility.Visible;
+                            this.pgFRU.Visibility = System.Windows.Visibility.Visible;
                         }
 
                     }
@@ -420,7 +420,7 @@ namespace Eldeto.SCOM.Controls
 
                     this.pgBMCSetting.Visibility = System.Windows.Visibility.Collapsed;
 
-                    this.pgUsers.Visibility = System.Windows.Visibility.Collapsed;
+                    this.pgFRU.Visibility = System.Windows.Visibility.Collapsed;
 
                     this.cvGrids.Visibility = System.Windows.Visibility.Collapsed;
 
