@@ -174,35 +174,35 @@ namespace Eldeto.SCOM.Controls {
 
                     // Single quotes are doubled so the value stays inside the string literal. For
                     // example, a'b becomes 'a''b'. A null GUID turns into an empty literal.
-                    string qList = "[Eldeto.Server.IPMI.Device].[IP]='" + (_guid ?? string.Empty).Replace("'", "''") + "'";
+                    string queryString = "[Eldeto.Server.IPMI.Device].[IP]='" + (_guid ?? string.Empty).Replace("'", "''") + "'";
 
                     var commandIPMIDetails = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandIPMIDetails.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
-                    commandIPMIDetails.Parameters.Add("QueryString", qList);
+                    commandIPMIDetails.Parameters.Add("QueryString", queryString);
                     commandIPMIDetails.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandIPMIDetails);
 
                     var commandFan = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFan.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
-                    commandFan.Parameters.Add("QueryString", qList);
+                    commandFan.Parameters.Add("QueryString", queryString);
                     commandFan.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFan);
 
                     var commandLanCfg = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandLanCfg.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
-                    commandLanCfg.Parameters.Add("QueryString", qList);
+                    commandLanCfg.Parameters.Add("QueryString", queryString);
                     commandLanCfg.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandLanCfg);
 
                     var commandFRU = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFRU.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
-                    commandFRU.Parameters.Add("QueryString", qList);
+                    commandFRU.Parameters.Add("QueryString", queryString);
                     commandFRU.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFRU);
 
                     var commandSensors = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandSensors.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
-                    commandSensors.Parameters.Add("QueryString", qList);
+                    commandSensors.Parameters.Add("QueryString", queryString);
                     commandSensors.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandSensors);
                 }
