@@ -135,36 +135,36 @@ namespace Eldeto.SCOM.Controls
                 
                 // All five queries use the same filter and run concurrently, so handlers may
                 // complete in any order and none may assume another has finished.
-                AsyncDataCommand<string> command0 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command0.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
-                command0.Parameters.Add("QueryString", qs);
-                command0.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
+                AsyncDataCommand<string> commandIPMIDetails = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandIPMIDetails.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
+                commandIPMIDetails.Parameters.Add("QueryString", qs);
+                commandIPMIDetails.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
 
-                Gateway.ExecuteAsync(command0);
+                Gateway.ExecuteAsync(commandIPMIDetails);
                 
-                AsyncDataCommand<string> command1 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command1.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
-                command1.Parameters.Add("QueryString", qs);
-                command1.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command1);
+                AsyncDataCommand<string> commandFan = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandFan.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
+                commandFan.Parameters.Add("QueryString", qs);
+                commandFan.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandFan);
 
-                AsyncDataCommand<string> command2 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command2.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
-                command2.Parameters.Add("QueryString", qs);
-                command2.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
-                this.Gateway.ExecuteAsync(command2);
+                AsyncDataCommand<string> commandLanCfg = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandLanCfg.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
+                commandLanCfg.Parameters.Add("QueryString", qs);
+                commandLanCfg.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
+                this.Gateway.ExecuteAsync(commandLanCfg);
 
-                AsyncDataCommand<string> command3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command3.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
-                command3.Parameters.Add("QueryString", qs);
-                command3.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command3);
+                AsyncDataCommand<string> commandFRU = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandFRU.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
+                commandFRU.Parameters.Add("QueryString", qs);
+                commandFRU.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandFRU);
 
-                AsyncDataCommand<string> command4 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command4.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
-                command4.Parameters.Add("QueryString", qs);
-                command4.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command4);
+                AsyncDataCommand<string> commandSensors = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandSensors.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
+                commandSensors.Parameters.Add("QueryString", qs);
+                commandSensors.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandSensors);
             }
         }
 
