@@ -273,7 +273,7 @@ namespace Eldeto.SCOM.Controls {
                 }
                 catch (Exception e) {
                     // Exceptions here go to the in-memory list only, not to the log file.
-                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + e.Message);
                 }
             }
             else {
@@ -282,7 +282,7 @@ namespace Eldeto.SCOM.Controls {
                 tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                 tbMessage.Text = "Not Available";
                 cvGrids.Visibility = Visibility.Collapsed;
-                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message);
             }
         }
         /// <summary>
@@ -326,11 +326,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -360,11 +360,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
         /// <summary>
@@ -399,11 +399,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetFRUCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetFRUCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -419,11 +419,11 @@ namespace Eldeto.SCOM.Controls {
                     }
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetSensorsCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetSensorsCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message);
             }
             // Runs on success and on error, so a failed query still shows the sensor tab with only
             // its header row. The property then holds the same list object that RunQuery clears on
