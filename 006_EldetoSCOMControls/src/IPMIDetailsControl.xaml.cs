@@ -218,7 +218,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + ex.Message);
                 }
             }
             else
@@ -231,7 +231,7 @@ namespace Eldeto.SCOM.Controls
                 tbMessage.Text = "Not Available";
                 this.cvGrids.Visibility = System.Windows.Visibility.Hidden;
 
-                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -276,12 +276,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -312,12 +312,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -354,12 +354,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetFRUCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetFRUCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message);
             }
 
             // The FRU and sensor queries finish in no fixed order, so both handlers rebuild the
@@ -381,12 +381,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetSensorsCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetSensorsCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message);
             }
 
             // This runs even on error or an empty result, so the Sensors tab then appears holding
@@ -490,7 +490,7 @@ namespace Eldeto.SCOM.Controls
                     // Exceptions are logged and not rethrown, so a bad record can leave the panel
                     // partly updated.
                     MyLog.writeLog("IPMIStatus", "Exception " + Environment.NewLine + ex.StackTrace +
-                                " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                                " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 }
             }
         }
@@ -542,7 +542,7 @@ namespace Eldeto.SCOM.Controls
                     // Exceptions are logged and not rethrown, so the sensor table can be left
                     // partly built.
                     MyLog.writeLog("IPMISensors", "Exception " + Environment.NewLine + ex.StackTrace +
-                                " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                                " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 }
             }
         }
