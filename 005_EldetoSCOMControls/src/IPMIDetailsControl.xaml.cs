@@ -326,11 +326,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message);
+                    errors.Add("OnGetFanCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
+                errors.Add("OnGetFanCommandComplete error:" + args.Error.Message);
             }
         }
 
