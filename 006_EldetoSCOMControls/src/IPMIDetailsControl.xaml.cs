@@ -276,12 +276,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message);
+                    errors.Add("OnGetFanCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
+                errors.Add("OnGetFanCommandComplete error:" + args.Error.Message);
             }
         }
 
