@@ -636,9 +636,6 @@ namespace Eldeto.SCOM.Controls
             TextBlock tb = new TextBlock();
             tb.FontWeight = FontWeights.Bold;
             tb.Text = "State";
-            Image img = new Image();
-            img.Width = 16;
-            img.Height = 16;
 
             StackPanel stk = new StackPanel();
             stk.Orientation = Orientation.Horizontal;
