@@ -84,7 +84,7 @@ namespace Eldeto.SCOM.Controls {
 
 
             pgBMCSetting.Visibility = Visibility.Collapsed;
-            pgUsers.Visibility = Visibility.Collapsed;
+            pgFRU.Visibility = Visibility.Collapsed;
             cvGrids.Visibility = Visibility.Collapsed;
 
         }
@@ -129,7 +129,7 @@ namespace Eldeto.SCOM.Controls {
                     pgSensor.Visibility = Visibility.Collapsed;
                     pgIPMI.Visibility = Visibility.Collapsed;
                     pgBMCSetting.Visibility = Visibility.Collapsed;
-                    pgUsers.Visibility = Visibility.Collapsed;
+                    pgFRU.Visibility = Visibility.Collapsed;
 
 
                     // The outer grid is made visible only by the device-details handler. If that
@@ -174,35 +174,35 @@ namespace Eldeto.SCOM.Controls {
 
                     // Single quotes are doubled so the value stays inside the string literal. For
                     // example, a'b becomes 'a''b'. A null GUID turns into an empty literal.
-                    string qList = "[Eldeto.Server.IPMI.Device].[IP]='" + (_guid ?? string.Empty).Replace("'", "''") + "'";
+                    string queryString = "[Eldeto.Server.IPMI.Device].[IP]='" + (_guid ?? string.Empty).Replace("'", "''") + "'";
 
                     var commandIPMIDetails = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandIPMIDetails.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
-                    commandIPMIDetails.Parameters.Add("QueryString", qList);
+                    commandIPMIDetails.Parameters.Add("QueryString", queryString);
                     commandIPMIDetails.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandIPMIDetails);
 
                     var commandFan = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFan.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
-                    commandFan.Parameters.Add("QueryString", qList);
+                    commandFan.Parameters.Add("QueryString", queryString);
                     commandFan.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFan);
 
                     var commandLanCfg = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandLanCfg.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
-                    commandLanCfg.Parameters.Add("QueryString", qList);
+                    commandLanCfg.Parameters.Add("QueryString", queryString);
                     commandLanCfg.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandLanCfg);
 
                     var commandFRU = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandFRU.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
-                    commandFRU.Parameters.Add("QueryString", qList);
+                    commandFRU.Parameters.Add("QueryString", queryString);
                     commandFRU.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandFRU);
 
                     var commandSensors = new AsyncDataCommand<String>(GetDataObjectsQuery);
                     commandSensors.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
-                    commandSensors.Parameters.Add("QueryString", qList);
+                    commandSensors.Parameters.Add("QueryString", queryString);
                     commandSensors.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
                     Gateway.ExecuteAsync<String>(commandSensors);
                 }
@@ -273,7 +273,7 @@ namespace Eldeto.SCOM.Controls {
                 }
                 catch (Exception e) {
                     // Exceptions here go to the in-memory list only, not to the log file.
-                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + e.Message);
                 }
             }
             else {
@@ -282,7 +282,7 @@ namespace Eldeto.SCOM.Controls {
                 tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
                 tbMessage.Text = "Not Available";
                 cvGrids.Visibility = Visibility.Collapsed;
-                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message);
             }
         }
         /// <summary>
@@ -326,11 +326,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetFanCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFanCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -360,11 +360,11 @@ namespace Eldeto.SCOM.Controls {
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
         /// <summary>
@@ -392,18 +392,18 @@ namespace Eldeto.SCOM.Controls {
                             BPN.Text = info.BoardProductName;
                             BS.Text = info.BoardSerialNumber;
                             BP.Text = info.BoardPartNumber;
-                            pgUsers.Visibility = Visibility.Visible;
+                            pgFRU.Visibility = Visibility.Visible;
 
                         }
                     }
 
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetFRUCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetFRUCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -419,11 +419,11 @@ namespace Eldeto.SCOM.Controls {
                     }
                 }
                 catch (Exception e) {
-                    errors.Add("OnGetSensorsCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetSensorsCommandComplete exception:" + e.Message);
                 }
             }
             else {
-                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message);
             }
             // Runs on success and on error, so a failed query still shows the sensor tab with only
             // its header row. The property then holds the same list object that RunQuery clears on

@@ -81,7 +81,7 @@ namespace Eldeto.SCOM.Controls
 
             this.pgBMCSetting.Visibility = System.Windows.Visibility.Collapsed;
 
-            this.pgUsers.Visibility = System.Windows.Visibility.Collapsed;
+            this.pgFRU.Visibility = System.Windows.Visibility.Collapsed;
 
             this.cvGrids.Visibility = System.Windows.Visibility.Collapsed;
         }
@@ -135,36 +135,36 @@ namespace Eldeto.SCOM.Controls
                 
                 // All five queries use the same filter and run concurrently, so handlers may
                 // complete in any order and none may assume another has finished.
-                AsyncDataCommand<string> command0 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command0.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
-                command0.Parameters.Add("QueryString", qs);
-                command0.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
+                AsyncDataCommand<string> commandIPMIDetails = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandIPMIDetails.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Device");
+                commandIPMIDetails.Parameters.Add("QueryString", qs);
+                commandIPMIDetails.CommandCompleted += (s, a) => { if (query == queryCount) OnGetIPMIDetailsCommandComplete(s, a); };
 
-                Gateway.ExecuteAsync(command0);
+                Gateway.ExecuteAsync(commandIPMIDetails);
                 
-                AsyncDataCommand<string> command1 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command1.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
-                command1.Parameters.Add("QueryString", qs);
-                command1.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command1);
+                AsyncDataCommand<string> commandFan = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandFan.Parameters.Add("ClassString", "Eldeto.Server.IPMI.Fan");
+                commandFan.Parameters.Add("QueryString", qs);
+                commandFan.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFanCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandFan);
 
-                AsyncDataCommand<string> command2 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command2.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
-                command2.Parameters.Add("QueryString", qs);
-                command2.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
-                this.Gateway.ExecuteAsync(command2);
+                AsyncDataCommand<string> commandLanCfg = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandLanCfg.Parameters.Add("ClassString", "Eldeto.Server.IPMI.LanCfg");
+                commandLanCfg.Parameters.Add("QueryString", qs);
+                commandLanCfg.CommandCompleted += (s, a) => { if (query == queryCount) OnGetLanCfgCommandComplete(s, a); };
+                this.Gateway.ExecuteAsync(commandLanCfg);
 
-                AsyncDataCommand<string> command3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command3.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
-                command3.Parameters.Add("QueryString", qs);
-                command3.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command3);
+                AsyncDataCommand<string> commandFRU = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandFRU.Parameters.Add("ClassString", "Eldeto.Server.IPMI.FRU");
+                commandFRU.Parameters.Add("QueryString", qs);
+                commandFRU.CommandCompleted += (s, a) => { if (query == queryCount) OnGetFRUCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandFRU);
 
-                AsyncDataCommand<string> command4 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                command4.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
-                command4.Parameters.Add("QueryString", qs);
-                command4.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
-                Gateway.ExecuteAsync(command4);
+                AsyncDataCommand<string> commandSensors = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                commandSensors.Parameters.Add("ClassString", "Eldeto.Server.TELRAVOSensor");
+                commandSensors.Parameters.Add("QueryString", qs);
+                commandSensors.CommandCompleted += (s, a) => { if (query == queryCount) OnGetSensorsCommandComplete(s, a); };
+                Gateway.ExecuteAsync(commandSensors);
             }
         }
 
@@ -218,7 +218,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetIPMIDetailsCommandComplete exception:" + ex.Message);
                 }
             }
             else
@@ -231,7 +231,7 @@ namespace Eldeto.SCOM.Controls
                 tbMessage.Text = "Not Available";
                 this.cvGrids.Visibility = System.Windows.Visibility.Hidden;
 
-                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetIPMIDetailsCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -276,12 +276,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetFanCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFanCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -312,12 +312,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetLanCfgCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetLanCfgCommandComplete error:" + args.Error.Message);
             }
         }
 
@@ -346,7 +346,7 @@ namespace Eldeto.SCOM.Controls
                             this.BS.Text = item.BoardSerialNumber;
                             this.BP.Text = item.BoardPartNumber;
 
-                            this.pgUsers.Visibility = System.Windows.Visibility.Visible;
+                            this.pgFRU.Visibility = System.Windows.Visibility.Visible;
                         }
 
                     }
@@ -354,12 +354,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetFRUCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetFRUCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetFRUCommandComplete error:" + args.Error.Message);
             }
 
             // The FRU and sensor queries finish in no fixed order, so both handlers rebuild the
@@ -381,12 +381,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    errors.Add("OnGetSensorsCommandComplete exception:" + ex.Message.ToString());
+                    errors.Add("OnGetSensorsCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetSensorsCommandComplete error:" + args.Error.Message);
             }
 
             // This runs even on error or an empty result, so the Sensors tab then appears holding
@@ -420,7 +420,7 @@ namespace Eldeto.SCOM.Controls
 
                     this.pgBMCSetting.Visibility = System.Windows.Visibility.Collapsed;
 
-                    this.pgUsers.Visibility = System.Windows.Visibility.Collapsed;
+                    this.pgFRU.Visibility = System.Windows.Visibility.Collapsed;
 
                     this.cvGrids.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -490,7 +490,7 @@ namespace Eldeto.SCOM.Controls
                     // Exceptions are logged and not rethrown, so a bad record can leave the panel
                     // partly updated.
                     MyLog.writeLog("IPMIStatus", "Exception " + Environment.NewLine + ex.StackTrace +
-                                " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                                " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 }
             }
         }
@@ -542,7 +542,7 @@ namespace Eldeto.SCOM.Controls
                     // Exceptions are logged and not rethrown, so the sensor table can be left
                     // partly built.
                     MyLog.writeLog("IPMISensors", "Exception " + Environment.NewLine + ex.StackTrace +
-                                " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                                " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 }
             }
         }
@@ -636,9 +636,6 @@ namespace Eldeto.SCOM.Controls
             TextBlock tb = new TextBlock();
             tb.FontWeight = FontWeights.Bold;
             tb.Text = "State";
-            Image img = new Image();
-            img.Width = 16;
-            img.Height = 16;
 
             StackPanel stk = new StackPanel();
             stk.Orientation = Orientation.Horizontal;
