@@ -106,23 +106,23 @@ namespace Eldeto.SCOM.Controls
                 // "[Eldeto.Server.SSM].[IP]='A' And [Eldeto.Server.SSM.Host].[HostOID]='B'".
                 // Parts after the second are ignored.
                 String query = "[Eldeto.Server.SSM].[IP]='" + HostGUID[0] + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + HostGUID[1] + "'";
-                var gwc1 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                gwc1.Parameters.Add("ClassString", "Eldeto.Server.SSM.Host");
-                gwc1.Parameters.Add("QueryString", query);
-                gwc1.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetHostStatusCommandComplete);
-                Gateway.ExecuteAsync(gwc1);
+                var hostStatusCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                hostStatusCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM.Host");
+                hostStatusCommand.Parameters.Add("QueryString", query);
+                hostStatusCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetHostStatusCommandComplete);
+                Gateway.ExecuteAsync(hostStatusCommand);
                 ///////////////////////////////////////////////////////////////////////////////////////////////////////////
-                var gwc2 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                gwc2.Parameters.Add("ClassString", "Eldeto.Server.SSM.Service");
-                gwc2.Parameters.Add("QueryString", query);
-                gwc2.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetServiceStatusCommandComplete);
-                Gateway.ExecuteAsync(gwc2);
+                var serviceStatusCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                serviceStatusCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM.Service");
+                serviceStatusCommand.Parameters.Add("QueryString", query);
+                serviceStatusCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetServiceStatusCommandComplete);
+                Gateway.ExecuteAsync(serviceStatusCommand);
                 ///////////////////////////////////////////////////////////////////////////////////////////////////////////
-                var gwc4 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                gwc4.Parameters.Add("ClassString", "Eldeto.Server.NodePK");
-                gwc4.Parameters.Add("QueryString", query);
-                gwc4.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetLicenseCommandComplete);
-                Gateway.ExecuteAsync(gwc4);
+                var licenseCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                licenseCommand.Parameters.Add("ClassString", "Eldeto.Server.NodePK");
+                licenseCommand.Parameters.Add("QueryString", query);
+                licenseCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetLicenseCommandComplete);
+                Gateway.ExecuteAsync(licenseCommand);
 
             }
         }
@@ -152,11 +152,11 @@ namespace Eldeto.SCOM.Controls
                     if (hostitem != null && serviceitems != null)
                     {
                         String query = "[Eldeto.Server.SSM].[IP]='" + hostitem.SSMAddress + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + hostitem.HostOID + "'";
-                        var gwc3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                        gwc3.Parameters.Add("ClassString", "Eldeto.Server.Event");
-                        gwc3.Parameters.Add("QueryString", query);
-                        gwc3.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetEventsCommandComplete);
-                        Gateway.ExecuteAsync(gwc3);
+                        var eventsCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                        eventsCommand.Parameters.Add("ClassString", "Eldeto.Server.Event");
+                        eventsCommand.Parameters.Add("QueryString", query);
+                        eventsCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetEventsCommandComplete);
+                        Gateway.ExecuteAsync(eventsCommand);
                     }
                 }
                 catch (Exception ex)
@@ -202,11 +202,11 @@ namespace Eldeto.SCOM.Controls
                         // The events query is built from the deserialized host's SSMAddress and
                         // HostOID, not from the GUID parts used by the other three queries.
                         String query = "[Eldeto.Server.SSM].[IP]='" + hostitem.SSMAddress + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + hostitem.HostOID + "'";
-                        var gwc3 = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
-                        gwc3.Parameters.Add("ClassString", "Eldeto.Server.Event");
-                        gwc3.Parameters.Add("QueryString", query);
-                        gwc3.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetEventsCommandComplete);
-                        Gateway.ExecuteAsync(gwc3);
+                        var eventsCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
+                        eventsCommand.Parameters.Add("ClassString", "Eldeto.Server.Event");
+                        eventsCommand.Parameters.Add("QueryString", query);
+                        eventsCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetEventsCommandComplete);
+                        Gateway.ExecuteAsync(eventsCommand);
                     }
                 }
                 catch (Exception ex)
