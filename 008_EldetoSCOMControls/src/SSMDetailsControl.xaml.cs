@@ -100,14 +100,14 @@ namespace Eldeto.SCOM.Controls
         private void OnGetSSMCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<String>> args)
         {
             // Collects the raw strings and error text; nothing in this method reads it back.
-            List<String> foobar = new List<string>();
+            List<String> results = new List<string>();
             if (args.Error == null)
             {
                 try
                 {
                     foreach (String s in args.Result)
                     {
-                        foobar.Add(s);
+                        results.Add(s);
                         SSMItem ss = Serializer.Deserialize<SSMItem>(s);
                         if (ss != null)
                         {
@@ -143,7 +143,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    foobar.Add("OnGetSSMCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetSSMCommandComplete exception:" + e.Message.ToString());
 
                     tbMessage.FontWeight = FontWeights.Bold;
                     tbMessage.FontSize = 16;
@@ -154,7 +154,7 @@ namespace Eldeto.SCOM.Controls
             }
             else
             {
-                foobar.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
 
                 tbMessage.FontWeight = FontWeights.Bold;
                 tbMessage.FontSize = 16;

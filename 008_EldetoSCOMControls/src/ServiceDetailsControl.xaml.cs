@@ -99,30 +99,30 @@ namespace Eldeto.SCOM.Controls
         /// </summary>
         private void OnGetServiceCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<String>> args)
         {
-            List<String> foobar = new List<string>();
+            List<String> results = new List<string>();
             if (args.Error == null)
             {
                 try
                 {
                     foreach (String s in args.Result)
                     {
-                        foobar.Add(s);
+                        results.Add(s);
                         ServiceItem serv = Serializer.Deserialize<ServiceItem>(s);
                         break;
                     }
                 }
                 catch (Exception e)
                 {
-                    foobar.Add("OnGetServiceCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetServiceCommandComplete exception:" + e.Message.ToString());
                 }
             }
             else
             {
-                foobar.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
             }
             // Error text goes through the same setter as data. If it deserializes to null it is
             // shown as the header text; if it throws, it is logged instead.
-            ServiceProperties = foobar.Count > 0 ? foobar[0] : null;
+            ServiceProperties = results.Count > 0 ? results[0] : null;
         }
 
         private string _guid;
