@@ -675,8 +675,8 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                // Failures are shown on the red tbdummy line rather than propagated.
-                tbdummy.Text = ex.Message.ToString();
+                // Failures are shown on the red tbError line rather than propagated.
+                tbError.Text = ex.Message.ToString();
             }
 			
 		}
@@ -755,7 +755,7 @@ namespace Eldeto.SCOM.Controls
             // ShowSummaryPage reads them. A handler writing a different key would add a new entry
             // and leave its "init" in place, so the tree would never update. A key that
             // ShowSummaryPage reads but nothing writes throws KeyNotFoundException, and its
-            // message lands in tbdummy.
+            // message lands in tbError.
             Asyncitems["GetComputerSystemsCommand"] = "init";
             Asyncitems["GetOSCommand"] = "init";
             Asyncitems["GetProcessorsCommand"] = "init";
@@ -817,7 +817,7 @@ namespace Eldeto.SCOM.Controls
                     
                 catch (Exception ex)
                 {
-                    tbdummy.Text = ex.Message.ToString();
+                    tbError.Text = ex.Message.ToString();
                 }
             }
         }
@@ -826,7 +826,7 @@ namespace Eldeto.SCOM.Controls
         {
             TreeViewItem item = sender as TreeViewItem;
             // Clears the error line and the heading before the new category is drawn.
-            tbdummy.Text = "";  
+            tbError.Text = "";  
             tbCategory.Text="";  
             // Removes every TabControl from the previous selection before new tables are built.
             ClearCanvas();
@@ -1049,7 +1049,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbdummy.Text = ex.Message.ToString();
+                tbError.Text = ex.Message.ToString();
             }
         }
 	}
