@@ -143,7 +143,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    results.Add("OnGetSSMCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetSSMCommandComplete exception:" + e.Message);
 
                     tbMessage.FontWeight = FontWeights.Bold;
                     tbMessage.FontSize = 16;
@@ -154,7 +154,7 @@ namespace Eldeto.SCOM.Controls
             }
             else
             {
-                results.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetSSMCommandComplete error:" + args.Error.Message);
 
                 tbMessage.FontWeight = FontWeights.Bold;
                 tbMessage.FontSize = 16;

@@ -113,12 +113,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    results.Add("OnGetServiceCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetServiceCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                results.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetServiceCommandComplete error:" + args.Error.Message);
             }
             // Error text goes through the same setter as data. If it deserializes to null it is
             // shown as the header text; if it throws, it is logged instead.

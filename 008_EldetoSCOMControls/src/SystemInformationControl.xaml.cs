@@ -203,12 +203,12 @@ namespace Eldeto.SCOM.Controls
 				}
 				catch (Exception e)
 				{
-					errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+					errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
 				}
 			}
 			else
 			{
-				errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+				errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace Eldeto.SCOM.Controls
 			{
 				if (args.Error != null)
 				{
-                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message);
 					return;
 				}
                 foreach (string item in args.Result)
@@ -234,7 +234,7 @@ namespace Eldeto.SCOM.Controls
 			}
 			catch (Exception e)
 			{
-                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message);
 			}
             finally
             {
@@ -259,7 +259,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetOSCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetOSCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -270,7 +270,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("GetOSCommand exception:" + e.Message.ToString());
+                errors.Add("GetOSCommand exception:" + e.Message);
             }
             finally
             {
@@ -292,7 +292,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -303,7 +303,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -325,7 +325,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetMemoryCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetMemoryCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -336,7 +336,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -358,7 +358,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -369,7 +369,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -391,7 +391,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -402,7 +402,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -424,7 +424,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -435,7 +435,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -457,7 +457,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -468,7 +468,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetIPMICommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetIPMICommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -490,7 +490,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -501,7 +501,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -676,7 +676,7 @@ namespace Eldeto.SCOM.Controls
             catch (Exception ex)
             {
                 // Failures are shown on the red tbError line rather than propagated.
-                tbError.Text = ex.Message.ToString();
+                tbError.Text = ex.Message;
             }
 			
 		}
@@ -817,7 +817,7 @@ namespace Eldeto.SCOM.Controls
                     
                 catch (Exception ex)
                 {
-                    tbError.Text = ex.Message.ToString();
+                    tbError.Text = ex.Message;
                 }
             }
         }
@@ -1049,7 +1049,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbError.Text = ex.Message.ToString();
+                tbError.Text = ex.Message;
             }
         }
 	}
