@@ -869,10 +869,9 @@ namespace Eldeto.SCOM.Controls
                         }                       
                         break;
                     case "tviBaseBoard":
-                        var baseboards = baseboardsitems; 
                         tbCategory.Text = item.Header.ToString();
 
-                        foreach (string sitem in baseboards)
+                        foreach (string sitem in baseboardsitems)
                         {
                             SysInfo_BaseboardsItem bitem = Serializer.Deserialize<SysInfo_BaseboardsItem>(sitem);
                             if (bitem != null)
@@ -891,9 +890,8 @@ namespace Eldeto.SCOM.Controls
                        
                         break;
                     case "tviComputerSystem":
-                        var computersystem = computersystemsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in computersystem)
+                        foreach (string sitem in computersystemsitems)
                         {
                             SysInfo_ComputerSystemsItem citem = Serializer.Deserialize<SysInfo_ComputerSystemsItem>(sitem);
                             if (citem != null)
@@ -912,10 +910,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviDiskDrive":
-                        var diskdrives = diskdrivesitems;
-                        
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in diskdrives)
+                        foreach (string sitem in diskdrivesitems)
                         {
                             SysInfo_DiskDrivesItem ditem = Serializer.Deserialize<SysInfo_DiskDrivesItem>(sitem);
                             if (ditem != null)
@@ -934,9 +930,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviMemory":
-                        var memorys = memoryitems; 
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in memorys)
+                        foreach (string sitem in memoryitems)
                         {
                             SysInfo_MemoryItem mitem = Serializer.Deserialize<SysInfo_MemoryItem>(sitem);
                             if (mitem != null)
@@ -957,9 +952,8 @@ namespace Eldeto.SCOM.Controls
 
                         break;
                     case "tviNetwork":
-                        var networks = networksitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in networks)
+                        foreach (string sitem in networksitems)
                         {
                             SysInfo_NetworksItem nitem = Serializer.Deserialize<SysInfo_NetworksItem>(sitem);
                             if (nitem != null)
@@ -981,10 +975,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviProcessor":
-                        var processors = processorsitems;
-                        
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in processors)
+                        foreach (string sitem in processorsitems)
                         {
                             SysInfo_ProcessorsItem pitem = Serializer.Deserialize<SysInfo_ProcessorsItem>(sitem);
                             if (pitem != null)
@@ -1004,9 +996,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviIPMI":
-                        var ipmis = ipmiitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in ipmis)
+                        foreach (string sitem in ipmiitems)
                         {
                             SysInfo_IPMIItem iitem = Serializer.Deserialize<SysInfo_IPMIItem>(sitem);
                             if (iitem != null)
@@ -1025,9 +1016,8 @@ namespace Eldeto.SCOM.Controls
                         }                       
                         break;
                     case "tviOperatingSystem":
-                        var oss = ositems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in oss)
+                        foreach (string sitem in ositems)
                         {
                             SysInfo_OSItem oitem = Serializer.Deserialize<SysInfo_OSItem>(sitem);
                             if (oitem != null)
