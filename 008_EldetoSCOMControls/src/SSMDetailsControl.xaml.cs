@@ -87,7 +87,7 @@ namespace Eldeto.SCOM.Controls
                 dataCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM");
                 dataCommand.Parameters.Add("GUID", _guid);
                 dataCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetSSMCommandComplete);
-                Microsoft.EnterpriseManagement.Presentation.DataAccess.IAsyncDataResult result = Gateway.ExecuteAsync(dataCommand);
+                Gateway.ExecuteAsync(dataCommand);
             }
         }
 
@@ -202,7 +202,6 @@ namespace Eldeto.SCOM.Controls
                     {
                         if (_ssmProperties != value)
                         {
-                            List<SSMItem> serviceList = new List<SSMItem>();
                             SSMItem ss = Serializer.Deserialize<SSMItem>(value);
                             if (ss != null)
                             {

@@ -86,7 +86,7 @@ namespace Eldeto.SCOM.Controls
                 dataCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM.Service");
                 dataCommand.Parameters.Add("GUID", _guid);
                 dataCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetServiceCommandComplete);
-                Microsoft.EnterpriseManagement.Presentation.DataAccess.IAsyncDataResult result = Gateway.ExecuteAsync(dataCommand);
+                Gateway.ExecuteAsync(dataCommand);
             }
         }
 
@@ -163,7 +163,6 @@ namespace Eldeto.SCOM.Controls
                     {
                         if (_serviceProperties != value)
                         {
-                            List<ServiceItem> serviceList = new List<ServiceItem>();
                             ServiceItem serv = Serializer.Deserialize<ServiceItem>(value);
                             if (serv != null)
                             {
