@@ -125,8 +125,8 @@ namespace Eldeto.SCOM.Controls
                             // 08:00:00. An unparsable or null LastCheck is shown as received.
                             DateTimeOffset myDateTime;
                             bool parsed = DateTimeOffset.TryParse(ss.LastCheck, out myDateTime);
-                            String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : ss.LastCheck;
-                            AddSSMPropertiesRow("LastCheck (UTC)", istr);
+                            String lastCheck = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : ss.LastCheck;
+                            AddSSMPropertiesRow("LastCheck (UTC)", lastCheck);
                             cvGrids.Visibility = Visibility.Visible;
                             break;
                         }

@@ -180,8 +180,8 @@ namespace Eldeto.SCOM.Controls
                                 // received, and the remaining rows are still added.
                                 DateTimeOffset myDateTime;
                                 bool parsed = DateTimeOffset.TryParse(serv.LastCheck, out myDateTime);
-                                String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : serv.LastCheck;
-                                AddServicePropertiesRow("LastCheck (UTC)", istr);
+                                String lastCheck = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : serv.LastCheck;
+                                AddServicePropertiesRow("LastCheck (UTC)", lastCheck);
                                 // The name "Status" must match the check in
                                 // AddServicePropertiesRow to get the health icon.
                                 AddServicePropertiesRow("Status", serv.Status);
