@@ -100,12 +100,12 @@ namespace Eldeto.SCOM.Controls
                 hostitem = null;
                 serviceitems = null;
                 pageHostEvents.Visibility = Visibility.Collapsed;
-                String[] HostGUID = _guid.Split(' ');
+                String[] parts = _guid.Split(' ');
                 // _guid must hold at least two space-separated parts, IP first and HostOID second;
-                // with fewer, HostGUID[1] throws. For example, "A B" gives
+                // with fewer, parts[1] throws. For example, "A B" gives
                 // "[Eldeto.Server.SSM].[IP]='A' And [Eldeto.Server.SSM.Host].[HostOID]='B'".
                 // Parts after the second are ignored.
-                String query = "[Eldeto.Server.SSM].[IP]='" + HostGUID[0] + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + HostGUID[1] + "'";
+                String query = "[Eldeto.Server.SSM].[IP]='" + parts[0] + "'" + " And " + "[Eldeto.Server.SSM.Host].[HostOID]='" + parts[1] + "'";
                 var hostStatusCommand = new AsyncDataCommand<string>("Eldeto.Core.Controls.Data!DataProvider/GetDataObjects");
                 hostStatusCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM.Host");
                 hostStatusCommand.Parameters.Add("QueryString", query);
