@@ -24,7 +24,7 @@ namespace Eldeto.SCOM.Controls
     public partial class HostDetailsControl : UserControl, INotifyPropertyChanged, INotifyInitialized
     {
         public HostDetailsData hostDetailsData;
-        private TabControl tb;
+        private TabControl tab;
         private TabItem pageHostStatus;
         private StackPanel stkHostStatus;
         private Grid HostStatusGrid;
@@ -1088,10 +1088,10 @@ namespace Eldeto.SCOM.Controls
             // The key must match the HostDetailsData resource declared in the XAML. The cast
             // throws if the resource has a different type.
             hostDetailsData = (HostDetailsData)this.Resources["HostDetailsInstance"];
-            tb = new TabControl();
-            tb.VerticalAlignment = VerticalAlignment.Stretch;
-            tb.HorizontalAlignment = HorizontalAlignment.Stretch;
-            tb.Visibility = Visibility.Visible;
+            tab = new TabControl();
+            tab.VerticalAlignment = VerticalAlignment.Stretch;
+            tab.HorizontalAlignment = HorizontalAlignment.Stretch;
+            tab.Visibility = Visibility.Visible;
 
             pageHostStatus = new TabItem();
             pageHostStatus.Header = "Host Status";
@@ -1104,7 +1104,7 @@ namespace Eldeto.SCOM.Controls
             // Every tab starts collapsed. Each one becomes visible when its setter receives a
             // non-null value.
             pageHostStatus.Visibility = Visibility.Collapsed;
-            tb.Items.Add(pageHostStatus);
+            tab.Items.Add(pageHostStatus);
 
             pageServiceStatus = new TabItem();
             pageServiceStatus.Header = "Service Status";
@@ -1112,14 +1112,14 @@ namespace Eldeto.SCOM.Controls
             pageServiceStatus.HorizontalAlignment = HorizontalAlignment.Stretch;
             pageServiceStatus.Content = ContentServiceStatus();
             pageServiceStatus.Visibility = Visibility.Collapsed;
-            tb.Items.Add(pageServiceStatus);
+            tab.Items.Add(pageServiceStatus);
 
             pageSystemSummary = new TabItem();
             pageSystemSummary.Header = "System Summary";
             pageSystemSummary.VerticalAlignment = VerticalAlignment.Stretch;
             pageSystemSummary.HorizontalAlignment = HorizontalAlignment.Stretch;
             pageSystemSummary.Visibility = Visibility.Collapsed;
-            tb.Items.Add(pageSystemSummary);
+            tab.Items.Add(pageSystemSummary);
 
             pageHostEvents = new TabItem();
             pageHostEvents.Header = "Host Events";
@@ -1127,7 +1127,7 @@ namespace Eldeto.SCOM.Controls
             pageHostEvents.HorizontalAlignment = HorizontalAlignment.Stretch;
             pageHostEvents.Visibility = Visibility.Collapsed;
             pageHostEvents.Content = ContentEvents();
-            tb.Items.Add(pageHostEvents);
+            tab.Items.Add(pageHostEvents);
 
             pageLicenseKey = new TabItem();
             pageLicenseKey.Header = "License Keys";
@@ -1135,10 +1135,10 @@ namespace Eldeto.SCOM.Controls
             pageLicenseKey.HorizontalAlignment = HorizontalAlignment.Stretch;
             pageLicenseKey.Visibility = Visibility.Collapsed;
             pageLicenseKey.Content = ContentLicense();
-            tb.Items.Add(pageLicenseKey);
+            tab.Items.Add(pageLicenseKey);
 
             // The tab control is placed in the cvGrids Grid, which shares row 1 with cvGrids2.
-            cvGrids.Children.Add(tb);
+            cvGrids.Children.Add(tab);
 
             cvGrids.Visibility = Visibility.Visible;
         }

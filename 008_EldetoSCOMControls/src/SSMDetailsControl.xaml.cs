@@ -54,10 +54,10 @@ namespace Eldeto.SCOM.Controls
         public SSMDetailsControl()
         {
             InitializeComponent();
-            tb = new TabControl();
-            tb.VerticalAlignment = VerticalAlignment.Stretch;
-            tb.HorizontalAlignment = HorizontalAlignment.Stretch;
-            tb.Visibility = Visibility.Visible;
+            tab = new TabControl();
+            tab.VerticalAlignment = VerticalAlignment.Stretch;
+            tab.HorizontalAlignment = HorizontalAlignment.Stretch;
+            tab.Visibility = Visibility.Visible;
 
             pageSSMProperties = new TabItem();
             pageSSMProperties.Header = "Details";
@@ -66,13 +66,13 @@ namespace Eldeto.SCOM.Controls
             pageSSMProperties.Content = ContentSSMProperties();
             pageSSMProperties.Visibility = Visibility.Collapsed;
 
-            tb.Items.Add(pageSSMProperties);
-            cvGrids.Children.Add(tb);
+            tab.Items.Add(pageSSMProperties);
+            cvGrids.Children.Add(tab);
 
             cvGrids.Visibility = Visibility.Collapsed;
         }
 
-        TabControl tb;
+        TabControl tab;
         TabItem pageSSMProperties;
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace Eldeto.SCOM.Controls
         public ServiceDetailsControl()
         {
             InitializeComponent();
-            tb = new TabControl();
-            tb.VerticalAlignment = VerticalAlignment.Stretch;
-            tb.HorizontalAlignment = HorizontalAlignment.Stretch;
-            tb.Visibility = Visibility.Visible;
+            tab = new TabControl();
+            tab.VerticalAlignment = VerticalAlignment.Stretch;
+            tab.HorizontalAlignment = HorizontalAlignment.Stretch;
+            tab.Visibility = Visibility.Visible;
 
             pageServiceProperties = new TabItem();
             pageServiceProperties.Header = "Details";
@@ -65,13 +65,13 @@ namespace Eldeto.SCOM.Controls
             pageServiceProperties.Content = ContentServiceProperties();
             pageServiceProperties.Visibility = Visibility.Collapsed;
 
-            tb.Items.Add(pageServiceProperties);
-            cvGrids.Children.Add(tb);
+            tab.Items.Add(pageServiceProperties);
+            cvGrids.Children.Add(tab);
 
             cvGrids.Visibility = Visibility.Visible;
         }
 
-        TabControl tb;
+        TabControl tab;
         TabItem pageServiceProperties;
 
         /// <summary>
