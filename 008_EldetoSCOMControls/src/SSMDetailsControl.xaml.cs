@@ -54,10 +54,10 @@ namespace Eldeto.SCOM.Controls
         public SSMDetailsControl()
         {
             InitializeComponent();
-            tb = new TabControl();
-            tb.VerticalAlignment = VerticalAlignment.Stretch;
-            tb.HorizontalAlignment = HorizontalAlignment.Stretch;
-            tb.Visibility = Visibility.Visible;
+            tab = new TabControl();
+            tab.VerticalAlignment = VerticalAlignment.Stretch;
+            tab.HorizontalAlignment = HorizontalAlignment.Stretch;
+            tab.Visibility = Visibility.Visible;
 
             pageSSMProperties = new TabItem();
             pageSSMProperties.Header = "Details";
@@ -66,13 +66,13 @@ namespace Eldeto.SCOM.Controls
             pageSSMProperties.Content = ContentSSMProperties();
             pageSSMProperties.Visibility = Visibility.Collapsed;
 
-            tb.Items.Add(pageSSMProperties);
-            cvGrids.Children.Add(tb);
+            tab.Items.Add(pageSSMProperties);
+            cvGrids.Children.Add(tab);
 
             cvGrids.Visibility = Visibility.Collapsed;
         }
 
-        TabControl tb;
+        TabControl tab;
         TabItem pageSSMProperties;
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Eldeto.SCOM.Controls
                 dataCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM");
                 dataCommand.Parameters.Add("GUID", _guid);
                 dataCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetSSMCommandComplete);
-                Microsoft.EnterpriseManagement.Presentation.DataAccess.IAsyncDataResult result = Gateway.ExecuteAsync(dataCommand);
+                Gateway.ExecuteAsync(dataCommand);
             }
         }
 
@@ -100,14 +100,14 @@ namespace Eldeto.SCOM.Controls
         private void OnGetSSMCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<String>> args)
         {
             // Collects the raw strings and error text; nothing in this method reads it back.
-            List<String> foobar = new List<string>();
+            List<String> results = new List<string>();
             if (args.Error == null)
             {
                 try
                 {
                     foreach (String s in args.Result)
                     {
-                        foobar.Add(s);
+                        results.Add(s);
                         SSMItem ss = Serializer.Deserialize<SSMItem>(s);
                         if (ss != null)
                         {
@@ -125,8 +125,8 @@ namespace Eldeto.SCOM.Controls
                             // 08:00:00. An unparsable or null LastCheck is shown as received.
                             DateTimeOffset myDateTime;
                             bool parsed = DateTimeOffset.TryParse(ss.LastCheck, out myDateTime);
-                            String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : ss.LastCheck;
-                            AddSSMPropertiesRow("LastCheck (UTC)", istr);
+                            String lastCheck = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : ss.LastCheck;
+                            AddSSMPropertiesRow("LastCheck (UTC)", lastCheck);
                             cvGrids.Visibility = Visibility.Visible;
                             break;
                         }
@@ -143,7 +143,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    foobar.Add("OnGetSSMCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetSSMCommandComplete exception:" + e.Message);
 
                     tbMessage.FontWeight = FontWeights.Bold;
                     tbMessage.FontSize = 16;
@@ -154,7 +154,7 @@ namespace Eldeto.SCOM.Controls
             }
             else
             {
-                foobar.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetSSMCommandComplete error:" + args.Error.Message);
 
                 tbMessage.FontWeight = FontWeights.Bold;
                 tbMessage.FontSize = 16;
@@ -202,7 +202,6 @@ namespace Eldeto.SCOM.Controls
                     {
                         if (_ssmProperties != value)
                         {
-                            List<SSMItem> serviceList = new List<SSMItem>();
                             SSMItem ss = Serializer.Deserialize<SSMItem>(value);
                             if (ss != null)
                             {

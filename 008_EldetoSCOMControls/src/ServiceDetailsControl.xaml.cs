@@ -53,10 +53,10 @@ namespace Eldeto.SCOM.Controls
         public ServiceDetailsControl()
         {
             InitializeComponent();
-            tb = new TabControl();
-            tb.VerticalAlignment = VerticalAlignment.Stretch;
-            tb.HorizontalAlignment = HorizontalAlignment.Stretch;
-            tb.Visibility = Visibility.Visible;
+            tab = new TabControl();
+            tab.VerticalAlignment = VerticalAlignment.Stretch;
+            tab.HorizontalAlignment = HorizontalAlignment.Stretch;
+            tab.Visibility = Visibility.Visible;
 
             pageServiceProperties = new TabItem();
             pageServiceProperties.Header = "Details";
@@ -65,13 +65,13 @@ namespace Eldeto.SCOM.Controls
             pageServiceProperties.Content = ContentServiceProperties();
             pageServiceProperties.Visibility = Visibility.Collapsed;
 
-            tb.Items.Add(pageServiceProperties);
-            cvGrids.Children.Add(tb);
+            tab.Items.Add(pageServiceProperties);
+            cvGrids.Children.Add(tab);
 
             cvGrids.Visibility = Visibility.Visible;
         }
 
-        TabControl tb;
+        TabControl tab;
         TabItem pageServiceProperties;
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Eldeto.SCOM.Controls
                 dataCommand.Parameters.Add("ClassString", "Eldeto.Server.SSM.Service");
                 dataCommand.Parameters.Add("GUID", _guid);
                 dataCommand.CommandCompleted += new EventHandler<AsyncDataCommandCompletedEventArgs<IEnumerable<string>>>(OnGetServiceCommandComplete);
-                Microsoft.EnterpriseManagement.Presentation.DataAccess.IAsyncDataResult result = Gateway.ExecuteAsync(dataCommand);
+                Gateway.ExecuteAsync(dataCommand);
             }
         }
 
@@ -99,30 +99,30 @@ namespace Eldeto.SCOM.Controls
         /// </summary>
         private void OnGetServiceCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<String>> args)
         {
-            List<String> foobar = new List<string>();
+            List<String> results = new List<string>();
             if (args.Error == null)
             {
                 try
                 {
                     foreach (String s in args.Result)
                     {
-                        foobar.Add(s);
+                        results.Add(s);
                         ServiceItem serv = Serializer.Deserialize<ServiceItem>(s);
                         break;
                     }
                 }
                 catch (Exception e)
                 {
-                    foobar.Add("OnGetServiceCommandComplete exception:" + e.Message.ToString());
+                    results.Add("OnGetServiceCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                foobar.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
+                results.Add("OnGetServiceCommandComplete error:" + args.Error.Message);
             }
             // Error text goes through the same setter as data. If it deserializes to null it is
             // shown as the header text; if it throws, it is logged instead.
-            ServiceProperties = foobar.Count > 0 ? foobar[0] : null;
+            ServiceProperties = results.Count > 0 ? results[0] : null;
         }
 
         private string _guid;
@@ -163,7 +163,6 @@ namespace Eldeto.SCOM.Controls
                     {
                         if (_serviceProperties != value)
                         {
-                            List<ServiceItem> serviceList = new List<ServiceItem>();
                             ServiceItem serv = Serializer.Deserialize<ServiceItem>(value);
                             if (serv != null)
                             {
@@ -181,8 +180,8 @@ namespace Eldeto.SCOM.Controls
                                 // received, and the remaining rows are still added.
                                 DateTimeOffset myDateTime;
                                 bool parsed = DateTimeOffset.TryParse(serv.LastCheck, out myDateTime);
-                                String istr = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : serv.LastCheck;
-                                AddServicePropertiesRow("LastCheck (UTC)", istr);
+                                String lastCheck = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", myDateTime.UtcDateTime) : serv.LastCheck;
+                                AddServicePropertiesRow("LastCheck (UTC)", lastCheck);
                                 // The name "Status" must match the check in
                                 // AddServicePropertiesRow to get the health icon.
                                 AddServicePropertiesRow("Status", serv.Status);

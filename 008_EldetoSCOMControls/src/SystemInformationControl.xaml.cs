@@ -203,12 +203,12 @@ namespace Eldeto.SCOM.Controls
 				}
 				catch (Exception e)
 				{
-					errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+					errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
 				}
 			}
 			else
 			{
-				errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+				errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace Eldeto.SCOM.Controls
 			{
 				if (args.Error != null)
 				{
-                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message);
 					return;
 				}
                 foreach (string item in args.Result)
@@ -234,7 +234,7 @@ namespace Eldeto.SCOM.Controls
 			}
 			catch (Exception e)
 			{
-                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message);
 			}
             finally
             {
@@ -259,7 +259,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetOSCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetOSCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -270,7 +270,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("GetOSCommand exception:" + e.Message.ToString());
+                errors.Add("GetOSCommand exception:" + e.Message);
             }
             finally
             {
@@ -292,7 +292,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -303,7 +303,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -325,7 +325,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetMemoryCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetMemoryCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -336,7 +336,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -358,7 +358,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -369,7 +369,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -391,7 +391,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -402,7 +402,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -424,7 +424,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -435,7 +435,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -457,7 +457,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -468,7 +468,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetIPMICommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetIPMICommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -490,7 +490,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -501,7 +501,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -675,8 +675,8 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                // Failures are shown on the red tbdummy line rather than propagated.
-                tbdummy.Text = ex.Message.ToString();
+                // Failures are shown on the red tbError line rather than propagated.
+                tbError.Text = ex.Message;
             }
 			
 		}
@@ -755,7 +755,7 @@ namespace Eldeto.SCOM.Controls
             // ShowSummaryPage reads them. A handler writing a different key would add a new entry
             // and leave its "init" in place, so the tree would never update. A key that
             // ShowSummaryPage reads but nothing writes throws KeyNotFoundException, and its
-            // message lands in tbdummy.
+            // message lands in tbError.
             Asyncitems["GetComputerSystemsCommand"] = "init";
             Asyncitems["GetOSCommand"] = "init";
             Asyncitems["GetProcessorsCommand"] = "init";
@@ -817,7 +817,7 @@ namespace Eldeto.SCOM.Controls
                     
                 catch (Exception ex)
                 {
-                    tbdummy.Text = ex.Message.ToString();
+                    tbError.Text = ex.Message;
                 }
             }
         }
@@ -826,7 +826,7 @@ namespace Eldeto.SCOM.Controls
         {
             TreeViewItem item = sender as TreeViewItem;
             // Clears the error line and the heading before the new category is drawn.
-            tbdummy.Text = "";  
+            tbError.Text = "";  
             tbCategory.Text="";  
             // Removes every TabControl from the previous selection before new tables are built.
             ClearCanvas();
@@ -869,10 +869,9 @@ namespace Eldeto.SCOM.Controls
                         }                       
                         break;
                     case "tviBaseBoard":
-                        var baseboards = baseboardsitems; 
                         tbCategory.Text = item.Header.ToString();
 
-                        foreach (string sitem in baseboards)
+                        foreach (string sitem in baseboardsitems)
                         {
                             SysInfo_BaseboardsItem bitem = Serializer.Deserialize<SysInfo_BaseboardsItem>(sitem);
                             if (bitem != null)
@@ -891,9 +890,8 @@ namespace Eldeto.SCOM.Controls
                        
                         break;
                     case "tviComputerSystem":
-                        var computersystem = computersystemsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in computersystem)
+                        foreach (string sitem in computersystemsitems)
                         {
                             SysInfo_ComputerSystemsItem citem = Serializer.Deserialize<SysInfo_ComputerSystemsItem>(sitem);
                             if (citem != null)
@@ -912,10 +910,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviDiskDrive":
-                        var diskdrives = diskdrivesitems;
-                        
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in diskdrives)
+                        foreach (string sitem in diskdrivesitems)
                         {
                             SysInfo_DiskDrivesItem ditem = Serializer.Deserialize<SysInfo_DiskDrivesItem>(sitem);
                             if (ditem != null)
@@ -934,9 +930,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviMemory":
-                        var memorys = memoryitems; 
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in memorys)
+                        foreach (string sitem in memoryitems)
                         {
                             SysInfo_MemoryItem mitem = Serializer.Deserialize<SysInfo_MemoryItem>(sitem);
                             if (mitem != null)
@@ -957,9 +952,8 @@ namespace Eldeto.SCOM.Controls
 
                         break;
                     case "tviNetwork":
-                        var networks = networksitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in networks)
+                        foreach (string sitem in networksitems)
                         {
                             SysInfo_NetworksItem nitem = Serializer.Deserialize<SysInfo_NetworksItem>(sitem);
                             if (nitem != null)
@@ -981,10 +975,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviProcessor":
-                        var processors = processorsitems;
-                        
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in processors)
+                        foreach (string sitem in processorsitems)
                         {
                             SysInfo_ProcessorsItem pitem = Serializer.Deserialize<SysInfo_ProcessorsItem>(sitem);
                             if (pitem != null)
@@ -1004,9 +996,8 @@ namespace Eldeto.SCOM.Controls
                         
                         break;
                     case "tviIPMI":
-                        var ipmis = ipmiitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in ipmis)
+                        foreach (string sitem in ipmiitems)
                         {
                             SysInfo_IPMIItem iitem = Serializer.Deserialize<SysInfo_IPMIItem>(sitem);
                             if (iitem != null)
@@ -1025,9 +1016,8 @@ namespace Eldeto.SCOM.Controls
                         }                       
                         break;
                     case "tviOperatingSystem":
-                        var oss = ositems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string sitem in oss)
+                        foreach (string sitem in ositems)
                         {
                             SysInfo_OSItem oitem = Serializer.Deserialize<SysInfo_OSItem>(sitem);
                             if (oitem != null)
@@ -1049,7 +1039,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbdummy.Text = ex.Message.ToString();
+                tbError.Text = ex.Message;
             }
         }
 	}
