@@ -235,12 +235,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    objs.Add("OnGetServiceCommandComplete exception:" + ex.Message.ToString());
+                    objs.Add("OnGetServiceCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                objs.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
+                objs.Add("OnGetServiceCommandComplete error:" + args.Error.Message);
             }
             if (objs.Count > 0)
             {
@@ -624,7 +624,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    objs.Add("OnGetSSMCommandComplete exception:" + ex.Message.ToString());
+                    objs.Add("OnGetSSMCommandComplete exception:" + ex.Message);
                     this.tbMessage.FontWeight = System.Windows.FontWeights.Bold;
                     this.tbMessage.FontSize = 16;
                     this.tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
@@ -634,7 +634,7 @@ namespace Eldeto.SCOM.Controls
             }
             else
             {
-                objs.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
+                objs.Add("OnGetSSMCommandComplete error:" + args.Error.Message);
                 this.tbMessage.FontWeight = System.Windows.FontWeights.Bold;
                 this.tbMessage.FontSize = 16;
                 this.tbMessage.Foreground = new SolidColorBrush(Colors.Orange);

@@ -148,12 +148,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+                    strlist.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+                strlist.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
             }
             // An empty result gives null, which collapses the Host Status tab. On failure, the
             // error text becomes the status and is handed to the setter like a normal result.
@@ -191,12 +191,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    serviceitems.Add("GetServiceStatus exception:" + e.Message.ToString());
+                    serviceitems.Add("GetServiceStatus exception:" + e.Message);
                 }
             }
             else
             {
-                serviceitems.Add("GetServiceStatus error:" + args.Error.Message.ToString());
+                serviceitems.Add("GetServiceStatus error:" + args.Error.Message);
             }
             this.ServiceStatus = serviceitems;
 
@@ -220,12 +220,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("GetEvents exception:" + e.Message.ToString());
+                    strlist.Add("GetEvents exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("GetEvents error:" + args.Error.Message.ToString());
+                strlist.Add("GetEvents error:" + args.Error.Message);
             }
             this.HostEvents = strlist;
 
@@ -248,12 +248,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("GetEvents exception:" + e.Message.ToString());
+                    strlist.Add("GetEvents exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("GetEvents error:" + args.Error.Message.ToString());
+                strlist.Add("GetEvents error:" + args.Error.Message);
             }
             this.HostLicense = strlist;
 
@@ -346,7 +346,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -388,7 +388,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("ServiceStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("ServiceStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -423,7 +423,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostEvents", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostEvents", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -458,7 +458,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostLicense", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostLicense", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 

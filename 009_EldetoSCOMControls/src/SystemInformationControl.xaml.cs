@@ -92,7 +92,7 @@ namespace Eldeto.SCOM.Controls
                 catch (Exception e)
                 {
                     com.Eldeto.Log.MyLog.writeLog("HostStatus"
-                        , "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]"
+                        , "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]"
                         , com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 }
             }
@@ -173,7 +173,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                tbdummy.Text = e.Message.ToString();
+                tbdummy.Text = e.Message;
             }
 
         }
@@ -397,12 +397,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
             }
         }
         private void OnGetComputerSystemsCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<string>> args)
@@ -414,7 +414,7 @@ namespace Eldeto.SCOM.Controls
                 // ShowSummaryPage.
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -424,7 +424,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -450,7 +450,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetOSCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetOSCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -460,7 +460,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("GetOSCommand exception:" + e.Message.ToString());
+                errors.Add("GetOSCommand exception:" + e.Message);
             }
             finally
             {
@@ -481,7 +481,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -491,7 +491,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -513,7 +513,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetMemoryCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetMemoryCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -523,7 +523,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -545,7 +545,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -555,7 +555,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -577,7 +577,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -587,7 +587,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -609,7 +609,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -619,7 +619,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -641,7 +641,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -651,7 +651,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetIPMICommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetIPMICommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -673,7 +673,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -683,7 +683,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -789,7 +789,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    tbdummy.Text = e.Message.ToString();
+                    tbdummy.Text = e.Message;
                 }
             }
 
@@ -1007,7 +1007,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbdummy.Text = ex.Message.ToString();
+                tbdummy.Text = ex.Message;
             }
 
         }
