@@ -127,7 +127,7 @@ namespace Eldeto.SCOM.Controls
         /// <summary>
         /// Adds one name/value row to the current HostStatusGrid. A null name or value adds nothing
         /// and leaves the row index unchanged, so missing fields leave no blank rows. Errors go to
-        /// tbdummy instead of propagating.
+        /// tbError instead of propagating.
         /// </summary>
         private void AddHostStatusRow(string Name, string Value)
         {
@@ -173,7 +173,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                tbdummy.Text = e.Message;
+                tbError.Text = e.Message;
             }
 
         }
@@ -789,7 +789,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    tbdummy.Text = e.Message;
+                    tbError.Text = e.Message;
                 }
             }
 
@@ -805,7 +805,7 @@ namespace Eldeto.SCOM.Controls
 
             TreeViewItem item = sender as TreeViewItem;
 
-            tbdummy.Text = "";
+            tbError.Text = "";
             tbCategory.Text = "";
             // Removes the previous category's tabs before new ones are added, so selections never
             // stack.
@@ -1007,7 +1007,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbdummy.Text = ex.Message;
+                tbError.Text = ex.Message;
             }
 
         }
