@@ -316,8 +316,8 @@ namespace Eldeto.SCOM.Controls
                                 // The "/" in the format is the culture's date separator, and the
                                 // brackets are literal. An unparsable value throws and is caught
                                 // below, leaving the grid part-filled.
-                                DateTime nasatime = DateTimeOffset.Parse(hostitem.LastCheck).UtcDateTime;
-                                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", nasatime);
+                                DateTime lastCheckUtc = DateTimeOffset.Parse(hostitem.LastCheck).UtcDateTime;
+                                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", lastCheckUtc);
 
                                 AddHostStatusRow("LastCheck (UTC)", ts);
                                 AddHostStatusRow("StateType", hostitem.StateType);
@@ -794,8 +794,8 @@ namespace Eldeto.SCOM.Controls
                 this.HostEventsGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime = DateTimeOffset.Parse(eventitem.Time).UtcDateTime;
-                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", nasatime);
+                DateTime eventTimeUtc = DateTimeOffset.Parse(eventitem.Time).UtcDateTime;
+                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", eventTimeUtc);
                 textblock.Text = ts;
                 Hborder = new Border { BorderBrush = new SolidColorBrush(Colors.Black), BorderThickness = new Thickness(1), Child = textblock };
                 Grid.SetColumn(Hborder, 3);
@@ -948,11 +948,11 @@ namespace Eldeto.SCOM.Controls
                 this.LicenseGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime = DateTimeOffset.Parse(nodePKitem.CreationDate).UtcDateTime;
+                DateTime creationDateUtc = DateTimeOffset.Parse(nodePKitem.CreationDate).UtcDateTime;
                 // A creation date in year 1970 is shown blank. Other dates are shown as the raw
                 // string, not reformatted to UTC like event times, so the parse here only serves
                 // the year test and throws on unparsable input.
-                if (nasatime.Year == 1970)
+                if (creationDateUtc.Year == 1970)
                 {
                     textblock.Text = "";
                 }
@@ -967,10 +967,10 @@ namespace Eldeto.SCOM.Controls
                 this.LicenseGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime2 = DateTimeOffset.Parse(nodePKitem.ExpirationDate).UtcDateTime;
+                DateTime expirationDateUtc = DateTimeOffset.Parse(nodePKitem.ExpirationDate).UtcDateTime;
                 // An expiration date in year 4901 is shown blank; otherwise the raw string is
                 // shown.
-                if (nasatime2.Year == 4901)
+                if (expirationDateUtc.Year == 4901)
                 {
                     textblock.Text = "";
                 }
