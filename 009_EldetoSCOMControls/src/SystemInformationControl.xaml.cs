@@ -837,9 +837,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviBaseBoard":
-                        List<string> baseboards = baseboardsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string baseboard in baseboards)
+                        foreach (string baseboard in baseboardsitems)
                         {
                             SOLNETORClass.SysInfo_BaseboardsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_BaseboardsItem>(baseboard);
                             if (DataItems != null)
@@ -856,9 +855,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviComputerSystem":
-                        List<string> computersystems = computersystemsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string computersystem in computersystems)
+                        foreach (string computersystem in computersystemsitems)
                         {
                             SOLNETORClass.SysInfo_ComputerSystemsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_ComputerSystemsItem>(computersystem);
                             if (DataItems != null)
@@ -875,9 +873,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviDiskDrive":
-                        List<string> diskdrives = diskdrivesitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string diskdrive in diskdrives)
+                        foreach (string diskdrive in diskdrivesitems)
                         {
                             SOLNETORClass.SysInfo_DiskDrivesItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_DiskDrivesItem>(diskdrive);
                             if (DataItems != null)
@@ -895,9 +892,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviMemory":
-                        List<string> memorys = memoryitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string memory in memorys)
+                        foreach (string memory in memoryitems)
                         {
                             SOLNETORClass.SysInfo_MemoryItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_MemoryItem>(memory);
                             if (DataItems != null)
@@ -917,9 +913,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviNetwork":
-                        List<string> networks = networksitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string network in networks)
+                        foreach (string network in networksitems)
                         {
                             SOLNETORClass.SysInfo_NetworksItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_NetworksItem>(network);
                             if (DataItems != null)
@@ -940,9 +935,8 @@ namespace Eldeto.SCOM.Controls
 
                         break;
                     case "tviProcessor":
-                        List<string> processors = processorsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string processor in processors)
+                        foreach (string processor in processorsitems)
                         {
                             SOLNETORClass.SysInfo_ProcessorsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_ProcessorsItem>(processor);
                             if (DataItems != null)
@@ -961,9 +955,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviIPMI":
-                        List<string> ipmis = ipmiitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string ipmi in ipmis)
+                        foreach (string ipmi in ipmiitems)
                         {
                             SOLNETORClass.SysInfo_IPMIItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_IPMIItem>(ipmi);
                             if (DataItems != null)
@@ -982,9 +975,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviOperatingSystem":
-                        List<string> OSs = ositems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string OS in OSs)
+                        foreach (string OS in ositems)
                         {
                             SOLNETORClass.SysInfo_OSItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_OSItem>(OS);
                             if (DataItems != null)
