@@ -315,8 +315,8 @@ namespace Eldeto.SCOM.Controls
                                 // "/" in a custom format is the current culture's date separator,
                                 // and the brackets are literal. The example above prints as
                                 // "2014/03/05 [08:20:30]" where the separator is "/".
-                                string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : serviceitem.LastCheck;
-                                AddServicePropertiesRow("LastCheck (UTC)", formatedTime);
+                                string formattedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : serviceitem.LastCheck;
+                                AddServicePropertiesRow("LastCheck (UTC)", formattedTime);
                                 AddServicePropertiesRow("Status", serviceitem.Status);
                                 AddServicePropertiesRow("StatusInformation", serviceitem.StatusInformation);
                                 AddServicePropertiesRow("StateType", serviceitem.StateType);
@@ -604,8 +604,8 @@ namespace Eldeto.SCOM.Controls
                             DateTimeOffset checkTime;
                             bool parsed = DateTimeOffset.TryParse(ssm.LastCheck, out checkTime);
 
-                            string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : ssm.LastCheck;
-                            AddSSMPropertiesRow("LastCheck (UTC)", formatedTime);
+                            string formattedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : ssm.LastCheck;
+                            AddSSMPropertiesRow("LastCheck (UTC)", formattedTime);
 
                             // This handler sets only cvGrids visibility. The Details tab page is
                             // shown or hidden only by SSMProperties.
