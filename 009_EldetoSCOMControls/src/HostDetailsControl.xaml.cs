@@ -605,7 +605,7 @@ namespace Eldeto.SCOM.Controls
             }
             border1.Height = 30;
             border1.BorderThickness = new Thickness(5);
-            border1.CornerRadius = new CornerRadius(5); ;
+            border1.CornerRadius = new CornerRadius(5);
             // btn1, border1 and ct hold only the most recent button; the buttons themselves live
             // in stkServiceStatus.
             btn1 = new Button();
