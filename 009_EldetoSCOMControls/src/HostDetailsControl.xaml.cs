@@ -148,12 +148,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+                    strlist.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+                strlist.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
             }
             // An empty result gives null, which collapses the Host Status tab. On failure, the
             // error text becomes the status and is handed to the setter like a normal result.
@@ -191,12 +191,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    serviceitems.Add("GetServiceStatus exception:" + e.Message.ToString());
+                    serviceitems.Add("GetServiceStatus exception:" + e.Message);
                 }
             }
             else
             {
-                serviceitems.Add("GetServiceStatus error:" + args.Error.Message.ToString());
+                serviceitems.Add("GetServiceStatus error:" + args.Error.Message);
             }
             this.ServiceStatus = serviceitems;
 
@@ -220,12 +220,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("GetEvents exception:" + e.Message.ToString());
+                    strlist.Add("GetEvents exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("GetEvents error:" + args.Error.Message.ToString());
+                strlist.Add("GetEvents error:" + args.Error.Message);
             }
             this.HostEvents = strlist;
 
@@ -248,12 +248,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    strlist.Add("GetEvents exception:" + e.Message.ToString());
+                    strlist.Add("GetEvents exception:" + e.Message);
                 }
             }
             else
             {
-                strlist.Add("GetEvents error:" + args.Error.Message.ToString());
+                strlist.Add("GetEvents error:" + args.Error.Message);
             }
             this.HostLicense = strlist;
 
@@ -316,8 +316,8 @@ namespace Eldeto.SCOM.Controls
                                 // The "/" in the format is the culture's date separator, and the
                                 // brackets are literal. An unparsable value throws and is caught
                                 // below, leaving the grid part-filled.
-                                DateTime nasatime = DateTimeOffset.Parse(hostitem.LastCheck).UtcDateTime;
-                                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", nasatime);
+                                DateTime lastCheckUtc = DateTimeOffset.Parse(hostitem.LastCheck).UtcDateTime;
+                                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", lastCheckUtc);
 
                                 AddHostStatusRow("LastCheck (UTC)", ts);
                                 AddHostStatusRow("StateType", hostitem.StateType);
@@ -346,7 +346,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -388,7 +388,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("ServiceStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("ServiceStatus", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -423,7 +423,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostEvents", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostEvents", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -458,7 +458,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    com.Eldeto.Log.MyLog.writeLog("HostLicense", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                    com.Eldeto.Log.MyLog.writeLog("HostLicense", "Exception " + System.Environment.NewLine + e.StackTrace + " " + System.Environment.NewLine + "[" + e.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
 
                 }
 
@@ -605,7 +605,7 @@ namespace Eldeto.SCOM.Controls
             }
             border1.Height = 30;
             border1.BorderThickness = new Thickness(5);
-            border1.CornerRadius = new CornerRadius(5); ;
+            border1.CornerRadius = new CornerRadius(5);
             // btn1, border1 and ct hold only the most recent button; the buttons themselves live
             // in stkServiceStatus.
             btn1 = new Button();
@@ -794,8 +794,8 @@ namespace Eldeto.SCOM.Controls
                 this.HostEventsGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime = DateTimeOffset.Parse(eventitem.Time).UtcDateTime;
-                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", nasatime);
+                DateTime eventTimeUtc = DateTimeOffset.Parse(eventitem.Time).UtcDateTime;
+                string ts = string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", eventTimeUtc);
                 textblock.Text = ts;
                 Hborder = new Border { BorderBrush = new SolidColorBrush(Colors.Black), BorderThickness = new Thickness(1), Child = textblock };
                 Grid.SetColumn(Hborder, 3);
@@ -948,11 +948,11 @@ namespace Eldeto.SCOM.Controls
                 this.LicenseGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime = DateTimeOffset.Parse(nodePKitem.CreationDate).UtcDateTime;
+                DateTime creationDateUtc = DateTimeOffset.Parse(nodePKitem.CreationDate).UtcDateTime;
                 // A creation date in year 1970 is shown blank. Other dates are shown as the raw
                 // string, not reformatted to UTC like event times, so the parse here only serves
                 // the year test and throws on unparsable input.
-                if (nasatime.Year == 1970)
+                if (creationDateUtc.Year == 1970)
                 {
                     textblock.Text = "";
                 }
@@ -967,10 +967,10 @@ namespace Eldeto.SCOM.Controls
                 this.LicenseGrid.Children.Add(Hborder);
 
                 textblock = new TextBlock();
-                DateTime nasatime2 = DateTimeOffset.Parse(nodePKitem.ExpirationDate).UtcDateTime;
+                DateTime expirationDateUtc = DateTimeOffset.Parse(nodePKitem.ExpirationDate).UtcDateTime;
                 // An expiration date in year 4901 is shown blank; otherwise the raw string is
                 // shown.
-                if (nasatime2.Year == 4901)
+                if (expirationDateUtc.Year == 4901)
                 {
                     textblock.Text = "";
                 }

@@ -92,7 +92,7 @@ namespace Eldeto.SCOM.Controls
                 catch (Exception e)
                 {
                     com.Eldeto.Log.MyLog.writeLog("HostStatus"
-                        , "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]"
+                        , "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]"
                         , com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 }
             }
@@ -127,7 +127,7 @@ namespace Eldeto.SCOM.Controls
         /// <summary>
         /// Adds one name/value row to the current HostStatusGrid. A null name or value adds nothing
         /// and leaves the row index unchanged, so missing fields leave no blank rows. Errors go to
-        /// tbdummy instead of propagating.
+        /// tbError instead of propagating.
         /// </summary>
         private void AddHostStatusRow(string Name, string Value)
         {
@@ -173,7 +173,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                tbdummy.Text = e.Message.ToString();
+                tbError.Text = e.Message;
             }
 
         }
@@ -397,12 +397,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message.ToString());
+                    errors.Add("OnGetHostStatusCommandComplete exception:" + e.Message);
                 }
             }
             else
             {
-                errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message.ToString());
+                errors.Add("OnGetHostStatusCommandComplete error:" + args.Error.Message);
             }
         }
         private void OnGetComputerSystemsCommandComplete(object sender, AsyncDataCommandCompletedEventArgs<IEnumerable<string>> args)
@@ -414,7 +414,7 @@ namespace Eldeto.SCOM.Controls
                 // ShowSummaryPage.
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetComputerSystemsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -424,7 +424,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetComputerSystemsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -450,7 +450,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetOSCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetOSCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -460,7 +460,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("GetOSCommand exception:" + e.Message.ToString());
+                errors.Add("GetOSCommand exception:" + e.Message);
             }
             finally
             {
@@ -481,7 +481,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetProcessorsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -491,7 +491,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetProcessorsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -513,7 +513,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("GetMemoryCommand error:" + args.Error.Message.ToString());
+                    errors.Add("GetMemoryCommand error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -523,7 +523,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetMemoryCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -545,7 +545,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetDiskDrivesCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -555,7 +555,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetDiskDrivesCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -577,7 +577,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetNetworksCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -587,7 +587,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetNetworksCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -609,7 +609,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBIOSCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -619,7 +619,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBIOSCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -641,7 +641,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetIPMICommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -651,7 +651,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetIPMICommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetIPMICommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -673,7 +673,7 @@ namespace Eldeto.SCOM.Controls
             {
                 if (args.Error != null)
                 {
-                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message.ToString());
+                    errors.Add("OnGetBaseboardsCommandComplete error:" + args.Error.Message);
                     return;
                 }
                 foreach (string item in args.Result)
@@ -683,7 +683,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception e)
             {
-                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message.ToString());
+                errors.Add("OnGetBaseboardsCommandComplete exception:" + e.Message);
             }
             finally
             {
@@ -789,7 +789,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception e)
                 {
-                    tbdummy.Text = e.Message.ToString();
+                    tbError.Text = e.Message;
                 }
             }
 
@@ -805,7 +805,7 @@ namespace Eldeto.SCOM.Controls
 
             TreeViewItem item = sender as TreeViewItem;
 
-            tbdummy.Text = "";
+            tbError.Text = "";
             tbCategory.Text = "";
             // Removes the previous category's tabs before new ones are added, so selections never
             // stack.
@@ -837,9 +837,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviBaseBoard":
-                        List<string> baseboards = baseboardsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string baseboard in baseboards)
+                        foreach (string baseboard in baseboardsitems)
                         {
                             SOLNETORClass.SysInfo_BaseboardsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_BaseboardsItem>(baseboard);
                             if (DataItems != null)
@@ -856,9 +855,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviComputerSystem":
-                        List<string> computersystems = computersystemsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string computersystem in computersystems)
+                        foreach (string computersystem in computersystemsitems)
                         {
                             SOLNETORClass.SysInfo_ComputerSystemsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_ComputerSystemsItem>(computersystem);
                             if (DataItems != null)
@@ -875,9 +873,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviDiskDrive":
-                        List<string> diskdrives = diskdrivesitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string diskdrive in diskdrives)
+                        foreach (string diskdrive in diskdrivesitems)
                         {
                             SOLNETORClass.SysInfo_DiskDrivesItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_DiskDrivesItem>(diskdrive);
                             if (DataItems != null)
@@ -895,9 +892,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviMemory":
-                        List<string> memorys = memoryitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string memory in memorys)
+                        foreach (string memory in memoryitems)
                         {
                             SOLNETORClass.SysInfo_MemoryItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_MemoryItem>(memory);
                             if (DataItems != null)
@@ -917,9 +913,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviNetwork":
-                        List<string> networks = networksitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string network in networks)
+                        foreach (string network in networksitems)
                         {
                             SOLNETORClass.SysInfo_NetworksItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_NetworksItem>(network);
                             if (DataItems != null)
@@ -940,9 +935,8 @@ namespace Eldeto.SCOM.Controls
 
                         break;
                     case "tviProcessor":
-                        List<string> processors = processorsitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string processor in processors)
+                        foreach (string processor in processorsitems)
                         {
                             SOLNETORClass.SysInfo_ProcessorsItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_ProcessorsItem>(processor);
                             if (DataItems != null)
@@ -961,9 +955,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviIPMI":
-                        List<string> ipmis = ipmiitems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string ipmi in ipmis)
+                        foreach (string ipmi in ipmiitems)
                         {
                             SOLNETORClass.SysInfo_IPMIItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_IPMIItem>(ipmi);
                             if (DataItems != null)
@@ -982,9 +975,8 @@ namespace Eldeto.SCOM.Controls
                         }
                         break;
                     case "tviOperatingSystem":
-                        List<string> OSs = ositems;
                         tbCategory.Text = item.Header.ToString();
-                        foreach (string OS in OSs)
+                        foreach (string OS in ositems)
                         {
                             SOLNETORClass.SysInfo_OSItem DataItems = SELLEZOSerialization.Serializer.Deserialize<SOLNETORClass.SysInfo_OSItem>(OS);
                             if (DataItems != null)
@@ -1007,7 +999,7 @@ namespace Eldeto.SCOM.Controls
             }
             catch (Exception ex)
             {
-                tbdummy.Text = ex.Message.ToString();
+                tbError.Text = ex.Message;
             }
 
         }

@@ -235,12 +235,12 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    objs.Add("OnGetServiceCommandComplete exception:" + ex.Message.ToString());
+                    objs.Add("OnGetServiceCommandComplete exception:" + ex.Message);
                 }
             }
             else
             {
-                objs.Add("OnGetServiceCommandComplete error:" + args.Error.Message.ToString());
+                objs.Add("OnGetServiceCommandComplete error:" + args.Error.Message);
             }
             if (objs.Count > 0)
             {
@@ -315,8 +315,8 @@ namespace Eldeto.SCOM.Controls
                                 // "/" in a custom format is the current culture's date separator,
                                 // and the brackets are literal. The example above prints as
                                 // "2014/03/05 [08:20:30]" where the separator is "/".
-                                string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : serviceitem.LastCheck;
-                                AddServicePropertiesRow("LastCheck (UTC)", formatedTime);
+                                string formattedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : serviceitem.LastCheck;
+                                AddServicePropertiesRow("LastCheck (UTC)", formattedTime);
                                 AddServicePropertiesRow("Status", serviceitem.Status);
                                 AddServicePropertiesRow("StatusInformation", serviceitem.StatusInformation);
                                 AddServicePropertiesRow("StateType", serviceitem.StateType);
@@ -604,8 +604,8 @@ namespace Eldeto.SCOM.Controls
                             DateTimeOffset checkTime;
                             bool parsed = DateTimeOffset.TryParse(ssm.LastCheck, out checkTime);
 
-                            string formatedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : ssm.LastCheck;
-                            AddSSMPropertiesRow("LastCheck (UTC)", formatedTime);
+                            string formattedTime = parsed ? string.Format("{0:yyyy/MM/dd [HH:mm:ss]}", checkTime.UtcDateTime) : ssm.LastCheck;
+                            AddSSMPropertiesRow("LastCheck (UTC)", formattedTime);
 
                             // This handler sets only cvGrids visibility. The Details tab page is
                             // shown or hidden only by SSMProperties.
@@ -624,7 +624,7 @@ namespace Eldeto.SCOM.Controls
                 }
                 catch (Exception ex)
                 {
-                    objs.Add("OnGetSSMCommandComplete exception:" + ex.Message.ToString());
+                    objs.Add("OnGetSSMCommandComplete exception:" + ex.Message);
                     this.tbMessage.FontWeight = System.Windows.FontWeights.Bold;
                     this.tbMessage.FontSize = 16;
                     this.tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
@@ -634,7 +634,7 @@ namespace Eldeto.SCOM.Controls
             }
             else
             {
-                objs.Add("OnGetSSMCommandComplete error:" + args.Error.Message.ToString());
+                objs.Add("OnGetSSMCommandComplete error:" + args.Error.Message);
                 this.tbMessage.FontWeight = System.Windows.FontWeights.Bold;
                 this.tbMessage.FontSize = 16;
                 this.tbMessage.Foreground = new SolidColorBrush(Colors.Orange);
