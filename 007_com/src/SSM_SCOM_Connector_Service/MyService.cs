@@ -540,7 +540,7 @@ namespace SSM_SCOM_Connector_Service
                 UpdateUnreachableServiceObject();
                 UpdateUnreachableHostObject();
 
-                //#1 SSM unreachable
+                // SSM unreachable
                 lvSCOMssmBuffer.Items.Clear();
                 foreach (EnterpriseManagementObject obj in SMCOMAPI.OMCF.GetManagementObjects(SMCOMAPI.SCOMSSM.Class, ""))
                 {
