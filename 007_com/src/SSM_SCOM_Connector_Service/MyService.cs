@@ -245,7 +245,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
             finally
             {
@@ -293,7 +293,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
         
@@ -331,7 +331,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
         
@@ -569,7 +569,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
             finally
             {
