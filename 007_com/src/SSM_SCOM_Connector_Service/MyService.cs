@@ -281,7 +281,7 @@ namespace SSM_SCOM_Connector_Service
                     }
                     if (!found)
                     {
-                        RaiseHostStatusEvent(obj[MPC_H, "SSMAddress"].Value.ToString(), obj[MPC_H, "HostOID"].Value.ToString(), "UNREACHABLE"); ;
+                        RaiseHostStatusEvent(obj[MPC_H, "SSMAddress"].Value.ToString(), obj[MPC_H, "HostOID"].Value.ToString(), "UNREACHABLE");
                         obj[MPC_H, "Status"].Value = "UNREACHABLE";
                         incrementalDiscoveryData.Add(obj);
                     }
