@@ -479,10 +479,10 @@ namespace SSM_SCOM_Connector_Service
 
                                 TELBERIAApi.lvBIOSBuffer.Clear();
                                 TELBERIAApi.Get_SystemInfo_BIOS(ssm, host.HostOID);
-                                foreach (SOLNETORClass.SysInfo_BIOSItem dd in TELBERIAApi.lvBIOSBuffer)
+                                foreach (SOLNETORClass.SysInfo_BIOSItem bios in TELBERIAApi.lvBIOSBuffer)
                                 {
-                                    ssm_obj = SMCOMAPI.SCOMSysInfo_BIOS.CreateObject(comp_name, ssm.IP, host.HostOID, dd);
-                                    dd.Id = ssm_obj.Id;
+                                    ssm_obj = SMCOMAPI.SCOMSysInfo_BIOS.CreateObject(comp_name, ssm.IP, host.HostOID, bios);
+                                    bios.Id = ssm_obj.Id;
                                     if (ssm_obj.IsNew)
                                     {
                                         ssm_obj.Commit();
