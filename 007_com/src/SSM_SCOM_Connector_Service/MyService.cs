@@ -245,7 +245,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
             finally
             {
@@ -281,7 +281,7 @@ namespace SSM_SCOM_Connector_Service
                     }
                     if (!found)
                     {
-                        RaiseHostStatusEvent(obj[MPC_H, "SSMAddress"].Value.ToString(), obj[MPC_H, "HostOID"].Value.ToString(), "UNREACHABLE"); ;
+                        RaiseHostStatusEvent(obj[MPC_H, "SSMAddress"].Value.ToString(), obj[MPC_H, "HostOID"].Value.ToString(), "UNREACHABLE");
                         obj[MPC_H, "Status"].Value = "UNREACHABLE";
                         incrementalDiscoveryData.Add(obj);
                     }
@@ -293,7 +293,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
         
@@ -331,7 +331,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
         
@@ -479,10 +479,10 @@ namespace SSM_SCOM_Connector_Service
 
                                 TELBERIAApi.lvBIOSBuffer.Clear();
                                 TELBERIAApi.Get_SystemInfo_BIOS(ssm, host.HostOID);
-                                foreach (SOLNETORClass.SysInfo_BIOSItem dd in TELBERIAApi.lvBIOSBuffer)
+                                foreach (SOLNETORClass.SysInfo_BIOSItem bios in TELBERIAApi.lvBIOSBuffer)
                                 {
-                                    ssm_obj = SMCOMAPI.SCOMSysInfo_BIOS.CreateObject(comp_name, ssm.IP, host.HostOID, dd);
-                                    dd.Id = ssm_obj.Id;
+                                    ssm_obj = SMCOMAPI.SCOMSysInfo_BIOS.CreateObject(comp_name, ssm.IP, host.HostOID, bios);
+                                    bios.Id = ssm_obj.Id;
                                     if (ssm_obj.IsNew)
                                     {
                                         ssm_obj.Commit();
@@ -540,7 +540,7 @@ namespace SSM_SCOM_Connector_Service
                 UpdateUnreachableServiceObject();
                 UpdateUnreachableHostObject();
 
-                //#1 SSM unreachable
+                // SSM unreachable
                 lvSCOMssmBuffer.Items.Clear();
                 foreach (EnterpriseManagementObject obj in SMCOMAPI.OMCF.GetManagementObjects(SMCOMAPI.SCOMSSM.Class, ""))
                 {
@@ -569,7 +569,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("SSMConnector", "Exception " + System.Environment.NewLine + ex.StackTrace + " " + System.Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
             finally
             {
