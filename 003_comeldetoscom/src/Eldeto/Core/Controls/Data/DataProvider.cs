@@ -43,7 +43,7 @@ namespace Eldeto.Core.Controls.Data
                 {
                     // On any failure the error goes to the log and the caller gets an empty list
                     // instead of an exception.
-                    MyLog.writeLog("smcdp", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("smcdp", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 }
                 return list;
             }
@@ -69,7 +69,7 @@ namespace Eldeto.Core.Controls.Data
                 }
                 catch (Exception e)
                 {
-                    MyLog.writeLog("smcdp", "GetDataObjects exception"+e.Message.ToString(), MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("smcdp", "GetDataObjects exception"+e.Message, MyLog.LogLevel.Error, true);
                 }
                 return list;
             }

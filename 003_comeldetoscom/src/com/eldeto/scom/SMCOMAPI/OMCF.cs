@@ -130,7 +130,7 @@ namespace com.eldeto.scom.SMCOMAPI
                     }
                     catch (Exception ex)
                     {
-                        MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                        MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                     }
 
                     return _monitoringConnector;
@@ -639,7 +639,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -665,7 +665,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -685,7 +685,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -698,7 +698,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -719,7 +719,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return false;
             }
         }
@@ -748,7 +748,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
             return eoCollection;
@@ -782,7 +782,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
             return moCollection;
@@ -1237,7 +1237,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 // Logs a second line that names the class and the object id when there is one, so
                 // a failed object can be found without reading the stack trace.
                 if (emo != null)
@@ -1298,7 +1298,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -1344,7 +1344,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -1384,7 +1384,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -1427,7 +1427,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }

@@ -55,7 +55,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -82,7 +82,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
             }
         }
     }

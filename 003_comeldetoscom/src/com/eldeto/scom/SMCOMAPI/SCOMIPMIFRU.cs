@@ -87,7 +87,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 // Any failure is logged at Error level and null is returned, so callers must check
                 // for null.
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -120,7 +120,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
             }
         }
     }

@@ -61,7 +61,7 @@ namespace com.eldeto.scom.SMCOMAPI
             catch (Exception ex)
             {
                 // Logged at Error level. Null tells the caller that no object is available.
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
                 return null;
             }
         }
@@ -88,7 +88,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
             }
         }
     }

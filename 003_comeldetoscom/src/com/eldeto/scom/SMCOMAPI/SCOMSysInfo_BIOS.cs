@@ -75,7 +75,7 @@ namespace com.eldeto.scom.SMCOMAPI
             catch (Exception ex)
             {
                 // Errors are logged and turned into a null return.
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -100,7 +100,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
             }
 
         }

@@ -74,7 +74,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 // Failures are logged and swallowed, so callers must treat null as an error.
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                           " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                           " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
 
@@ -101,7 +101,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
 
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                            " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                            " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
         }

@@ -78,7 +78,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 // Errors are logged with their stack trace and the method returns null.
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                           " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                           " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
 
@@ -107,7 +107,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
 
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                            " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                            " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
         }

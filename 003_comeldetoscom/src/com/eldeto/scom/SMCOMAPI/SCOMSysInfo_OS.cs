@@ -80,7 +80,7 @@ namespace com.eldeto.scom.SMCOMAPI
                 // Any failure is logged and swallowed, so callers get null instead of an
                 // exception.
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                           " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                           " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
 
@@ -106,7 +106,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
 
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                            " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                            " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
         }

@@ -83,7 +83,7 @@ namespace com.eldeto.scom.SMCOMAPI
             catch (Exception e)
             {
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                           " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                           " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
 
@@ -111,7 +111,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
 
                 Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace +
-                            " " + Environment.NewLine + "[" + e.Message.ToString() + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
+                            " " + Environment.NewLine + "[" + e.Message + "]", Eldeto.Log.MyLog.LogLevel.Error, true);
             }
 
         }

@@ -53,7 +53,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -75,7 +75,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
             }
         }
     }
