@@ -31,8 +31,8 @@ namespace com.eldeto.scom.SMCOMAPI
             CreatableEnterpriseManagementRelationshipObject myrelationship = new CreatableEnterpriseManagementRelationshipObject(OMCF.connector.ManagementGroup, RelationshipClass);
             var MicrosoftSystemCenterHealthService = OMCF.GetManagementPackClass("Microsoft.SystemCenter.HealthService");
             string hostName = Dns.GetHostEntry("LocalHost").HostName;
-            string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "'";
-            var infs = OMCF.GetManagementObjects(MicrosoftSystemCenterHealthService, dep1);
+            string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "'";
+            var infs = OMCF.GetManagementObjects(MicrosoftSystemCenterHealthService, criteria);
             // When no health service matches, the relationship is still returned, with no source
             // or target set.
             if (infs.Count > 0)

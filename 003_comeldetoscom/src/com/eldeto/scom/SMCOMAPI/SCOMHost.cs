@@ -22,9 +22,9 @@ namespace com.eldeto.scom.SMCOMAPI
             ManagementPackClass _class = OMCF.GetHostClass(item.Type);
             try
             {
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + ssmIP.EscapeCriteria() + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + item.HostOID.EscapeCriteria() + "'";
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + ssmIP.EscapeCriteria() + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + item.HostOID.EscapeCriteria() + "'";
 
-                var infs = OMCF.GetManagementObjects(_class, dep1);
+                var infs = OMCF.GetManagementObjects(_class, criteria);
 
                 if (infs.Count > 0)
                 {

@@ -32,8 +32,8 @@ namespace com.eldeto.scom.SMCOMAPI
         {
             try
             {
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + item.IP.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, dep1);
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + item.IP.EscapeCriteria() + "'";
+                var infs = OMCF.GetManagementObjects(Class, criteria);
 
                 if (infs.Count > 0)
                 {

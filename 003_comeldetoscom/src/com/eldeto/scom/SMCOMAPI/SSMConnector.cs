@@ -34,8 +34,8 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 string hostName = Dns.GetHostEntry("LocalHost").HostName;
                 // The service name is quote-escaped so it cannot end the criteria literal early.
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "' And [Eldeto.Server.TELRAVOServiceSoftware].[ServiceName]='" + item.ServiceName.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, dep1);
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "' And [Eldeto.Server.TELRAVOServiceSoftware].[ServiceName]='" + item.ServiceName.EscapeCriteria() + "'";
+                var infs = OMCF.GetManagementObjects(Class, criteria);
                 if (infs.Count > 0)
                 {
                     EnterpriseManagementObject ManagementObject = infs.GetData(0);
