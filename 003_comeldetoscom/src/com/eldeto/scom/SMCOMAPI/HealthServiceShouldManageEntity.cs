@@ -32,12 +32,12 @@ namespace com.eldeto.scom.SMCOMAPI
             var MicrosoftSystemCenterHealthService = OMCF.GetManagementPackClass("Microsoft.SystemCenter.HealthService");
             string hostName = Dns.GetHostEntry("LocalHost").HostName;
             string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "'";
-            var infs = OMCF.GetManagementObjects(MicrosoftSystemCenterHealthService, criteria);
+            var objs = OMCF.GetManagementObjects(MicrosoftSystemCenterHealthService, criteria);
             // When no health service matches, the relationship is still returned, with no source
             // or target set.
-            if (infs.Count > 0)
+            if (objs.Count > 0)
             {
-                myrelationship.SetSource(infs.GetData(0));
+                myrelationship.SetSource(objs.GetData(0));
                 myrelationship.SetTarget(ManagementObject);
             }
             return myrelationship;

@@ -24,11 +24,11 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + ssmIP.EscapeCriteria() + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + item.HostOID.EscapeCriteria() + "'";
 
-                var infs = OMCF.GetManagementObjects(_class, criteria);
+                var objs = OMCF.GetManagementObjects(_class, criteria);
 
-                if (infs.Count > 0)
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }

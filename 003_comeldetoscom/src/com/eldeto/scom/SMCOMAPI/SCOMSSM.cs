@@ -33,11 +33,11 @@ namespace com.eldeto.scom.SMCOMAPI
             try
             {
                 string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + item.IP.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, criteria);
+                var objs = OMCF.GetManagementObjects(Class, criteria);
 
-                if (infs.Count > 0)
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }

@@ -35,10 +35,10 @@ namespace com.eldeto.scom.SMCOMAPI
                 string hostName = Dns.GetHostEntry("LocalHost").HostName;
                 // The service name is quote-escaped so it cannot end the criteria literal early.
                 string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "' And [Eldeto.Server.TELRAVOServiceSoftware].[ServiceName]='" + item.ServiceName.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, criteria);
-                if (infs.Count > 0)
+                var objs = OMCF.GetManagementObjects(Class, criteria);
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }
