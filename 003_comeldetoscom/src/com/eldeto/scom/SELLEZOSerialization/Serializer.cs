@@ -43,8 +43,7 @@ namespace com.eldeto.scom.SELLEZOSerialization
                 sw.Flush();
                 mem.Position = 0;
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
-                object o = serializer.ReadObject(mem);
-                return (T)o;
+                return (T)serializer.ReadObject(mem);
             }
             catch
             {
