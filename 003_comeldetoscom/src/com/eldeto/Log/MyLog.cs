@@ -197,7 +197,7 @@ namespace com.Eldeto.Log
                         {                            
                             using (StreamWriter sw = new StreamWriter(LogFile(module), append))
                             {
-                                sw.Write(result + @"" + Environment.NewLine);
+                                sw.Write(result + Environment.NewLine);
                                 sw.Close();
                                 sw.Dispose();
                             }
@@ -209,7 +209,7 @@ namespace com.Eldeto.Log
                         {
                             using (StreamWriter sw = new StreamWriter(LogFile(module), append))
                             {
-                                sw.Write(result + @"" + Environment.NewLine);
+                                sw.Write(result + Environment.NewLine);
                                 sw.Close();
                                 sw.Dispose();
                             }
