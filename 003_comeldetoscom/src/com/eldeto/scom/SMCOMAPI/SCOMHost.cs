@@ -22,13 +22,13 @@ namespace com.eldeto.scom.SMCOMAPI
             ManagementPackClass _class = OMCF.GetHostClass(item.Type);
             try
             {
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + ssmIP.EscapeCriteria() + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + item.HostOID.EscapeCriteria() + "'";
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + ssmIP.EscapeCriteria() + "' And [Eldeto.Server.SSM.Host].[HostOID]='" + item.HostOID.EscapeCriteria() + "'";
 
-                var infs = OMCF.GetManagementObjects(_class, dep1);
+                var objs = OMCF.GetManagementObjects(_class, criteria);
 
-                if (infs.Count > 0)
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }
@@ -55,7 +55,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -82,7 +82,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
             }
         }
     }

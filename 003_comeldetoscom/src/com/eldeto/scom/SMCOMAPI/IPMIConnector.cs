@@ -8,7 +8,7 @@ using System.Net;
 
 namespace com.eldeto.scom.SMCOMAPI
 {
-    public class SSMConnector
+    public class IPMIConnector
     {
         private static ManagementPackClass _class;
         public static ManagementPackClass Class
@@ -17,7 +17,7 @@ namespace com.eldeto.scom.SMCOMAPI
             {
                 if (_class == null)
                 {
-                    _class = OMCF.GetManagementPackClass("Eldeto.Server.SSMConnector");
+                    _class = OMCF.GetManagementPackClass("Eldeto.Server.IPMIConnector");
                 }
                 return _class;
             }
@@ -28,32 +28,32 @@ namespace com.eldeto.scom.SMCOMAPI
         /// returned. Otherwise a new object is returned that is not committed yet, and the caller
         /// must insert it. Any exception is logged and gives null.
         /// </summary>
-        public static EnterpriseManagementObject CreateObject(SSMConnectorItem item)
+        public static EnterpriseManagementObject CreateObject(IPMIConnectorItem item)
         {
             try
             {
                 string hostName = Dns.GetHostEntry("LocalHost").HostName;
                 // The service name is quote-escaped so it cannot end the criteria literal early.
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "' And [Eldeto.Server.TELRAVOServiceSoftware].[ServiceName]='" + item.ServiceName.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, dep1);
-                if (infs.Count > 0)
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + hostName + "' And [Eldeto.Server.TELRAVOServiceSoftware].[ServiceName]='" + item.ServiceName.EscapeCriteria() + "'";
+                var objs = OMCF.GetManagementObjects(Class, criteria);
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }
                 // ServiceName and PrincipalName place the object under this machine's service.
                 // They are written only on creation.
                 CreatableEnterpriseManagementObject newObject = new CreatableEnterpriseManagementObject(OMCF.connector.ManagementGroup, Class);
-                newObject[Class, "Interval"].Value = item.Interval.Truncate(255);
                 newObject[TELRAVOService.Class, "ServiceName"].Value = item.ServiceName.Truncate(255);
+                newObject[Class, "Interval"].Value = item.Interval.Truncate(255);
                 newObject[SCOMWinComp.Class, "PrincipalName"].Value = hostName.Truncate(255);
-                newObject[SCOMSysEntity.Class, "DisplayName"].Value = "SSM Connector".Truncate(255);
+                newObject[SCOMSysEntity.Class, "DisplayName"].Value = "IPMI Connector".Truncate(255);
                 return newObject;
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -63,7 +63,7 @@ namespace com.eldeto.scom.SMCOMAPI
         /// unchanged object is not written. Failures are logged and swallowed, so CreateObject
         /// still returns the object.
         /// </summary>
-        public static void UpdateObject(EnterpriseManagementObject ManagementObject, SSMConnectorItem item)
+        public static void UpdateObject(EnterpriseManagementObject ManagementObject, IPMIConnectorItem item)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
             }
         }
     }

@@ -32,12 +32,12 @@ namespace com.eldeto.scom.SMCOMAPI
         {
             try
             {
-                string dep1 = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + item.IP.EscapeCriteria() + "'";
-                var infs = OMCF.GetManagementObjects(Class, dep1);
+                string criteria = "[Microsoft.Windows.Computer].[PrincipalName]='" + dmsName.EscapeCriteria() + "' And [Eldeto.Server.SSM].[IP]='" + item.IP.EscapeCriteria() + "'";
+                var objs = OMCF.GetManagementObjects(Class, criteria);
 
-                if (infs.Count > 0)
+                if (objs.Count > 0)
                 {
-                    EnterpriseManagementObject ManagementObject = infs.GetData(0);
+                    EnterpriseManagementObject ManagementObject = objs.GetData(0);
                     UpdateObject(ManagementObject, item);
                     return ManagementObject;
                 }
@@ -61,7 +61,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -85,7 +85,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception exp)
             {
-                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + exp.StackTrace + " " + Environment.NewLine + "[" + exp.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
             }
         }
     }
