@@ -45,12 +45,12 @@ namespace com.eldeto.scom.SMCOMAPI
                 // A null IP becomes an empty literal, and that matches only objects whose IP is
                 // empty.
                 string searchCriteria = "[Eldeto.Server.IPMI.Device].[IP]='" + (bmcIP ?? "").Replace("'", "''") + "'";
-                IObjectReader<EnterpriseManagementObject> scomSensors = OMCF.GetManagementObjects(Class, searchCriteria);
-                if (scomSensors.Count > 0)
+                IObjectReader<EnterpriseManagementObject> scomFRUs = OMCF.GetManagementObjects(Class, searchCriteria);
+                if (scomFRUs.Count > 0)
                 {
                     // Only the first match is used, so if duplicates share this IP the rest are
                     // left untouched.
-                    EnterpriseManagementObject mo = scomSensors.GetData(0);
+                    EnterpriseManagementObject mo = scomFRUs.GetData(0);
                     UpdateObject(mo, item);
                     return mo;
                 }

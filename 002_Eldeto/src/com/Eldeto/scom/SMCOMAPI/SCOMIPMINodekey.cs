@@ -35,10 +35,10 @@ namespace com.eldeto.scom.SMCOMAPI
                 // A key is matched on IP and KeyName together, so several keys on one BMC stay
                 // separate objects.
                 string searchCriteria = "[Eldeto.Server.IPMI.Device].[IP]='" + (bmcIP ?? "").Replace("'", "''") + "' And [Eldeto.Server.IPMI.Nodekey].[KeyName]='" + (item.KeyName ?? "").Replace("'", "''") + "'";
-                IObjectReader<EnterpriseManagementObject> scomSensors = OMCF.GetManagementObjects(Class, searchCriteria);
-                if (scomSensors.Count > 0)
+                IObjectReader<EnterpriseManagementObject> scomNodekeys = OMCF.GetManagementObjects(Class, searchCriteria);
+                if (scomNodekeys.Count > 0)
                 {
-                    EnterpriseManagementObject mo = scomSensors.GetData(0);
+                    EnterpriseManagementObject mo = scomNodekeys.GetData(0);
                     UpdateObject(mo, item);
                     return mo;
                 }
