@@ -200,7 +200,7 @@ namespace com.Eldeto.Log
                 // through Information but not Debug.
                 if (!System.Int32.TryParse(ReadReg("errLevel", ""), out _DebugLevel))
                 {
-                    _DebugLevel = 3;
+                    _DebugLevel = (int)LogLevel.Information;
                     return _DebugLevel;
                 }
                 return _DebugLevel;
