@@ -113,33 +113,33 @@ namespace com.Eldeto.MeldaTro
                     if (((i >= 4) && !results[i].Equals("")) && !results[i].Contains("Can't"))
                     {
                         string[] item = results[i].Split(new char[] { '|' });
-                        SensorItem obj2 = new SensorItem();
+                        SensorItem sensor = new SensorItem();
                         // Ten fields carry thresholds as well as the reading; six fields carry
                         // only the reading. Any other count still adds a sensor, but with every
                         // field unset.
                         if (item.Count<string>() == 10)
                         {
-                            obj2.Name = item[3];
-                            obj2.SensorStatus = item[0];
-                            obj2.SensorID = item[1];
-                            obj2.SensorNum = item[2];
-                            obj2.Sensor = item[3];
-                            obj2.Reading = item[4];
-                            obj2.LowNR = item[5];
-                            obj2.LowCT = item[6];
-                            obj2.HighCT = item[7];
-                            obj2.HighNR = item[8];
+                            sensor.Name = item[3];
+                            sensor.SensorStatus = item[0];
+                            sensor.SensorID = item[1];
+                            sensor.SensorNum = item[2];
+                            sensor.Sensor = item[3];
+                            sensor.Reading = item[4];
+                            sensor.LowNR = item[5];
+                            sensor.LowCT = item[6];
+                            sensor.HighCT = item[7];
+                            sensor.HighNR = item[8];
                         }
                         else if (item.Count<string>() == 6)
                         {
-                            obj2.Name = item[3];
-                            obj2.SensorStatus = item[0];
-                            obj2.SensorID = item[1];
-                            obj2.SensorNum = item[2];
-                            obj2.Sensor = item[3];
-                            obj2.Reading = item[4];
+                            sensor.Name = item[3];
+                            sensor.SensorStatus = item[0];
+                            sensor.SensorID = item[1];
+                            sensor.SensorNum = item[2];
+                            sensor.Sensor = item[3];
+                            sensor.Reading = item[4];
                         }
-                        list.Add(obj2);
+                        list.Add(sensor);
                     }
                 }
                 this._sensors = list;
