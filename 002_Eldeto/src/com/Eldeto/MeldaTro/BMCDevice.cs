@@ -104,8 +104,8 @@ namespace com.Eldeto.MeldaTro
             {
                 List<SensorItem> list = new List<SensorItem>();
                 MeldaTro tool = new MeldaTro();
-                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi sensor --full";
-                List<string> results = tool.runTELRAVOCommand(str, 3);
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi sensor --full";
+                List<string> results = tool.runTELRAVOCommand(cmd, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
                     // Blank lines and lines containing "Can't" (the tool's error text) are left
@@ -156,9 +156,9 @@ namespace com.Eldeto.MeldaTro
             // Throws if ACPIPowerState is null rather than empty, because Equals is called on it.
             if (force || this._data.ACPIPowerState.Equals(""))
             {
-                string str = "";
-                string str2 = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi acpi";
-                List<string> results = new MeldaTro().runTELRAVOCommand(str2, 3);
+                string state = "";
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi acpi";
+                List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
                     string[] strArray2 = results[i].Split(new char[] { ':' });
@@ -167,10 +167,10 @@ namespace com.Eldeto.MeldaTro
                     // at that colon.
                     if (strArray2[0].Trim().Equals("ACPI Power Status"))
                     {
-                        str = strArray2[1].Trim();
+                        state = strArray2[1].Trim();
                     }
                 }
-                this._data.ACPIPowerState = str;
+                this._data.ACPIPowerState = state;
             }
             return this._data.ACPIPowerState;
         }
@@ -184,8 +184,8 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._frus == null))
             {
                 FRUItem item = new FRUItem();
-                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fru";
-                List<string> results = new MeldaTro().runTELRAVOCommand(str, 3);
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fru";
+                List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 item.ChassisType = "";
                 item.ChassisPartNumber = "";
                 item.ChassisSerialNumber = "";
