@@ -68,16 +68,16 @@ namespace Eldeto.BIN.PSLibrary
                 {
                     while (SR.Peek() >= 0)
                     {
-                        string[] datex = SR.ReadLine().Split(';');
+                        string[] items = SR.ReadLine().Split(';');
                         // IP, Port, Usr and Pwd are overwritten on every line. After the loop they
                         // hold the values from the last line of the file.
-                        IP = datex[0];
+                        IP = items[0];
                         // The port is always 8443 here, whatever the file contains.
                         Port = "8443";
-                        Usr = datex[1];
-                        Pwd = AEScrypto.Decrypt(datex[2]);
+                        Usr = items[1];
+                        Pwd = AEScrypto.Decrypt(items[2]);
                         SSM_Device d = new SSM_Device();
-                        d.IP = datex[0];
+                        d.IP = items[0];
                         SSMs.Add(d);
                     }
                 }
