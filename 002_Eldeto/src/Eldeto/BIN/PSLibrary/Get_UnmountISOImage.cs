@@ -45,7 +45,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             string response;
-            string imageurl = "";
+            string location = "";
             string API2 = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/IsoImage";
             string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
@@ -67,14 +67,14 @@ namespace Eldeto.BIN.PSLibrary
                 memStream.Close();
 
                 HttpWebResponse resp = request.GetResponse() as HttpWebResponse;
-                // The location in the 202 reply is stored in imageurl and used as the task path
+                // The location in the 202 reply is stored in location and used as the task path
                 // for the state check.
                 if ( resp.StatusCode == HttpStatusCode.Accepted)
                 {
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     JavaScriptSerializer js1 = new JavaScriptSerializer();
                     dynamic data = js1.Deserialize<object>(response);
-                    imageurl = data["data"]["location"];
+                    location = data["data"]["location"];
                     resp.Close();
                 }
                 else
@@ -99,7 +99,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             // The state text replaces response and becomes the result, whether "OK" or "NG".
-            if (!API2CheckState(imageurl, out response))
+            if (!API2CheckState(location, out response))
             {
                 result.status = "NG";
                 result.response = response;
