@@ -58,7 +58,7 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string resppath_ = "";
+            string location = "";
             string API2 = "https://" + IP + ":8443/SSMWeb/api/Hosts/Discovery/AgentManaged";
             
             string response;
@@ -161,7 +161,7 @@ namespace Eldeto.BIN.PSLibrary
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     JavaScriptSerializer js1 = new JavaScriptSerializer();
                     dynamic data = js1.Deserialize<object>(response);
-                    resppath_ = data["data"]["location"];
+                    location = data["data"]["location"];
                     resp.Close();
                 }
                 else
@@ -188,7 +188,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             // Discovery is reported "OK" only once the polled task state succeeds.
-            if (!API2CheckState(resppath_, out response))
+            if (!API2CheckState(location, out response))
             {
                 result.status = "NG";
                 result.response = response;

@@ -64,7 +64,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
 
-            string resppath_ = "";
+            string location = "";
             string API2 = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/IsoImage";
             string response;
             // The boundary is taken from the clock ticks in hex, so it changes on every call; it
@@ -125,7 +125,7 @@ namespace Eldeto.BIN.PSLibrary
                 {
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     dynamic data = js1.Deserialize<object>(response);
-                    resppath_ = data["data"]["location"];
+                    location = data["data"]["location"];
                     resp.Close();
                 }
                 else
@@ -149,7 +149,7 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            if (!API2CheckState(resppath_, out res))
+            if (!API2CheckState(location, out res))
             {
                 result.status = "NG";
                 result.response = res;

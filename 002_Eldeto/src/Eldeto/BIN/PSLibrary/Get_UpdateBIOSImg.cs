@@ -42,12 +42,12 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string resppath_ = "";
+            string location = "";
             string url = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BiosImage";
             string res = "";
-            // On success, resppath_ holds the task location used to poll; on failure, res carries
+            // On success, location holds the task location used to poll; on failure, res carries
             // the error text returned as the response.
-            if (!API2Post(url, out res, Filename, out resppath_))
+            if (!API2Post(url, out res, Filename, out location))
             {
                 result.status = "NG";
                 result.response = res;
@@ -57,7 +57,7 @@ namespace Eldeto.BIN.PSLibrary
 
             // The upload being accepted is not the end; only the task state reached through this
             // path decides "OK" or "NG".
-            if (!API2CheckState(resppath_, out res))
+            if (!API2CheckState(location, out res))
             {
                 result.status = "NG";
                 result.response = res;

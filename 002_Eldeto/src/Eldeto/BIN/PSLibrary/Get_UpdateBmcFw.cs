@@ -42,10 +42,10 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string resppath_ = "";
+            string location = "";
             string url = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BmcFw";
             string res = "";
-            if (!API2Post(url, out res, Filename, out resppath_))
+            if (!API2Post(url, out res, Filename, out location))
             {
                 result.status = "NG";
                 result.response = res;
@@ -55,7 +55,7 @@ namespace Eldeto.BIN.PSLibrary
 
             // The task location comes from the upload reply; the final state text becomes the
             // response either way.
-            if (!API2CheckState(resppath_, out res))
+            if (!API2CheckState(location, out res))
             {
                 result.status = "NG";
                 result.response = res;
