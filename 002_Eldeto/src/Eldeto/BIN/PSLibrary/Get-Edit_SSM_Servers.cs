@@ -211,14 +211,14 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
 
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/AssetInfo";
             string retdata1;
-            // Step 1 starts the job. getval1 is the state location that gets polled, and getval2
+            // Step 1 starts the job. location is the state location that gets polled, and resultURL
             // is the location of the result.
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -228,7 +228,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             // Step 2 waits on the state location. The result must not be fetched before this step
             // reports success.
-            if(API2CheckState(getval1, out retdata1)) { ; }
+            if(API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -241,7 +241,7 @@ namespace Eldeto.BIN.PSLibrary
             string retfile = Path.Combine(MyLog.InstallPath, rpath);
             // Step 3 downloads the result to retfile. On success retdata1 carries the response
             // text returned to the caller.
-            if (API2Result(getval2, retfile, out retdata1)) { ; }
+            if (API2Result(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -282,11 +282,11 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SysUtil";
             string retdata1;
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -294,7 +294,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -305,7 +305,7 @@ namespace Eldeto.BIN.PSLibrary
 
             string rpath = string.Format("exports\\SysUtil_{0}.txt", HostOID);
             string retfile = Path.Combine(MyLog.InstallPath, rpath);
-            if (API2Result(getval2, retfile, out retdata1)) { ; }
+            if (API2Result(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -371,11 +371,11 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BmcCfg";
             string retdata1;
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -383,7 +383,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -393,7 +393,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             // The result is written to the file the user chose, not to the default exports path.
-            if (API2Result(getval2, retfile, out retdata1)) { ; }
+            if (API2Result(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -451,11 +451,11 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/DmiInfo";
             string retdata1;
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -463,7 +463,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -472,7 +472,7 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            if (API2Result(getval2, retfile, out retdata1)) { ; }
+            if (API2Result(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -530,11 +530,11 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BmcLog";
             string retdata1;
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -542,7 +542,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -551,7 +551,7 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            if (API2Result(getval2, retfile, out retdata1)) { ; }
+            if (API2Result(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -609,11 +609,11 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
-            string getval2 = "";
+            string location = "";
+            string resultURL = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BiosCfg";
             string retdata1;
-            if (API2Request(URL, out retdata1, out getval1, out getval2)) { ; }
+            if (API2Request(URL, out retdata1, out location, out resultURL)) { ; }
             else
             {
                 result.status = "NG";
@@ -621,7 +621,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -632,7 +632,7 @@ namespace Eldeto.BIN.PSLibrary
 
             // The BIOS result is fetched with API2ISOResult instead of API2Result, so the
             // downloaded content is handled by that separate routine.
-            if (API2ISOResult(getval2, retfile, out retdata1)) { ; }
+            if (API2ISOResult(resultURL, retfile, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -688,12 +688,12 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
+            string location = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BmcCfg";
             string retdata1;
             // The chosen file is sent with POST. The server returns only a state location
-            // (getval1), which is then polled. There is no result download step.
-            if (API2Post(URL, out retdata1, retfile, out getval1)) { ; }
+            // (location), which is then polled. There is no result download step.
+            if (API2Post(URL, out retdata1, retfile, out location)) { ; }
             else
             {
                 result.status = "NG";
@@ -701,7 +701,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -759,12 +759,12 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
+            string location = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/DmiInfo";
             string retdata1;
             // DMI info is sent with PUT, while the BMC and BIOS changes use POST on their
             // endpoints.
-            if (API2Put(URL, out retdata1, retfile, out getval1)) { ; }
+            if (API2Put(URL, out retdata1, retfile, out location)) { ; }
             else
             {
                 result.status = "NG";
@@ -772,7 +772,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
@@ -831,10 +831,10 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string getval1 = "";
+            string location = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BiosCfg";
             string retdata1;
-            if (API2Post(URL, out retdata1, retfile, out getval1)) { ; }
+            if (API2Post(URL, out retdata1, retfile, out location)) { ; }
             else
             {
                 result.status = "NG";
@@ -842,7 +842,7 @@ namespace Eldeto.BIN.PSLibrary
                 WriteObject(result, true);
                 return;
             }
-            if (API2CheckState(getval1, out retdata1)) { ; }
+            if (API2CheckState(location, out retdata1)) { ; }
             else
             {
                 result.status = "NG";
