@@ -45,38 +45,38 @@ namespace Eldeto.BIN.PSLibrary
 
             // Clock ticks in hex give a boundary that differs per request and is unlikely to
             // appear inside a field value.
-            string str6 = "---------------------------" + DateTime.Now.Ticks.ToString("x");
-            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + str6 + "\r\n");
+            string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
+            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
             WebRequest httpWebRequest = System.Net.WebRequest.Create(API);
-            httpWebRequest.ContentType = "multipart/form-data; boundary=" + str6;
+            httpWebRequest.ContentType = "multipart/form-data; boundary=" + boundary;
             httpWebRequest.Method = "POST";
             httpWebRequest.Headers["Authorization"] = "Bearer " + base.Token;
             httpWebRequest.Timeout = RestClient._timeout;
             try
             {
                 Stream stream = httpWebRequest.GetRequestStream();
-                string str7 = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
-                string str8;
+                string formItemFormat = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
+                string formItem;
                 byte[] bytes;
 
                 // search_range is written unconditionally as the first part, so the body always
                 // holds at least one field.
                 stream.Write(boundarybytes, 0, boundarybytes.Length);
-                str8 = string.Format(str7, "search_range", search_range);
-                bytes = Encoding.UTF8.GetBytes(str8);
+                formItem = string.Format(formItemFormat, "search_range", search_range);
+                bytes = Encoding.UTF8.GetBytes(formItem);
                 stream.Write(bytes, 0, bytes.Length);
                 
                 // The optional override is only sent when non-empty.
                 if (!string.IsNullOrEmpty(ovride))
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str8 = string.Format(str7, "ovride", ovride);
-                    bytes = Encoding.UTF8.GetBytes(str8);
+                    formItem = string.Format(formItemFormat, "ovride", ovride);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 
                 // The final delimiter with its trailing two dashes closes the multipart body.
-                byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + str6 + "--\r\n");
+                byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
                 stream.Write(trailer, 0, trailer.Length);
                 stream.Close();
                 stream = null;

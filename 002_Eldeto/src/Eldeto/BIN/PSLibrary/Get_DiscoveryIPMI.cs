@@ -70,8 +70,8 @@ namespace Eldeto.BIN.PSLibrary
             try
             {
                 Stream stream = httpWebRequest.GetRequestStream();
-                string str = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
-                string str2;
+                string formItemFormat = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
+                string formItem;
                 byte[] bytes;
                 
                 // Fields with an empty string are left out of the form, so the service never sees
@@ -79,29 +79,29 @@ namespace Eldeto.BIN.PSLibrary
                 if (ipmi_id != "")
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str2 = string.Format(str, "ipmi_id", ipmi_id);
-                    bytes = Encoding.UTF8.GetBytes(str2);
+                    formItem = string.Format(formItemFormat, "ipmi_id", ipmi_id);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 if (ipmi_password != "")
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str2 = string.Format(str, "ipmi_password", ipmi_password);
-                    bytes = Encoding.UTF8.GetBytes(str2);
+                    formItem = string.Format(formItemFormat, "ipmi_password", ipmi_password);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 if (detect_nm != "")
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str2 = string.Format(str, "detect_nm", detect_nm);
-                    bytes = Encoding.UTF8.GetBytes(str2);
+                    formItem = string.Format(formItemFormat, "detect_nm", detect_nm);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 if (clear_policy != "")
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str2 = string.Format(str, "clear_policy", clear_policy);
-                    bytes = Encoding.UTF8.GetBytes(str2);
+                    formItem = string.Format(formItemFormat, "clear_policy", clear_policy);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 
@@ -109,15 +109,15 @@ namespace Eldeto.BIN.PSLibrary
                 // search_range is always sent, even when empty, because it is the one field the
                 // discovery requires.
                 stream.Write(boundarybytes, 0, boundarybytes.Length);
-                str2 = string.Format(str, "search_range", search_range);
-                bytes = Encoding.UTF8.GetBytes(str2);
+                formItem = string.Format(formItemFormat, "search_range", search_range);
+                bytes = Encoding.UTF8.GetBytes(formItem);
                 stream.Write(bytes, 0, bytes.Length);
 
                 if (!string.IsNullOrEmpty(ovride))
                 {
                     stream.Write(boundarybytes, 0, boundarybytes.Length);
-                    str2 = string.Format(str, "ovride", ovride);
-                    bytes = Encoding.UTF8.GetBytes(str2);
+                    formItem = string.Format(formItemFormat, "ovride", ovride);
+                    bytes = Encoding.UTF8.GetBytes(formItem);
                     stream.Write(bytes, 0, bytes.Length);
                 }
                 
