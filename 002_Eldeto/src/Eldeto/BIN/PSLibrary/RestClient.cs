@@ -371,13 +371,13 @@ namespace Eldeto.BIN.PSLibrary
                     StreamReader _StreamReader = new StreamReader(_webResponse.GetResponseStream(), encoding);
                     response = _StreamReader.ReadToEnd();
 
-                    Encoding encodeing_iso8859 = System.Text.Encoding.GetEncoding("iso-8859-1");
-                    Encoding encodeing_utf8 = System.Text.Encoding.UTF8; 
+                    Encoding encoding_iso8859 = System.Text.Encoding.GetEncoding("iso-8859-1");
+                    Encoding encoding_utf8 = System.Text.Encoding.UTF8; 
                     // Convert the string into a byte[]
-                    byte[] utf8Bytes = encodeing_utf8.GetBytes(response);
-                    byte[] latin1Bytes = Encoding.Convert(System.Text.Encoding.UTF8, encodeing_iso8859, utf8Bytes);
+                    byte[] utf8Bytes = encoding_utf8.GetBytes(response);
+                    byte[] latin1Bytes = Encoding.Convert(System.Text.Encoding.UTF8, encoding_iso8859, utf8Bytes);
 
-                    response = encodeing_iso8859.GetString(latin1Bytes);
+                    response = encoding_iso8859.GetString(latin1Bytes);
 
 
                     File.WriteAllText(Filename, response, System.Text.Encoding.GetEncoding("iso-8859-1"));
