@@ -231,7 +231,7 @@ namespace com.Eldeto.Utilities
         /// <summary>
         /// Input must be Base64 from Encrypt; malformed Base64 throws FormatException.
         /// </summary>
-        public static string Decrypt(string decryptedText)
+        public static string Decrypt(string encryptedText)
         {
             SecureString sec_str = new SecureString();
             foreach (char c in "KEY_PLACEHOLDER")
@@ -239,7 +239,7 @@ namespace com.Eldeto.Utilities
                 sec_str.AppendChar(c);
             }
 
-            byte[] data = Convert.FromBase64String(decryptedText);
+            byte[] data = Convert.FromBase64String(encryptedText);
             byte[] key = null;
 
             IntPtr sec_str_bstr = Marshal.SecureStringToGlobalAllocAnsi(sec_str);
