@@ -881,7 +881,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (Exception e)
             {
-                WriteObject(e.Message.ToString(), true);
+                WriteObject(e.Message, true);
             }
         }
     }
@@ -910,7 +910,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (Exception e)
             {
-                WriteObject(e.Message.ToString(), true);
+                WriteObject(e.Message, true);
                 return;
             }
 

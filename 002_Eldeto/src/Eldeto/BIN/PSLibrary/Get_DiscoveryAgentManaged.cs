@@ -177,7 +177,7 @@ namespace Eldeto.BIN.PSLibrary
                 // WebException covers both transport failures and non-success HTTP codes; the URL
                 // is logged at Debug level and the message at Error level.
                 HttpWebResponse response1 = webEx.Response as HttpWebResponse;
-                string err = "API2PostForm exception: " + webEx.Message.ToString();
+                string err = "API2PostForm exception: " + webEx.Message;
                 MyLog.writeLog("http", API2, com.Eldeto.Log.MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", err, MyLog.LogLevel.Error, true);
 

@@ -104,7 +104,7 @@ namespace Eldeto.BIN.PSLibrary
             {
                 // Covers network errors and HTTP error statuses, which the request reports as
                 // WebException.
-                Output = "API2PostForm exception: " + ((Exception)ex).Message.ToString();
+                Output = "API2PostForm exception: " + ex.Message;
                 MyLog.writeLog("http", API, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", Output, MyLog.LogLevel.Error, true);
                 

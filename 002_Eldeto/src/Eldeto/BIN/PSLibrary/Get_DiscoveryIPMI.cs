@@ -153,7 +153,7 @@ namespace Eldeto.BIN.PSLibrary
             {
                 // Connection failures, time-outs and HTTP error statuses all arrive here as
                 // WebException and are logged with the endpoint before reporting "NG".
-                Output = "API2PostForm exception: " + ((Exception)ex).Message.ToString();
+                Output = "API2PostForm exception: " + ex.Message;
                 MyLog.writeLog("http", API, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", Output, MyLog.LogLevel.Error, true);
                 

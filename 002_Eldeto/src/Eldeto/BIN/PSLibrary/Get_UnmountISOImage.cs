@@ -88,7 +88,7 @@ namespace Eldeto.BIN.PSLibrary
             catch (WebException webEx)
             {
                 HttpWebResponse response1 = webEx.Response as HttpWebResponse;
-                string err = "API2Delete exception: " + webEx.Message.ToString();
+                string err = "API2Delete exception: " + webEx.Message;
                 MyLog.writeLog("http", API2, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", err, MyLog.LogLevel.Error, true);
 

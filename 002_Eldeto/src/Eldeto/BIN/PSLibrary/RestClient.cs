@@ -88,7 +88,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API exception: " + ex.Message.ToString();
+                response = "API exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -151,7 +151,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Post exception: " + ex.Message.ToString();
+                response = "API2Post exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -214,7 +214,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Post exception: " + ex.Message.ToString();
+                response = "API2Post exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -256,7 +256,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Request exception: " + ex.Message.ToString();
+                response = "API2Request exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -303,7 +303,7 @@ namespace Eldeto.BIN.PSLibrary
                 }
                 catch (WebException ex) {
                     var errResp = ex.Response;
-                    response = "API2CheckState exception: " + ex.Message.ToString();
+                    response = "API2CheckState exception: " + ex.Message;
                     MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                     MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                     return false;
@@ -346,7 +346,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Result exception: " + ex.Message.ToString();
+                response = "API2Result exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -392,7 +392,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Result exception: " + ex.Message.ToString();
+                response = "API2Result exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;

@@ -510,7 +510,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception exception)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
 
@@ -585,7 +585,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception exception)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }

@@ -133,7 +133,7 @@ namespace com.Eldeto.MeldaTro
                     }
                     catch (Exception e)
                     {
-                        MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                         // The password is the third argument in args (index 2), so it is masked
                         // before logging.
                         MyLog.writeLog("meldatro", "[" + MaskPassword(args) + "]", MyLog.LogLevel.Error, true);

@@ -85,7 +85,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -116,7 +116,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }
