@@ -1015,8 +1015,8 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            // stage keeps its empty value unless the server answers 202 Accepted.
-            string stage = "";
+            // location keeps its empty value unless the server answers 202 Accepted.
+            string location = "";
             string ret1 = "";
             string URL = "https://" + IP + ":8443/SSMWeb/api/Hosts/" + HostOID + "/BmcLog";
             string postData = "";
@@ -1047,7 +1047,7 @@ namespace Eldeto.BIN.PSLibrary
                     dynamic dict = js.Deserialize<dynamic>(result.response);
                     // Indexing through dynamic throws if "data" or "location" is missing, and that
                     // exception is not a WebException.
-                    stage = dict["data"]["location"];
+                    location = dict["data"]["location"];
                     response.Close();
                 }
                 else
@@ -1069,7 +1069,7 @@ namespace Eldeto.BIN.PSLibrary
 
             // The polled state decides the final OK or NG result. ret1 carries the text of that
             // state.
-            if (API2CheckState(stage, out ret1)) { ; }
+            if (API2CheckState(location, out ret1)) { ; }
             else
             {
                 result.status = "NG";
