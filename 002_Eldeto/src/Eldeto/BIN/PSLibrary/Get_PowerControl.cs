@@ -54,10 +54,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex)
             {
-                String response = null;
-                
-                response = "NG";
-                WriteObject(response, true);
+                WriteObject("NG", true);
             }
         }
     }
