@@ -77,11 +77,11 @@ namespace com.Eldeto.MeldaTro
                 // The first and last lines of the find output are skipped as header and footer;
                 // with fewer than three lines the loop does not run and the device counts as
                 // inactive.
-                for (int item = 1; item < (results.Count - 1); item++)
+                for (int i = 1; i < (results.Count - 1); i++)
                 {
                     // A space is appended so that a blank line or a line with only an address
                     // still splits; an address alone gives an empty version.
-                    string line = results[item].Trim() + " ";
+                    string line = results[i].Trim() + " ";
                     if (line.Substring(0, line.IndexOf(" ")).Trim().Equals(this._data.IP.Trim()))
                     {
                         this._data.Version = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
