@@ -58,7 +58,7 @@ namespace Eldeto.BIN.PSLibrary
                 return;
             }
 
-            string resppath_ = "";
+            string location = "";
             string API2 = "https://" + IP + ":8443/SSMWeb/api/Hosts/Discovery/AgentManaged";
             
             string response;
@@ -161,7 +161,7 @@ namespace Eldeto.BIN.PSLibrary
                     response = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                     JavaScriptSerializer js1 = new JavaScriptSerializer();
                     dynamic data = js1.Deserialize<object>(response);
-                    resppath_ = data["data"]["location"];
+                    location = data["data"]["location"];
                     resp.Close();
                 }
                 else
@@ -177,7 +177,7 @@ namespace Eldeto.BIN.PSLibrary
                 // WebException covers both transport failures and non-success HTTP codes; the URL
                 // is logged at Debug level and the message at Error level.
                 HttpWebResponse response1 = webEx.Response as HttpWebResponse;
-                string err = "API2PostForm exception: " + webEx.Message.ToString();
+                string err = "API2PostForm exception: " + webEx.Message;
                 MyLog.writeLog("http", API2, com.Eldeto.Log.MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", err, MyLog.LogLevel.Error, true);
 
@@ -188,7 +188,7 @@ namespace Eldeto.BIN.PSLibrary
             }
 
             // Discovery is reported "OK" only once the polled task state succeeds.
-            if (!API2CheckState(resppath_, out response))
+            if (!API2CheckState(location, out response))
             {
                 result.status = "NG";
                 result.response = response;

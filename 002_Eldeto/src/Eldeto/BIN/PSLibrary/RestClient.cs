@@ -88,7 +88,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API exception: " + ex.Message.ToString();
+                response = "API exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -151,7 +151,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Post exception: " + ex.Message.ToString();
+                response = "API2Post exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -214,7 +214,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Post exception: " + ex.Message.ToString();
+                response = "API2Post exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -256,7 +256,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Request exception: " + ex.Message.ToString();
+                response = "API2Request exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -303,7 +303,7 @@ namespace Eldeto.BIN.PSLibrary
                 }
                 catch (WebException ex) {
                     var errResp = ex.Response;
-                    response = "API2CheckState exception: " + ex.Message.ToString();
+                    response = "API2CheckState exception: " + ex.Message;
                     MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                     MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                     return false;
@@ -346,7 +346,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Result exception: " + ex.Message.ToString();
+                response = "API2Result exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;
@@ -371,13 +371,13 @@ namespace Eldeto.BIN.PSLibrary
                     StreamReader _StreamReader = new StreamReader(_webResponse.GetResponseStream(), encoding);
                     response = _StreamReader.ReadToEnd();
 
-                    Encoding encodeing_iso8859 = System.Text.Encoding.GetEncoding("iso-8859-1");
-                    Encoding encodeing_utf8 = System.Text.Encoding.UTF8; 
+                    Encoding encoding_iso8859 = System.Text.Encoding.GetEncoding("iso-8859-1");
+                    Encoding encoding_utf8 = System.Text.Encoding.UTF8; 
                     // Convert the string into a byte[]
-                    byte[] utf8Bytes = encodeing_utf8.GetBytes(response);
-                    byte[] latin1Bytes = Encoding.Convert(System.Text.Encoding.UTF8, encodeing_iso8859, utf8Bytes);
+                    byte[] utf8Bytes = encoding_utf8.GetBytes(response);
+                    byte[] latin1Bytes = Encoding.Convert(System.Text.Encoding.UTF8, encoding_iso8859, utf8Bytes);
 
-                    response = encodeing_iso8859.GetString(latin1Bytes);
+                    response = encoding_iso8859.GetString(latin1Bytes);
 
 
                     File.WriteAllText(Filename, response, System.Text.Encoding.GetEncoding("iso-8859-1"));
@@ -392,7 +392,7 @@ namespace Eldeto.BIN.PSLibrary
             }
             catch (WebException ex) {
                 var errResp = ex.Response;
-                response = "API2Result exception: " + ex.Message.ToString();
+                response = "API2Result exception: " + ex.Message;
                 MyLog.writeLog("http", uri, MyLog.LogLevel.Debug, true);
                 MyLog.writeLog("http", response, MyLog.LogLevel.Error, true);
                 return false;

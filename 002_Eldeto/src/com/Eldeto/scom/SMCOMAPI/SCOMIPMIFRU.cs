@@ -45,12 +45,12 @@ namespace com.eldeto.scom.SMCOMAPI
                 // A null IP becomes an empty literal, and that matches only objects whose IP is
                 // empty.
                 string searchCriteria = "[Eldeto.Server.IPMI.Device].[IP]='" + (bmcIP ?? "").Replace("'", "''") + "'";
-                IObjectReader<EnterpriseManagementObject> scomSensors = OMCF.GetManagementObjects(Class, searchCriteria);
-                if (scomSensors.Count > 0)
+                IObjectReader<EnterpriseManagementObject> scomFRUs = OMCF.GetManagementObjects(Class, searchCriteria);
+                if (scomFRUs.Count > 0)
                 {
                     // Only the first match is used, so if duplicates share this IP the rest are
                     // left untouched.
-                    EnterpriseManagementObject mo = scomSensors.GetData(0);
+                    EnterpriseManagementObject mo = scomFRUs.GetData(0);
                     UpdateObject(mo, item);
                     return mo;
                 }
@@ -85,7 +85,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return null;
             }
         }
@@ -116,7 +116,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }

@@ -35,10 +35,10 @@ namespace com.eldeto.scom.SMCOMAPI
                 // A key is matched on IP and KeyName together, so several keys on one BMC stay
                 // separate objects.
                 string searchCriteria = "[Eldeto.Server.IPMI.Device].[IP]='" + (bmcIP ?? "").Replace("'", "''") + "' And [Eldeto.Server.IPMI.Nodekey].[KeyName]='" + (item.KeyName ?? "").Replace("'", "''") + "'";
-                IObjectReader<EnterpriseManagementObject> scomSensors = OMCF.GetManagementObjects(Class, searchCriteria);
-                if (scomSensors.Count > 0)
+                IObjectReader<EnterpriseManagementObject> scomNodekeys = OMCF.GetManagementObjects(Class, searchCriteria);
+                if (scomNodekeys.Count > 0)
                 {
-                    EnterpriseManagementObject mo = scomSensors.GetData(0);
+                    EnterpriseManagementObject mo = scomNodekeys.GetData(0);
                     UpdateObject(mo, item);
                     return mo;
                 }
@@ -56,7 +56,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return null;
             }
 
@@ -74,7 +74,7 @@ namespace com.eldeto.scom.SMCOMAPI
             }
             catch (Exception e)
             {
-                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("smcomapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }

@@ -77,11 +77,11 @@ namespace com.Eldeto.MeldaTro
                 // The first and last lines of the find output are skipped as header and footer;
                 // with fewer than three lines the loop does not run and the device counts as
                 // inactive.
-                for (int item = 1; item < (results.Count - 1); item++)
+                for (int i = 1; i < (results.Count - 1); i++)
                 {
                     // A space is appended so that a blank line or a line with only an address
                     // still splits; an address alone gives an empty version.
-                    string line = results[item].Trim() + " ";
+                    string line = results[i].Trim() + " ";
                     if (line.Substring(0, line.IndexOf(" ")).Trim().Equals(this._data.IP.Trim()))
                     {
                         this._data.Version = line.Substring(line.IndexOf(" "), line.Length - line.IndexOf(" ")).Trim();
@@ -104,8 +104,8 @@ namespace com.Eldeto.MeldaTro
             {
                 List<SensorItem> list = new List<SensorItem>();
                 MeldaTro tool = new MeldaTro();
-                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi sensor --full";
-                List<string> results = tool.runTELRAVOCommand(str, 3);
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi sensor --full";
+                List<string> results = tool.runTELRAVOCommand(cmd, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
                     // Blank lines and lines containing "Can't" (the tool's error text) are left
@@ -113,33 +113,33 @@ namespace com.Eldeto.MeldaTro
                     if (((i >= 4) && !results[i].Equals("")) && !results[i].Contains("Can't"))
                     {
                         string[] item = results[i].Split(new char[] { '|' });
-                        SensorItem obj2 = new SensorItem();
+                        SensorItem sensor = new SensorItem();
                         // Ten fields carry thresholds as well as the reading; six fields carry
                         // only the reading. Any other count still adds a sensor, but with every
                         // field unset.
                         if (item.Count<string>() == 10)
                         {
-                            obj2.Name = item[3];
-                            obj2.SensorStatus = item[0];
-                            obj2.SensorID = item[1];
-                            obj2.SensorNum = item[2];
-                            obj2.Sensor = item[3];
-                            obj2.Reading = item[4];
-                            obj2.LowNR = item[5];
-                            obj2.LowCT = item[6];
-                            obj2.HighCT = item[7];
-                            obj2.HighNR = item[8];
+                            sensor.Name = item[3];
+                            sensor.SensorStatus = item[0];
+                            sensor.SensorID = item[1];
+                            sensor.SensorNum = item[2];
+                            sensor.Sensor = item[3];
+                            sensor.Reading = item[4];
+                            sensor.LowNR = item[5];
+                            sensor.LowCT = item[6];
+                            sensor.HighCT = item[7];
+                            sensor.HighNR = item[8];
                         }
                         else if (item.Count<string>() == 6)
                         {
-                            obj2.Name = item[3];
-                            obj2.SensorStatus = item[0];
-                            obj2.SensorID = item[1];
-                            obj2.SensorNum = item[2];
-                            obj2.Sensor = item[3];
-                            obj2.Reading = item[4];
+                            sensor.Name = item[3];
+                            sensor.SensorStatus = item[0];
+                            sensor.SensorID = item[1];
+                            sensor.SensorNum = item[2];
+                            sensor.Sensor = item[3];
+                            sensor.Reading = item[4];
                         }
-                        list.Add(obj2);
+                        list.Add(sensor);
                     }
                 }
                 this._sensors = list;
@@ -156,9 +156,9 @@ namespace com.Eldeto.MeldaTro
             // Throws if ACPIPowerState is null rather than empty, because Equals is called on it.
             if (force || this._data.ACPIPowerState.Equals(""))
             {
-                string str = "";
-                string str2 = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi acpi";
-                List<string> results = new MeldaTro().runTELRAVOCommand(str2, 3);
+                string state = "";
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi acpi";
+                List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 for (int i = 0; i < results.Count; i++)
                 {
                     string[] strArray2 = results[i].Split(new char[] { ':' });
@@ -167,10 +167,10 @@ namespace com.Eldeto.MeldaTro
                     // at that colon.
                     if (strArray2[0].Trim().Equals("ACPI Power Status"))
                     {
-                        str = strArray2[1].Trim();
+                        state = strArray2[1].Trim();
                     }
                 }
-                this._data.ACPIPowerState = str;
+                this._data.ACPIPowerState = state;
             }
             return this._data.ACPIPowerState;
         }
@@ -184,8 +184,8 @@ namespace com.Eldeto.MeldaTro
             if (force || (this._frus == null))
             {
                 FRUItem item = new FRUItem();
-                string str = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fru";
-                List<string> results = new MeldaTro().runTELRAVOCommand(str, 3);
+                string cmd = this._data.IP + " " + MeldaTro.QuoteArgument(this._data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(this._data._Encrypted)) + " ipmi fru";
+                List<string> results = new MeldaTro().runTELRAVOCommand(cmd, 3);
                 item.ChassisType = "";
                 item.ChassisPartNumber = "";
                 item.ChassisSerialNumber = "";
@@ -510,7 +510,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception exception)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
 
@@ -585,7 +585,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception exception)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + exception.StackTrace + " " + Environment.NewLine + "[" + exception.Message + "]", MyLog.LogLevel.Error, true);
             }
         }
     }
