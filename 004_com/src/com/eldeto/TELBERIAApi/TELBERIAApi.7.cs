@@ -1,6 +1,0 @@
-namespace com.Eldeto.TELBERIAApi
-{
-	public partial class TELBERIAApi
-	{
-	}
-}
