@@ -51,9 +51,9 @@ namespace com.Eldeto.MeldaTro
             if (force == true)
             {
                 bool b = false;
-                MeldaTro smcoptimt = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 string args = "127.0.0.1 " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " find " + data.IP + " " + data.IP + " 255.255.255.255";
-                List<string> list = smcoptimt.runTELRAVOCommand(args, 3);
+                List<string> list = tool.runTELRAVOCommand(args, 3);
                 // Cleared before probing, so a device that is not found is left with an empty
                 // Version.
                 data.Version = "";
@@ -85,9 +85,9 @@ namespace com.Eldeto.MeldaTro
             if (force == true || _sensors == null)
             {
                 List<SensorItem> sis = new List<SensorItem>();
-                MeldaTro smcoptimt = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) +" ipmi sensor --full";
-                var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                var returnvalue_list = tool.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
                 {
                     if (i >= 4 && !returnvalue_list[i].Equals("") && !returnvalue_list[i].Contains("Can't"))
@@ -134,8 +134,8 @@ namespace com.Eldeto.MeldaTro
             {
                 string _rt = "";
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi acpi";
-                MeldaTro smcoptimt = new MeldaTro();
-                var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                MeldaTro tool = new MeldaTro();
+                var returnvalue_list = tool.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
                 {
                     // Splits on ':'. For example, "ACPI Power Status : S0" gives "S0". Only the
@@ -162,8 +162,8 @@ namespace com.Eldeto.MeldaTro
             {
                 FRUItem fru = new FRUItem();
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted))+ " ipmi fru";
-                MeldaTro smcoptimt = new MeldaTro();
-                var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                MeldaTro tool = new MeldaTro();
+                var returnvalue_list = tool.runTELRAVOCommand(args, 3);
 
                 fru.ChassisType= "";
                 fru.ChassisPartNumber= "";
@@ -233,22 +233,22 @@ namespace com.Eldeto.MeldaTro
             {
                 LanCfgItem lcg = new LanCfgItem();
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan ip";
-                MeldaTro smcoptimt = new MeldaTro();
+                MeldaTro tool = new MeldaTro();
                 List<string> returnvalue_list = null ;
-                returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                returnvalue_list = tool.runTELRAVOCommand(args, 3);
                 args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan mac";
-                MeldaTro smcoptimt2 = new MeldaTro();
+                MeldaTro tool2 = new MeldaTro();
                 List<string> returnvalue_list2 = null;
-                returnvalue_list2 = smcoptimt2.runTELRAVOCommand(args, 3);
+                returnvalue_list2 = tool2.runTELRAVOCommand(args, 3);
                 args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan gateway";
-                MeldaTro smcoptimt3 = new MeldaTro();
+                MeldaTro tool3 = new MeldaTro();
                 List<string> returnvalue_list3 = null;
-                returnvalue_list3 = smcoptimt3.runTELRAVOCommand(args, 3);
+                returnvalue_list3 = tool3.runTELRAVOCommand(args, 3);
 
                 args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi lan netmask";
-                MeldaTro smcoptimt4 = new MeldaTro();
+                MeldaTro tool4 = new MeldaTro();
                 List<string> returnvalue_list4 = null;
-                returnvalue_list4 = smcoptimt4.runTELRAVOCommand(args, 3);
+                returnvalue_list4 = tool4.runTELRAVOCommand(args, 3);
                 foreach (string ipadr in returnvalue_list)
                 {
                     lcg.LanIP = ipadr;
@@ -277,8 +277,8 @@ namespace com.Eldeto.MeldaTro
         {
             //# ipmi version
             string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " ipmi ver";
-            MeldaTro smcoptimt5 = new MeldaTro();
-            var returnvalue_list5 = smcoptimt5.runTELRAVOCommand(args, 3);
+            MeldaTro tool5 = new MeldaTro();
+            var returnvalue_list5 = tool5.runTELRAVOCommand(args, 3);
             for (int i = 0; i < returnvalue_list5.Count; i++)
             {
                 if (i >= 0 && !returnvalue_list5[i].Equals("") && !returnvalue_list5[i].Contains("Can't"))
@@ -304,8 +304,8 @@ namespace com.Eldeto.MeldaTro
             {
                 FanItem fan = new FanItem();
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted))  + " ipmi fan";
-                MeldaTro smcoptimt = new MeldaTro();
-                var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                MeldaTro tool = new MeldaTro();
+                var returnvalue_list = tool.runTELRAVOCommand(args, 3);
                 fan.CurrentMode = "";
                 fan.SupportStandard = "false";
                 fan.SupportFull = "false";
@@ -368,8 +368,8 @@ namespace com.Eldeto.MeldaTro
             {
                 List<NodekeyItem> lnk = new List<NodekeyItem>();
                 string args = data.IP + " " + MeldaTro.QuoteArgument(data._Username) + " " + MeldaTro.QuoteArgument(AEScrypto.Decrypt(data._Encrypted)) + " nodekey list";
-                MeldaTro smcoptimt = new MeldaTro();
-                var returnvalue_list = smcoptimt.runTELRAVOCommand(args, 3);
+                MeldaTro tool = new MeldaTro();
+                var returnvalue_list = tool.runTELRAVOCommand(args, 3);
                 for (int i = 0; i < returnvalue_list.Count; i++)
                 {
                     if (returnvalue_list[i].Equals("No Node product key activated"))
