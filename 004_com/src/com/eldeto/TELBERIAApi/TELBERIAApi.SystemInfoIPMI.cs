@@ -33,7 +33,6 @@ namespace com.Eldeto.TELBERIAApi
 
             //url
             var url = "https://" + IPAddress + ":8443/SSMWeb/api/oauth/token";
-            //step 1
             WebRequest wrRQ = WebRequest.Create(url);
             wrRQ.Method = "POST";
             wrRQ.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(UserName + ":" + AEScrypto.Decrypt(Password)));
@@ -78,7 +77,6 @@ namespace com.Eldeto.TELBERIAApi
             
             //url
             url = "https://" + IPAddress + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/IPMI";
-            // step 2
             
             wrRQ = WebRequest.Create(url);
             wrRQ.Method = "GET";

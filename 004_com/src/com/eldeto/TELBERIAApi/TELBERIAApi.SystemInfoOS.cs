@@ -31,7 +31,7 @@ namespace com.Eldeto.TELBERIAApi
             // only for the Basic header.
             string password = item._Encrypted;  
 
-            //1. Get Token
+            // Get Token
             string parameters = "grant_type=client_credentials" + "&username=" + Uri.EscapeDataString(username) + "&password=" + Uri.EscapeDataString(password);
             byte[] postBytes = Encoding.ASCII.GetBytes(parameters);
 
@@ -91,7 +91,7 @@ namespace com.Eldeto.TELBERIAApi
                 return -1;
             }
 
-            //2. Query OS
+            // Query OS
             var uri2 = "https://" + ip + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/OS";
 
             // A fresh request is needed because an HttpWebRequest cannot be sent twice.
