@@ -14,20 +14,20 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<EventItem> zItems = new List<EventItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/Events"))
+                List<EventItem> items = new List<EventItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/Events"))
                 {
-                    zItems.Add(new EventItem
+                    items.Add(new EventItem
                     {
-                        EventOID = zData["EventOID"].ToString(),
-                        TargetOID = zData["TargetOID"].ToString(),
-                        Type = zData["Type"].ToString(),
-                        Severity = zData["Severity"].ToString(),
-                        Message = zData["Message"].ToString(),
-                        Time = zData["Time"].ToString(),
+                        EventOID = entry["EventOID"].ToString(),
+                        TargetOID = entry["TargetOID"].ToString(),
+                        Type = entry["Type"].ToString(),
+                        Severity = entry["Severity"].ToString(),
+                        Message = entry["Message"].ToString(),
+                        Time = entry["Time"].ToString(),
                     });
                 }
-                lvEventBuffer.AddRange(zItems);
+                lvEventBuffer.AddRange(items);
             });
         }
     }

@@ -25,35 +25,35 @@ namespace com.Eldeto.TELBERIAApi
                 string version = getData("Version")["Version"].ToString();
                 List<HostItem> hosts = new List<HostItem>();
                 List<ServiceItem> services = new List<ServiceItem>();
-                foreach (var zHost in getData("Hosts?size=2000"))
+                foreach (var hostEntry in getData("Hosts?size=2000"))
                 {
                     HostItem host = new HostItem
                     {
                         SSMAddress = ssm.IP,
-                        HostOID = zHost["HostOID"].ToString(),
-                        HostName = zHost["HostName"].ToString(),
-                        Address = zHost["Address"].ToString(),
-                        LastCheck = zHost["LastCheck"].ToString(),
-                        Status = zHost["Status"].ToString(),
-                        StateType = zHost["StateType"].ToString(),
-                        StatusInformation = zHost["StatusInformation"].ToString(),
-                        Type = zHost["Type"].ToString(),
+                        HostOID = hostEntry["HostOID"].ToString(),
+                        HostName = hostEntry["HostName"].ToString(),
+                        Address = hostEntry["Address"].ToString(),
+                        LastCheck = hostEntry["LastCheck"].ToString(),
+                        Status = hostEntry["Status"].ToString(),
+                        StateType = hostEntry["StateType"].ToString(),
+                        StatusInformation = hostEntry["StatusInformation"].ToString(),
+                        Type = hostEntry["Type"].ToString(),
                     };
                     hosts.Add(host);
-                    foreach (var zService in getData("Hosts/" + host.HostOID + "/Services?size=2000"))
+                    foreach (var serviceEntry in getData("Hosts/" + host.HostOID + "/Services?size=2000"))
                     {
                         services.Add(new ServiceItem
                         {
                             SSMAddress = ssm.IP,
                             HostOID = host.HostOID,
-                            ServiceOID = zService["ServiceOID"].ToString(),
+                            ServiceOID = serviceEntry["ServiceOID"].ToString(),
                             HostName = host.HostName,
                             HostAddress = host.Address,
-                            ServiceName = zService["ServiceName"].ToString(),
-                            LastCheck = zService["LastCheck"].ToString(),
-                            Status = zService["Status"].ToString(),
-                            StatusInformation = zService["StatusInformation"].ToString(),
-                            StateType = zService["StateType"].ToString(),
+                            ServiceName = serviceEntry["ServiceName"].ToString(),
+                            LastCheck = serviceEntry["LastCheck"].ToString(),
+                            Status = serviceEntry["Status"].ToString(),
+                            StatusInformation = serviceEntry["StatusInformation"].ToString(),
+                            StateType = serviceEntry["StateType"].ToString(),
                         });
                     }
                 }

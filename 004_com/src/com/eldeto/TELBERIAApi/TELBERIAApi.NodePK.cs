@@ -14,21 +14,21 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<NodePKItem> zItems = new List<NodePKItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/ProductKeys"))
+                List<NodePKItem> items = new List<NodePKItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/ProductKeys"))
                 {
-                    zItems.Add(new NodePKItem
+                    items.Add(new NodePKItem
                     {
-                        KeyName = zData["KeyName"].ToString(),
-                        LicenseId = zData["LicenseId"].ToString(),
-                        SwVersion = zData["SwVersion"].ToString(),
-                        InvoiceNum = zData["InvoiceNum"].ToString(),
-                        CreationDate = zData["CreationDate"].ToString(),
-                        ExpirationDate = zData["ExpirationDate"].ToString(),
-                        LastCheck = zData["LastCheck"].ToString(),
+                        KeyName = entry["KeyName"].ToString(),
+                        LicenseId = entry["LicenseId"].ToString(),
+                        SwVersion = entry["SwVersion"].ToString(),
+                        InvoiceNum = entry["InvoiceNum"].ToString(),
+                        CreationDate = entry["CreationDate"].ToString(),
+                        ExpirationDate = entry["ExpirationDate"].ToString(),
+                        LastCheck = entry["LastCheck"].ToString(),
                     });
                 }
-                lvNodePKBuffer.AddRange(zItems);
+                lvNodePKBuffer.AddRange(items);
             });
         }
     }

@@ -91,7 +91,7 @@ namespace com.Eldeto.TELBERIAApi
                         var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
                         var localHostEntry = Dns.GetHostEntry("LocalHost");
                         string _localName = localHostEntry.HostName;
-                        SysInfo_ComputerSystemsItem zItemBuffer = new SysInfo_ComputerSystemsItem
+                        SysInfo_ComputerSystemsItem computerSystem = new SysInfo_ComputerSystemsItem
                         {
                             csName = res["data"]["Name"].ToString(),
                             csManufacturer = res["data"]["Manufacturer"].ToString(),
@@ -99,7 +99,7 @@ namespace com.Eldeto.TELBERIAApi
                             csNumOfProcessors = res["data"]["NumOfProcessors"].ToString(),
                             csTotalMemory = res["data"]["TotalMemory"].ToString(),
                         };
-                        lvComputerSystemsBuffer.Add(zItemBuffer);
+                        lvComputerSystemsBuffer.Add(computerSystem);
                         return 0;
                     }
                     else

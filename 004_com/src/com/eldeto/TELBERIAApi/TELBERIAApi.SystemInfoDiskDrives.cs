@@ -14,20 +14,20 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<SysInfo_DiskDrivesItem> zItems = new List<SysInfo_DiskDrivesItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/SystemInfo/DiskDrives"))
+                List<SysInfo_DiskDrivesItem> items = new List<SysInfo_DiskDrivesItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/SystemInfo/DiskDrives"))
                 {
-                    zItems.Add(new SysInfo_DiskDrivesItem
+                    items.Add(new SysInfo_DiskDrivesItem
                     {
-                        diskName = zData["Name"].ToString(),
-                        diskInterfaceType = zData["InterfaceType"].ToString(),
-                        diskSize = zData["Size"].ToString(),
-                        diskModel = zData["Model"].ToString(),
-                        diskSerialNumber = zData["SerialNumber"].ToString(),
-                        diskControllerName = zData["ControllerName"].ToString(),
+                        diskName = entry["Name"].ToString(),
+                        diskInterfaceType = entry["InterfaceType"].ToString(),
+                        diskSize = entry["Size"].ToString(),
+                        diskModel = entry["Model"].ToString(),
+                        diskSerialNumber = entry["SerialNumber"].ToString(),
+                        diskControllerName = entry["ControllerName"].ToString(),
                     });
                 }
-                lvDiskDrivesBuffer.AddRange(zItems);
+                lvDiskDrivesBuffer.AddRange(items);
             });
         }
     }

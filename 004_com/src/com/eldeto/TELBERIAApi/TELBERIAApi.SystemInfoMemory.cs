@@ -14,22 +14,22 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<SysInfo_MemoryItem> zItems = new List<SysInfo_MemoryItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/SystemInfo/Memory"))
+                List<SysInfo_MemoryItem> items = new List<SysInfo_MemoryItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/SystemInfo/Memory"))
                 {
-                    zItems.Add(new SysInfo_MemoryItem
+                    items.Add(new SysInfo_MemoryItem
                     {
-                        memTag = zData["Tag"].ToString(),
-                        memDeviceLocator = zData["DeviceLocator"].ToString(),
-                        memManufacturer = zData["Manufacturer"].ToString(),
-                        memManufacturingDate = zData["ManufacturingDate"].ToString(),
-                        memPartNumber = zData["PartNumber"].ToString(),
-                        memSerialNumber = zData["SerialNumber"].ToString(),
-                        memCapacity = zData["Capacity"].ToString(),
-                        memSpeed = zData["Speed"].ToString(),
+                        memTag = entry["Tag"].ToString(),
+                        memDeviceLocator = entry["DeviceLocator"].ToString(),
+                        memManufacturer = entry["Manufacturer"].ToString(),
+                        memManufacturingDate = entry["ManufacturingDate"].ToString(),
+                        memPartNumber = entry["PartNumber"].ToString(),
+                        memSerialNumber = entry["SerialNumber"].ToString(),
+                        memCapacity = entry["Capacity"].ToString(),
+                        memSpeed = entry["Speed"].ToString(),
                     });
                 }
-                lvMemoryBuffer.AddRange(zItems);
+                lvMemoryBuffer.AddRange(items);
             });
         }
     }

@@ -14,22 +14,22 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<SysInfo_NetworksItem> zItems = new List<SysInfo_NetworksItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/SystemInfo/Networks"))
+                List<SysInfo_NetworksItem> items = new List<SysInfo_NetworksItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/SystemInfo/Networks"))
                 {
-                    zItems.Add(new SysInfo_NetworksItem
+                    items.Add(new SysInfo_NetworksItem
                     {
-                        netIPv4Address = zData["IPv4Address"].ToString(),
-                        netIPv6Address = zData["IPv6Address"].ToString(),
-                        netMACAddress = zData["MACAddress"].ToString(),
-                        netMACAddress2 = zData["MACAddress2"].ToString(),
-                        netMACAddress3 = zData["MACAddress3"].ToString(),
-                        netMACAddress4 = zData["MACAddress4"].ToString(),
-                        netSubnetMask = zData["SubnetMask"].ToString(),
-                        netDescription = zData["Description"].ToString(),
+                        netIPv4Address = entry["IPv4Address"].ToString(),
+                        netIPv6Address = entry["IPv6Address"].ToString(),
+                        netMACAddress = entry["MACAddress"].ToString(),
+                        netMACAddress2 = entry["MACAddress2"].ToString(),
+                        netMACAddress3 = entry["MACAddress3"].ToString(),
+                        netMACAddress4 = entry["MACAddress4"].ToString(),
+                        netSubnetMask = entry["SubnetMask"].ToString(),
+                        netDescription = entry["Description"].ToString(),
                     });
                 }
-                lvNetworksBuffer.AddRange(zItems);
+                lvNetworksBuffer.AddRange(items);
             });
         }
     }

@@ -14,21 +14,21 @@ namespace com.Eldeto.TELBERIAApi
             return Read_SSM(item, getData =>
             {
                 // Collected first, so a bad entry leaves the buffer unchanged.
-                List<SysInfo_ProcessorsItem> zItems = new List<SysInfo_ProcessorsItem>();
-                foreach (var zData in getData("Hosts/" + HostOID + "/SystemInfo/Processors"))
+                List<SysInfo_ProcessorsItem> items = new List<SysInfo_ProcessorsItem>();
+                foreach (var entry in getData("Hosts/" + HostOID + "/SystemInfo/Processors"))
                 {
-                    zItems.Add(new SysInfo_ProcessorsItem
+                    items.Add(new SysInfo_ProcessorsItem
                     {
-                        cpuName = zData["Name"].ToString(),
-                        cpuDescription = zData["Description"].ToString(),
-                        cpuSocketDesignation = zData["SocketDesignation"].ToString(),
-                        cpuManufacturer = zData["Manufacturer"].ToString(),
-                        cpuCurrentSpeed = zData["CurrentSpeed"].ToString(),
-                        cpuCoreCount = zData["CoreCount"].ToString(),
-                        cpuCoreEnabled = zData["CoreEnabled"].ToString(),
+                        cpuName = entry["Name"].ToString(),
+                        cpuDescription = entry["Description"].ToString(),
+                        cpuSocketDesignation = entry["SocketDesignation"].ToString(),
+                        cpuManufacturer = entry["Manufacturer"].ToString(),
+                        cpuCurrentSpeed = entry["CurrentSpeed"].ToString(),
+                        cpuCoreCount = entry["CoreCount"].ToString(),
+                        cpuCoreEnabled = entry["CoreEnabled"].ToString(),
                     });
                 }
-                lvProcessorsBuffer.AddRange(zItems);
+                lvProcessorsBuffer.AddRange(items);
             });
         }
     }
