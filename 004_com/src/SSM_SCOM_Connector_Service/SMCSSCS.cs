@@ -274,7 +274,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("IPMIConnector", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("IPMIConnector", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
             }
             finally
             {
@@ -405,7 +405,7 @@ namespace SSM_SCOM_Connector_Service
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("IPMIConnector", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error);
+                MyLog.writeLog("IPMIConnector", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error);
             }
             finally
             {

@@ -83,7 +83,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
 
             }
 
@@ -174,7 +174,7 @@ namespace com.Eldeto.MeldaTro
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("meldatro", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
 
             }
 

@@ -135,7 +135,7 @@ namespace com.Eldeto.MeldaTro
 					}
 					catch (Exception exception)
 					{
-						MyLog.writeLog("meldatro", string.Concat("Exception ", Environment.NewLine, exception.StackTrace, " ", Environment.NewLine, "[", exception.Message.ToString(), "]"), MyLog.LogLevel.Error, true);
+						MyLog.writeLog("meldatro", string.Concat("Exception ", Environment.NewLine, exception.StackTrace, " ", Environment.NewLine, "[", exception.Message, "]"), MyLog.LogLevel.Error, true);
 						string[] parts = (args ?? "").Split(' ');
 						if (parts.Length > 2)
 						{

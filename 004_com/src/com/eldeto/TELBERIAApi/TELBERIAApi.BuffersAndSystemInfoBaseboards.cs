@@ -101,12 +101,12 @@ namespace com.Eldeto.TELBERIAApi
                 // connection) returns -1 without a log entry; other HTTP errors are logged.
                 if(ex.Response!=null)
                     if ((ex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
-                        com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                        com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return -1;
             }
             catch (Exception ex)
             {
-                com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return -1;
             }
 
@@ -166,12 +166,12 @@ namespace com.Eldeto.TELBERIAApi
             {
                 if (ex.Response != null)
                     if ((ex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
-                        com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                        com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return -1;
             }
             catch (Exception ex)
             {
-                com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
+                com.Eldeto.Log.MyLog.writeLog("ssmapi","Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", com.Eldeto.Log.MyLog.LogLevel.Error, true);
                 return -1;
             }
             #endregion

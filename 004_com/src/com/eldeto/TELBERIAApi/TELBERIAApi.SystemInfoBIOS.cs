@@ -63,12 +63,12 @@ namespace com.Eldeto.TELBERIAApi
             catch (WebException e)
             {
                 if (e.Response != null && (e.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
 
@@ -119,12 +119,12 @@ namespace com.Eldeto.TELBERIAApi
             catch (WebException e)
             {
                 if (e.Response != null && (e.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
             #endregion

@@ -64,14 +64,14 @@ namespace com.Eldeto.TELBERIAApi
                 {
                     if ((we.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                     {
-                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message + "]", MyLog.LogLevel.Error, true);
                     }
                 }
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
             
@@ -126,14 +126,14 @@ namespace com.Eldeto.TELBERIAApi
                 {
                     if ((we.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                     {
-                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message + "]", MyLog.LogLevel.Error, true);
                     }
                 }
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
         }
