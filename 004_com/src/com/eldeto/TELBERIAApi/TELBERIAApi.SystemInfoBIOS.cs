@@ -51,8 +51,8 @@ namespace com.Eldeto.TELBERIAApi
                         responseData = sr.ReadToEnd();
 
                         var JSONObj = new JavaScriptSerializer();
-                        var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
-                        token = CpuDict["access_token"];
+                        var dict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
+                        token = dict["access_token"];
                     }
                     else
                     {
@@ -97,15 +97,15 @@ namespace com.Eldeto.TELBERIAApi
                         responseData = sr.ReadToEnd();
 
                         var JSONObj = new JavaScriptSerializer();
-                        var CpuDict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
+                        var dict = JSONObj.Deserialize<Dictionary<string, dynamic>>(responseData);
 
                         SysInfo_BIOSItem temp = new SysInfo_BIOSItem();
-                        temp.biosManufacturer = CpuDict["data"]["Manufacturer"].ToString();
-                        temp.biosVersion = CpuDict["data"]["Version"].ToString();
-                        temp.biosReleaseDate = CpuDict["data"]["ReleaseDate"].ToString();
-                        temp.biosSMBIOSMajorVersion = CpuDict["data"]["SMBIOSMajorVersion"].ToString();
-                        temp.biosSMBIOSMinorVersion = CpuDict["data"]["SMBIOSMinorVersion"].ToString();
-                        temp.biosSMBIOSPresent = CpuDict["data"]["SMBIOSPresent"].ToString();
+                        temp.biosManufacturer = dict["data"]["Manufacturer"].ToString();
+                        temp.biosVersion = dict["data"]["Version"].ToString();
+                        temp.biosReleaseDate = dict["data"]["ReleaseDate"].ToString();
+                        temp.biosSMBIOSMajorVersion = dict["data"]["SMBIOSMajorVersion"].ToString();
+                        temp.biosSMBIOSMinorVersion = dict["data"]["SMBIOSMinorVersion"].ToString();
+                        temp.biosSMBIOSPresent = dict["data"]["SMBIOSPresent"].ToString();
 
                         lvBIOSBuffer.Add(temp);
                         return 0;
