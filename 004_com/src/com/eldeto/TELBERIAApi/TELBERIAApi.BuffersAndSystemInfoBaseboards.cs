@@ -118,18 +118,18 @@ namespace com.Eldeto.TELBERIAApi
             // segment.
             String ssmURL = "https://" + ip + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/Baseboards";
 
-            WebRequest or = WebRequest.Create(ssmURL);
+            WebRequest request = WebRequest.Create(ssmURL);
 
-            or.Method = "GET";
+            request.Method = "GET";
             // The token is requested fresh on every call and is not stored in the static
             // access_token field.
-            or.Headers["Authorization"] = "Bearer " + token;
+            request.Headers["Authorization"] = "Bearer " + token;
 
-            or.Timeout = _timeout;
+            request.Timeout = _timeout;
 
             try
             {
-                using (HttpWebResponse hr = or.GetResponse() as HttpWebResponse)
+                using (HttpWebResponse hr = request.GetResponse() as HttpWebResponse)
                 {
                     if (hr.StatusCode == HttpStatusCode.OK)
                     {
@@ -140,21 +140,21 @@ namespace com.Eldeto.TELBERIAApi
 
                         String hostname = Dns.GetHostEntry("LocalHost").HostName;
 
-                        eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem ifo = new eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem();
+                        eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem baseboard = new eldeto.scom.SOLNETORClass.SysInfo_BaseboardsItem();
 
                         // Each field requires data to be an object holding all five keys with non-null
                         // values; a missing key or null value throws and is logged by the general
                         // catch, and nothing is added to the buffer.
-                        ifo.boardProduct = odict["data"]["Product"].ToString();
-                        ifo.boardManufacturer = odict["data"]["Manufacturer"].ToString();
-                        ifo.boardSerialNumber = odict["data"]["SerialNumber"].ToString();
-                        ifo.boardAssetTag = odict["data"]["AssetTag"].ToString();
-                        ifo.boardVersion = odict["data"]["Version"].ToString();
+                        baseboard.boardProduct = odict["data"]["Product"].ToString();
+                        baseboard.boardManufacturer = odict["data"]["Manufacturer"].ToString();
+                        baseboard.boardSerialNumber = odict["data"]["SerialNumber"].ToString();
+                        baseboard.boardAssetTag = odict["data"]["AssetTag"].ToString();
+                        baseboard.boardVersion = odict["data"]["Version"].ToString();
 
                         // The list is static and shared, so it grows with every successful call until
                         // something else clears it; it is not synchronized, so concurrent calls need
                         // outside locking.
-                        lvBaseboardsBuffer.Add(ifo);
+                        lvBaseboardsBuffer.Add(baseboard);
 
                         return 0;
                     }
