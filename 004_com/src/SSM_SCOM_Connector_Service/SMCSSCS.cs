@@ -279,8 +279,7 @@ namespace SSM_SCOM_Connector_Service
             finally
             {
                 watch.Stop();
-                long elapsedMs = watch.ElapsedMilliseconds;
-                MyLog.writeLog("IPMIConnector", "SyncConnector elapsed [" + elapsedMs.ToString() + "]", MyLog.LogLevel.Timer);
+                MyLog.writeLog("IPMIConnector", "SyncConnector elapsed [" + watch.ElapsedMilliseconds.ToString() + "]", MyLog.LogLevel.Timer);
             }
         }
 
@@ -410,8 +409,7 @@ namespace SSM_SCOM_Connector_Service
             finally
             {
                 watch.Stop();
-                long elapsedMs = watch.ElapsedMilliseconds;
-                MyLog.writeLog("IPMIConnector", "SyncIPMI elapsed [" + elapsedMs.ToString() + "]", MyLog.LogLevel.Timer);
+                MyLog.writeLog("IPMIConnector", "SyncIPMI elapsed [" + watch.ElapsedMilliseconds.ToString() + "]", MyLog.LogLevel.Timer);
             }
         }
 

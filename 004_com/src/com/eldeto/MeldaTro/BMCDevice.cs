@@ -64,8 +64,7 @@ namespace com.Eldeto.MeldaTro
                     string ipval = list[i].Trim().Split(' ')[0];
                     if (ipval.Trim().Equals(data.IP.Trim()))
                     {
-                        string verval = list[i].Trim().Substring(ipval.Length).Trim();
-                        data.Version = verval;
+                        data.Version = list[i].Trim().Substring(ipval.Length).Trim();
                         b = true;
                         break;
                     }

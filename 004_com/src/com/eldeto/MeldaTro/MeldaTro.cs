@@ -158,15 +158,13 @@ namespace com.Eldeto.MeldaTro
 			IPMIcfg cfg = new IPMIcfg();
 			// Credentials come from the stored config. An IP that is not there gets the config's
 			// default user and password.
-			List<string> result = this.runTELRAVOCommand(string.Concat(new string[] { ip, " ", cfg.User(ip), " ", AEScrypto.Decrypt(cfg.Encrypted(ip)), " ", cmdstring }), 3);
-			return result;
+			return this.runTELRAVOCommand(string.Concat(new string[] { ip, " ", cfg.User(ip), " ", AEScrypto.Decrypt(cfg.Encrypted(ip)), " ", cmdstring }), 3);
 		}
 
 		public List<string> runTELRAVOCommand(string ip, string user, string encrypted, string cmdstring)
 		{
 			new IPMIcfg();
-			List<string> result = this.runTELRAVOCommand(string.Concat(new string[] { ip, " ", user, " ", AEScrypto.Decrypt(encrypted), " ", cmdstring }), 3);
-			return result;
+			return this.runTELRAVOCommand(string.Concat(new string[] { ip, " ", user, " ", AEScrypto.Decrypt(encrypted), " ", cmdstring }), 3);
 		}
 
 		/// <summary>

@@ -89,8 +89,7 @@ namespace com.Eldeto.TELBERIAApi
                         string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
                         JavaScriptSerializer jss = new JavaScriptSerializer();
                         var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                        var localHostEntry = Dns.GetHostEntry("LocalHost");
-                        string _localName = localHostEntry.HostName;
+                        string _localName = Dns.GetHostEntry("LocalHost").HostName;
                         SysInfo_ComputerSystemsItem computerSystem = new SysInfo_ComputerSystemsItem
                         {
                             csName = res["data"]["Name"].ToString(),

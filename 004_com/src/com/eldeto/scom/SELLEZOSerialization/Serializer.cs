@@ -22,8 +22,7 @@ namespace com.eldeto.scom.SELLEZOSerialization
                 // stream.
                 mems.Position = 0;
 
-                StreamReader msr = new StreamReader(mems);
-                json = msr.ReadToEnd();
+                json = new StreamReader(mems).ReadToEnd();
                 return json;
             }
             catch
