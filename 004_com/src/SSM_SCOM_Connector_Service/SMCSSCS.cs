@@ -433,15 +433,15 @@ namespace SSM_SCOM_Connector_Service
                 MyLog.writeLog("IPMIConnector", "IPMI Montoring Done: " + DateTime.Now.ToString() + " Elapsed:" + (watch.ElapsedMilliseconds / 1000).ToString(), MyLog.LogLevel.Timer);
                 // A missing, empty or non-numeric entry leaves 0, which the clamp below raises to
                 // 120.
-                int it;
-                int.TryParse(MyLog.ReadIni("Config", "IPMIInterval"), out it);
+                int interval;
+                int.TryParse(MyLog.ReadIni("Config", "IPMIInterval"), out interval);
 
                 // Clamps the interval to 120..3600 seconds: 30 becomes 120 and 7200 becomes 3600.
-                if (it < 120) it = 120;
-                else if (it > 3600) it = 3600;
+                if (interval < 120) interval = 120;
+                else if (interval > 3600) interval = 3600;
 
                 // Seconds to milliseconds: 300 becomes 300000.
-                mIPMIMonitor.Interval = it * 1000;
+                mIPMIMonitor.Interval = interval * 1000;
                 // A pass that ends while the service is paused leaves the timer to OnContinue.
                 if (!mPaused) mIPMIMonitor.Start();
             }
