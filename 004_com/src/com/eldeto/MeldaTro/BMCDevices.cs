@@ -70,15 +70,15 @@ namespace com.Eldeto.MeldaTro
                 List<Thread> threads = new List<Thread>();
                 foreach (BMCDevice dev in BMCs)
                 {
-                    Thread _ipmit = new Thread(() => { dev.Active(true); });
-                    _ipmit.Start();
-                    threads.Add(_ipmit);
+                    Thread thread = new Thread(() => { dev.Active(true); });
+                    thread.Start();
+                    threads.Add(thread);
                 }
                 // The joins run one after another, each waiting up to 60 s, so the total wait can
                 // reach 60 s per device. A thread still running after its join is not stopped.
-                foreach (Thread _ipmit in threads)
+                foreach (Thread thread in threads)
                 {
-                    _ipmit.Join(60000);
+                    thread.Join(60000);
                 }
             }
             catch (Exception ex)
@@ -104,72 +104,72 @@ namespace com.Eldeto.MeldaTro
                     {
                         if (datatype.Equals("sensor"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.Sensors(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("acpipower"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.ACPIPowerState(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("fru"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.FRUs(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("lan"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.BMCLan(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("version"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.VERs(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("fan"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.Fan(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                         if (datatype.Equals("nodekey"))
                         {
-                            Thread _ipmit = new Thread(() =>
+                            Thread thread = new Thread(() =>
                             {
                                 dev.NODEKEYs(force);
                             });
-                            _ipmit.Start();
-                            threads.Add(_ipmit);
+                            thread.Start();
+                            threads.Add(thread);
                         }
                     }
                 }
-                foreach (Thread _ipmit in threads)
+                foreach (Thread thread in threads)
                 {
-                    _ipmit.Join(60000);
+                    thread.Join(60000);
                 }
             }
             catch (Exception ex)
