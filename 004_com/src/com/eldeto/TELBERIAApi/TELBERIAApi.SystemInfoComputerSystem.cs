@@ -61,14 +61,14 @@ namespace com.Eldeto.TELBERIAApi
             {
                 if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
                 {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message + "]", MyLog.LogLevel.Error, true);
                 }
 
                 return -1;
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
 
@@ -89,9 +89,8 @@ namespace com.Eldeto.TELBERIAApi
                         string json = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
                         JavaScriptSerializer jss = new JavaScriptSerializer();
                         var res = jss.Deserialize<Dictionary<string, dynamic>>(json);
-                        var localHostEntry = Dns.GetHostEntry("LocalHost");
-                        string _localName = localHostEntry.HostName;
-                        SysInfo_ComputerSystemsItem zItemBuffer = new SysInfo_ComputerSystemsItem
+                        string _localName = Dns.GetHostEntry("LocalHost").HostName;
+                        SysInfo_ComputerSystemsItem computerSystem = new SysInfo_ComputerSystemsItem
                         {
                             csName = res["data"]["Name"].ToString(),
                             csManufacturer = res["data"]["Manufacturer"].ToString(),
@@ -99,7 +98,7 @@ namespace com.Eldeto.TELBERIAApi
                             csNumOfProcessors = res["data"]["NumOfProcessors"].ToString(),
                             csTotalMemory = res["data"]["TotalMemory"].ToString(),
                         };
-                        lvComputerSystemsBuffer.Add(zItemBuffer);
+                        lvComputerSystemsBuffer.Add(computerSystem);
                         return 0;
                     }
                     else
@@ -113,14 +112,14 @@ namespace com.Eldeto.TELBERIAApi
             {
                 if ((wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound))
                 {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message + "]", MyLog.LogLevel.Error, true);
                 }
 
                 return -1;
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
         }

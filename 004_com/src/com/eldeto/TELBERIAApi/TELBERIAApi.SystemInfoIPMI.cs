@@ -33,7 +33,6 @@ namespace com.Eldeto.TELBERIAApi
 
             //url
             var url = "https://" + IPAddress + ":8443/SSMWeb/api/oauth/token";
-            //step 1
             WebRequest wrRQ = WebRequest.Create(url);
             wrRQ.Method = "POST";
             wrRQ.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(UserName + ":" + AEScrypto.Decrypt(Password)));
@@ -65,20 +64,19 @@ namespace com.Eldeto.TELBERIAApi
                 {
                     if ((we.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                     {
-                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message + "]", MyLog.LogLevel.Error, true);
                     }
                 }
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
             
             //url
             url = "https://" + IPAddress + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/IPMI";
-            // step 2
             
             wrRQ = WebRequest.Create(url);
             wrRQ.Method = "GET";
@@ -128,14 +126,14 @@ namespace com.Eldeto.TELBERIAApi
                 {
                     if ((we.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                     {
-                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                        MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + we.StackTrace + " " + Environment.NewLine + "[" + we.Message + "]", MyLog.LogLevel.Error, true);
                     }
                 }
                 return -1;
             }
             catch (Exception e)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + e.StackTrace + " " + Environment.NewLine + "[" + e.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
         }

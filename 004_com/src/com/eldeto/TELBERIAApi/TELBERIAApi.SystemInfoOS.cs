@@ -31,7 +31,7 @@ namespace com.Eldeto.TELBERIAApi
             // only for the Basic header.
             string password = item._Encrypted;  
 
-            //1. Get Token
+            // Get Token
             string parameters = "grant_type=client_credentials" + "&username=" + Uri.EscapeDataString(username) + "&password=" + Uri.EscapeDataString(password);
             byte[] postBytes = Encoding.ASCII.GetBytes(parameters);
 
@@ -81,17 +81,17 @@ namespace com.Eldeto.TELBERIAApi
                 // certificate error) returns -1 without a log entry.
                 if (wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                 {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message + "]", MyLog.LogLevel.Error, true);
                 }
                 return -1;
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
 
-            //2. Query OS
+            // Query OS
             var uri2 = "https://" + ip + ":8443/SSMWeb/api/Hosts/" + HostOID + "/SystemInfo/OS";
 
             // A fresh request is needed because an HttpWebRequest cannot be sent twice.
@@ -136,13 +136,13 @@ namespace com.Eldeto.TELBERIAApi
             {
                 if (wex.Response != null && (wex.Response as HttpWebResponse).StatusCode != HttpStatusCode.NotFound)
                 {
-                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                    MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + wex.StackTrace + " " + Environment.NewLine + "[" + wex.Message + "]", MyLog.LogLevel.Error, true);
                 }
                 return -1;
             }
             catch (Exception ex)
             {
-                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message.ToString() + "]", MyLog.LogLevel.Error, true);
+                MyLog.writeLog("ssmapi", "Exception " + Environment.NewLine + ex.StackTrace + " " + Environment.NewLine + "[" + ex.Message + "]", MyLog.LogLevel.Error, true);
                 return -1;
             }
         }
